@@ -1,0 +1,15 @@
+using System.Collections;
+
+namespace App.Highlighting
+{
+  public static class LookupRegistry
+  {
+    /// <summary>
+    /// Shared table for cross-referenced items; the same instance is always returned.
+    /// </summary>
+    public static Hashtable Entries { get { return _cross_referenced_items; } }
+
+    private static Hashtable _cross_referenced_items = new Hashtable();
+
+  }
+}

@@ -1,0 +1,9 @@
+using App.Controls;
+
+namespace App.Highlighting
+{
+    public static class StyleRegistry
+    {
+        private static StyleRuleList registeredRules = new StyleRuleList();
+    }
+}

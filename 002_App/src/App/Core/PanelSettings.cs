@@ -1,0 +1,126 @@
+using System.Windows.Forms;
+using TreeNode = Tree.TreeNode;
+
+namespace App.Core {
+	/// <summary>
+	/// Panel layout, file paths and log switch, read from the settings node at construction and
+	/// written back by SaveConfig.
+	/// </summary>
+	class PanelSettings : SettingsBase {
+		public bool RankingPanelOn;//パネル配置が開いた時の設定（ボタンの表示）
+		public double PanelDivRate;//パネル配置が開いた時の設定（位置）
+		public SplitterHelper.SplitPanelOrder PanelPos;//パネル配置が開いた時の設定（ボタンの表示）
+		public Orientation PanelOrientation;//パネルの向き
+		public bool NaviOn;//NaviOnパネルの表示の設定
+		public string PathXl = "";//XLファイルのパス
+		public string PathBrList = "";//銘柄リストファイル
+		public string PathPractice = "";
+		public string DirCsv = "";//出力用csvディレクトリ
+		public bool OutputLog;//通知ログ出力
+		public TreeNode pendingConfig;
+		public PanelSettings(TreeNode e, string v) : base(e, v) {
+			// Divider position as a fraction; 0.3 puts the splitter about a third of the way in
+			// when the key is absent.
+			PanelDivRate = cqb(e, "PanelDivRate", 0.3f);
+			PanelPos = GetStartupValue(e, "PanelPos", SplitterHelper.SplitPanelOrder.appOpenbutton);
+			PanelOrientation = GetStartupValue(e, "PanelOrientation", Orientation.Vertical);
+			RankingPanelOn = cqa(e, "RankingPanel_On", false);
+			NaviOn = cqa(e, "NaviOn", true);
+			PathXl = cpw(e, "PathXl", "");
+			PathBrList = cpw(e, "PathBrList", "");
+			PathPractice = cpw(e, "PathPractice", "");
+			DirCsv = cpw(e, "DirCsv", "");
+			OutputLog = cqa(e, "OutputLog", true);
+		}
+		public override void SaveConfig(TreeNode e) {
+			TreeNode v = new TreeNode();
+			v.Name = cpv;
+			v["RankingPanel_On"] = RankingPanelOn.ToString();
+			v["PanelDivRate"] = PanelDivRate.ToString();
+			v["PanelPos"] = ((int)PanelPos).ToString();
+			v["PanelOrientation"] = ((int)PanelOrientation).ToString();
+			v["NaviOn"] = NaviOn.ToString();
+			v["PathXl"] = PathXl;
+			v["PathBrList"] = PathBrList;
+			v["PathPractice"] = PathPractice;
+			v["DirCsv"] = DirCsv;
+			v["OutputLog"] = OutputLog.ToString();
+			e.bxl(v);
+			// v was created above and so is never null here; the node just saved is kept in
+			// pendingConfig.
+			if (v != null) {
+				pendingConfig = v;
+			}
+		}
+		//*********************************************************
+		//	起動時のパネル表示位置を取得する。
+		//
+		//	引數	：	
+		//			e		起動時のパラメータ情報
+		//			name	パラメータ名
+		//			list	初期値
+		//	返値	：	起動時の位置情報
+		//*********************************************************
+		SplitterHelper.SplitPanelOrder GetStartupValue(TreeNode e, string v, SplitterHelper.SplitPanelOrder @as) {
+			// A null node, an empty or missing attribute, a non-number or any number other than 0
+			// or 1 all fall back to the default passed in.
+			if (e == null) {
+				return @as;
+			}
+
+			string val = e.GetAttribute(v);
+			if (val == null || val.Length == 0) {
+				return @as;
+			}
+			int num = 0;
+
+			if (int.TryParse(val, out num)) {
+				// Reads the value SaveConfig writes as the integer cast of the enum; only 0 and 1
+				// are mapped.
+				switch (num) {
+				case 0:
+					return SplitterHelper.SplitPanelOrder.appOpenInvalid;
+				case 1:
+					return SplitterHelper.SplitPanelOrder.appOpenbutton;
+				default:
+					return @as;
+				}
+			}
+			return @as;
+		}
+		//*********************************************************
+		//	起動時のパネル表示位置の方向を取得する。
+		//
+		//	引數	：	
+		//			e		起動時のパラメータ情報
+		//			name	パラメータ名
+		//			list	初期値
+		//	返値	：	起動時の位置情報
+		//*********************************************************
+		Orientation GetStartupValue(TreeNode e, string v, Orientation @as) {
+			if (e == null) {
+				return @as;
+			}
+
+			string val = e.GetAttribute(v);
+			if (val == null || val.Length == 0) {
+				return @as;
+			}
+			int num = 0;
+
+			// Only 0 and 1 are mapped, so a stored value outside that range falls back to the
+			// caller's default.
+			if (int.TryParse(val, out num)) {
+				switch (num) {
+				case 0:
+					return Orientation.Horizontal;
+				case 1:
+					return Orientation.Vertical;
+				default:
+					return @as;
+				}
+			}
+			return @as;
+		}
+	};
+}
