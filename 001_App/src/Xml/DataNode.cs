@@ -126,6 +126,14 @@ namespace Xml
     }
 
     /// <summary>
+    /// サブノードを追加する
+    /// </summary>
+    public void AddNode(DataNode child)
+    {
+      _classNodeList.Add(child);
+    }
+
+    /// <summary>
     /// コンストラクタ
     /// </summary>
     public DataNode()
