@@ -21,25 +21,25 @@ namespace App.Charts
 {
     enum Column : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
-        Value7 = 7,
-        Value8 = 8,
-        Value9 = 9,
-        Value10 = 10,
+        Date = 0,
+        Close = 1,
+        Open = 2,
+        High = 3,
+        Low = 4,
+        Vwap = 5,
+        Volume = 6,
+        BuyVolume = 7,
+        SellVolume = 8,
+        BuyCount = 9,
+        SellCount = 10,
         Value11 = 11
     }
 
     enum Layout : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2
+        Daily = 0,
+        Weekly = 1,
+        Monthly = 2
     }
 
     /// <summary>
@@ -53,7 +53,19 @@ namespace App.Charts
         Minutes5 = 5,
         Minutes10 = 10,
         Minutes30 = 30,
-        Minutes360 = 360
+        Minutes360 = 360,
+        Minute1 = Minutes1,
+        Minute3 = Minutes3,
+        Minute5 = Minutes5,
+        Minute10 = Minutes10,
+        Minute30 = Minutes30,
+        HalfDay = Minutes360,
+        B1 = Minutes1,
+        B3 = Minutes3,
+        B5 = Minutes5,
+        B10 = Minutes10,
+        B30 = Minutes30,
+        B360 = Minutes360
     }
 
     enum Mode : int
@@ -68,19 +80,19 @@ namespace App.Evaluation
 {
     enum Stage : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
-        Value7 = 7,
-        Value8 = 8,
-        Value9 = 9,
-        Value10 = 10,
-        Value11 = 11,
-        Value12 = 12
+        Add = 0,
+        Subtract = 1,
+        Multiply = 2,
+        Divide = 3,
+        Equal = 4,
+        NotEqual = 5,
+        Less = 6,
+        LessOrEqual = 7,
+        Greater = 8,
+        GreaterOrEqual = 9,
+        And = 10,
+        Or = 11,
+        Implies = 12
     }
 
     enum Flag : int
@@ -125,13 +137,13 @@ namespace App.Data
 {
     public enum Group : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
+        Daily = 0,
+        Weekly = 1,
+        Min5 = 2,
+        Monthly = 3,
+        Min10 = 4,
+        Min30 = 5,
+        Min60 = 6,
         Value7 = 7,
         Value8 = 8,
         Value9 = 9
@@ -208,14 +220,14 @@ namespace App.Charting
 {
     enum Switch : int
     {
-        Value0 = 0,
-        Value1 = 1
+        On = 0,
+        Full = 1
     }
 
     enum Toggle : int
     {
-        Value0 = 0,
-        Value1 = 1
+        Off = 0,
+        On = 1
     }
 }
 
@@ -223,10 +235,10 @@ namespace App.Filters
 {
     enum Severity : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3
+        SET = 0,
+        Price = 1,
+        Volume = 2,
+        Oscillator = 3
     }
 
     /// <summary>
@@ -235,16 +247,16 @@ namespace App.Filters
     [Flags]
     enum Permissions : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3
+        NONE = 0,
+        REAL = 1,
+        GRAPH = 2,
+        All = 3
     }
 
     enum Priority : int
     {
         Value0 = 0,
-        Value1 = 1,
+        Dots = 1,
         Value2 = 2,
         Value3 = 3,
         Value4 = 4
@@ -253,10 +265,10 @@ namespace App.Filters
     enum Tier : int
     {
         Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4
+        Unit = 1,
+        SignedUnit = 2,
+        Symmetric = 3,
+        Positive = 4
     }
 
     internal interface IEvaluator
@@ -301,14 +313,21 @@ namespace App.Import
 {
     enum Status : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
-        Value7 = 7
+        Standard = 0,
+        AllWide = 1,
+        AllTall = 2,
+        Zoom1x1 = 3,
+        Zoom1x2 = 4,
+        Zoom1xC = 5,
+        Zoom2x1 = 6,
+        ZoomCx1 = 7,
+        Normal = Standard,
+        Grid = Standard,
+        Single = Zoom1x1,
+        SideBySide = Zoom1x2,
+        FullRow = Zoom1xC,
+        Stacked = Zoom2x1,
+        FullColumn = ZoomCx1
     }
 
     internal delegate void DataReceivedHandler(CellBinding ip, byte[] data);
@@ -322,16 +341,16 @@ namespace App.Import
 
     enum Region : int
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
-        Value7 = 7,
-        Value8 = 8,
-        Value9 = 9,
-        Value10 = 10
+        Text = 0,
+        CurrentPrice = 1,
+        OpenPrice = 2,
+        HighPrice = 3,
+        LowPrice = 4,
+        Volume = 5,
+        VolWap = 6,
+        PreviousClose = 7,
+        Quote = 8,
+        ShareUnit = 9,
+        ScaledPrice = 10
     }
 }

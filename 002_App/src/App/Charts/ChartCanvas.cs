@@ -753,7 +753,7 @@ namespace App.Charts
                     //座標間の距離を求める
                     double dx = m.DistanceTo(point);
                     //3未満ならカーソルが掴めるラインと判断する
-                    var ls = (dx < 3) ? ConnectorLine.EndStyle.Grab : ConnectorLine.EndStyle.None;
+                    var ls = (dx < 3) ? ConnectorLine.EndStyle.Highlighted : ConnectorLine.EndStyle.Normal;
                     //低減したフラグと現在のものをくらべて異なるなら上書き表示
                     if (m.Style != ls)
                     {
@@ -763,7 +763,7 @@ namespace App.Charts
 
                     if (hover == false)
                     {
-                        hover = (ls == ConnectorLine.EndStyle.Grab);
+                        hover = (ls == ConnectorLine.EndStyle.Highlighted);
                     }
                 }
 

@@ -89,7 +89,7 @@ namespace App.Import {
             // Only a positive row and column attach an Excel range. Otherwise the binding is
             // unlinked and Run never writes a cell for it.
             if ((row > 0) && (column > 0)) {
-                this.kind = Region.Plain;
+                this.kind = Region.Text;
                 this.range = BoardPlayer.CellRange[(object)this.row, (object)this.column] as Excel.Range;
                 return;
             } else {

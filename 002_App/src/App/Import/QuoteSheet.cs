@@ -523,7 +523,7 @@ namespace App.Import
                                 contact.groupRow = i;
                                 contact.groupColumn = seel_unit_amount + 1;
                             }
-                            contact.kind = Region.Double;
+                            contact.kind = Region.ScaledPrice;
                             cell_dicitnary.Add(key, contact);
 
                             sb.Length = 0;
@@ -566,7 +566,7 @@ namespace App.Import
                                 contact.groupRow = rank * 2 - i + 1;
                                 contact.groupColumn = bu_row + 1;
                             }
-                            contact.kind = Region.Double;
+                            contact.kind = Region.ScaledPrice;
                             cell_dicitnary.Add(key, contact);
 
                             sb.Length = 0;
@@ -614,7 +614,7 @@ namespace App.Import
                                 contact.groupRow = i;
                                 contact.groupColumn = seel_unit_amount + 1;
                             }
-                            contact.kind = Region.Double;
+                            contact.kind = Region.ScaledPrice;
                             cell_dicitnary.Add(key, contact);
 
                             sb.Length = 0;
@@ -642,7 +642,7 @@ namespace App.Import
                                 contact.groupRow = rank * 2 - i + 1;
                                 contact.groupColumn = bu_row + 1;
                             }
-                            contact.kind = Region.Double;
+                            contact.kind = Region.ScaledPrice;
                             cell_dicitnary.Add(key, contact);
 
                             sb.Length = 0;
@@ -684,7 +684,7 @@ namespace App.Import
                 // their own text.
                 if (string.Equals(vii.Tag, "単位株数"))//unit_stock
                 {
-                    contact.kind = Region.Number;
+                    contact.kind = Region.ShareUnit;
                     kk[9] = true;
                 }
                 else if (string.Equals(vii.Tag, "現在値"))//current_price
@@ -707,7 +707,7 @@ namespace App.Import
                 }
                 else if (string.Equals(vii.Tag, "高値"))//high_price
                 {
-                    contact.kind = Region.High;
+                    contact.kind = Region.HighPrice;
                     kk[2] = true;
                     #region 前後場の高値
                     if (before_st.Config.is_split_session)
@@ -716,21 +716,21 @@ namespace App.Import
                         // The afternoon high shares the morning cell, so whichever session updates
                         // last is what is shown.
                         CellBinding ajn = new CellBinding("後場高値", row, col, this);
-                        ajn.kind = Region.High;
+                        ajn.kind = Region.HighPrice;
                         cell_dicitnary.Add("後場高値", ajn);
                     }
                     #endregion
                 }
                 else if (string.Equals(vii.Tag, "安値"))//low_price
                 {
-                    contact.kind = Region.Low;
+                    contact.kind = Region.LowPrice;
                     kk[3] = true;
                     #region 前後場の安値
                     if (before_st.Config.is_split_session)
                     {
                         contact.key = "前場安値";
                         CellBinding ajn = new CellBinding("後場安値", row, col, this);
-                        ajn.kind = Region.Low;
+                        ajn.kind = Region.LowPrice;
                         cell_dicitnary.Add("後場安値", ajn);
                     }
                     #endregion
@@ -747,7 +747,7 @@ namespace App.Import
                 }
                 else if (string.Equals(vii.Tag, "前日終値"))//prev_close
                 {
-                    contact.kind = Region.PrevClose;
+                    contact.kind = Region.PreviousClose;
                     kk[6] = true;
                 }
                 else if (string.Equals(vii.Tag, "銘柄名称"))//stock_name
@@ -827,24 +827,24 @@ namespace App.Import
             {
                 if (before_st.Config.is_split_session)
                 {
-                    cell_dicitnary.Add("前場高値", new CellBinding("前場高値", this, Region.High));
-                    cell_dicitnary.Add("後場高値", new CellBinding("後場高値", this, Region.High));
+                    cell_dicitnary.Add("前場高値", new CellBinding("前場高値", this, Region.HighPrice));
+                    cell_dicitnary.Add("後場高値", new CellBinding("後場高値", this, Region.HighPrice));
                 }
                 else
                 {
-                    cell_dicitnary.Add("高値", new CellBinding("高値", this, Region.High));
+                    cell_dicitnary.Add("高値", new CellBinding("高値", this, Region.HighPrice));
                 }
             }
             if (!kk[3])
             {
                 if (before_st.Config.is_split_session)
                 {
-                    cell_dicitnary.Add("前場安値", new CellBinding("前場安値", this, Region.Low));
-                    cell_dicitnary.Add("後場安値", new CellBinding("後場安値", this, Region.Low));
+                    cell_dicitnary.Add("前場安値", new CellBinding("前場安値", this, Region.LowPrice));
+                    cell_dicitnary.Add("後場安値", new CellBinding("後場安値", this, Region.LowPrice));
                 }
                 else
                 {
-                    cell_dicitnary.Add("安値", new CellBinding("安値", this, Region.Low));
+                    cell_dicitnary.Add("安値", new CellBinding("安値", this, Region.LowPrice));
                 }
             }
             if (!kk[4])
@@ -852,19 +852,19 @@ namespace App.Import
             if (!kk[5])
             { cell_dicitnary.Add("出来高加重平均", new CellBinding("出来高加重平均", this, Region.VolWap)); }
             if (!kk[6])
-                cell_dicitnary.Add("前日終値", new CellBinding("前日終値", this, Region.PrevClose));
+                cell_dicitnary.Add("前日終値", new CellBinding("前日終値", this, Region.PreviousClose));
             // The map key has an extra character compared with the binding's own key; lookups go
             // by the map key.
             if (!kk[7])
-            { cell_dicitnary.Add("最良売り気配値１", new CellBinding("最良売気配値１", this, Region.Price)); }
+            { cell_dicitnary.Add("最良売り気配値１", new CellBinding("最良売気配値１", this, Region.Quote)); }
             if (!kk[8])
             {
-                CellBinding ajn = new CellBinding("最良買気配値１", this, Region.Price);
+                CellBinding ajn = new CellBinding("最良買気配値１", this, Region.Quote);
                 ajn.usesUpperLimit = true;
                 cell_dicitnary.Add("最良買気配値１", ajn);
             }
             if (!kk[9])
-                cell_dicitnary.Add("単位株数", new CellBinding("単位株数", this, Region.Number));
+                cell_dicitnary.Add("単位株数", new CellBinding("単位株数", this, Region.ShareUnit));
 
             IsReady = true;
 

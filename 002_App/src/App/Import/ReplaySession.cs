@@ -499,7 +499,7 @@ namespace App.Import
                     Region current_kind = symbol_set.kind;
                     switch (current_kind)
                     {
-                        case Region.LastPrice:
+                        case Region.Volume:
                             {
                                 price = 0;
                                 // While IsReady is false a rising last price is recorded as a
@@ -539,7 +539,7 @@ namespace App.Import
                             }
                             break;
 
-                        case Region.TradeValue:
+                        case Region.VolWap:
                             price = 0;
                             if (double.TryParse(text, out price) && price > 0)
                             {
@@ -640,7 +640,7 @@ namespace App.Import
                                     text = symbol_set.text;
                                     break;
 
-                                case Region.Volume:
+                                case Region.OpenPrice:
                                     price = 0;
                                     if (double.TryParse(text, out price) && price > 0)
                                     {

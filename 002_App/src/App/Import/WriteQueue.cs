@@ -201,7 +201,7 @@ namespace App.Import {
                 // メモリが化ける？ことがあるので、読めなかった値は反映しない
                 if (decoded) {
                     switch (binding.kind) {
-                    case Region.Trade:
+                    case Region.Volume:
                         value = 0;
                         // The first trade value after IsReady only seeds PreviousPrice. No depth
                         // row is shifted and no trade is recorded for it.
@@ -251,7 +251,7 @@ namespace App.Import {
                         }
 
                         break;
-                    case Region.LastPrice:
+                    case Region.VolWap:
                         value = 0;
                         if (double.TryParse(text, out value) && value > 0) {
                             binding.config.WriteLastPrice(value);
@@ -268,7 +268,7 @@ namespace App.Import {
                         }
 
                         break;
-                    case Region.Scaled:
+                    case Region.ScaledPrice:
                         value = 0;
                         if (double.TryParse(text, out value) && value > 0) {
                             // Divided into share units before display. Unparsed or non-positive
@@ -334,7 +334,7 @@ namespace App.Import {
                         break;
                     default:
                         switch (binding.kind) {
-                        case Region.Plain:
+                        case Region.Text:
                             if (binding.groupRow > -1) {
                                 value = 0;
                                 double.TryParse(text, out value);
@@ -344,7 +344,7 @@ namespace App.Import {
                             }
 
                             break;
-                        case Region.High: // 高値更新
+                        case Region.HighPrice: // 高値更新
                             value = 0;
                             if (double.TryParse(text, out value) && value > binding.config.HighPrice) {
                                 binding.config.HighPrice = value;
@@ -356,7 +356,7 @@ namespace App.Import {
                             }
 
                             break;
-                        case Region.Low: // 安値更新
+                        case Region.LowPrice: // 安値更新
                             value = 0;
                             // LowPrice 0 means no low yet, so the first positive value always
                             // becomes the low.
@@ -368,14 +368,14 @@ namespace App.Import {
                             }
 
                             break;
-                        case Region.Volume:
+                        case Region.OpenPrice:
                             value = 0;
                             if (double.TryParse(text, out value) && value > 0) {
                                 binding.config.Volume = value;
                                 // Volume, ShareUnit and PreviousClose are handled specially only
                                 // until their first positive value. After that the binding is
                                 // treated as a plain row.
-                                binding.kind = Region.Plain; // 通常の行に戻す
+                                binding.kind = Region.Text; // 通常の行に戻す
                                 binding.config.WriteCell(5, value);
                                 break;
                             }
@@ -385,14 +385,14 @@ namespace App.Import {
                             value = 0;
                             if (double.TryParse(text, out value) && value > 0) {
                                 binding.config.SetShareUnit(value);
-                                binding.kind = Region.Plain; // 通常の行に戻す
+                                binding.kind = Region.Text; // 通常の行に戻す
                             }
 
                             break;
                         case Region.PreviousClose:
                             if (double.TryParse(text, out value) && value > 0) {
                                 binding.config.SetPreviousClose(value);
-                                binding.kind = Region.Plain;
+                                binding.kind = Region.Text;
                             }
 
                             break;
@@ -461,7 +461,7 @@ namespace App.Import {
                                 // Applies the same share-unit division and the same blink and
                                 // phase rules as Run, because requests consumed here never reach
                                 // Run.
-                                values[nextBinding.groupRow, nextBinding.groupColumn] = (nextBinding.kind == Region.Scaled ? parsed / nextBinding.config.ShareUnit : parsed);
+                                values[nextBinding.groupRow, nextBinding.groupColumn] = (nextBinding.kind == Region.ScaledPrice ? parsed / nextBinding.config.ShareUnit : parsed);
 
                                 if (nextBinding.kind == Region.Quote && parsed > 0) {
                                     if (nextBinding.usesUpperLimit) {
@@ -524,7 +524,7 @@ namespace App.Import {
                             try {
                                 decodedText = System.Text.Encoding.Default.GetString(next.data).TrimEnd('\0');
                                 if (double.TryParse(decodedText, out parsed)) {
-                                    values[nextBinding.groupRow, nextBinding.groupColumn] = (nextBinding.kind == Region.Scaled ? parsed / nextBinding.config.ShareUnit : parsed);
+                                    values[nextBinding.groupRow, nextBinding.groupColumn] = (nextBinding.kind == Region.ScaledPrice ? parsed / nextBinding.config.ShareUnit : parsed);
 
                                     if (nextBinding.kind == Region.Quote && parsed > 0) {
                                         if (nextBinding.usesUpperLimit) {
