@@ -615,10 +615,10 @@ namespace App.Charting
                     else
                     {
                         rect = new NativeDrawing.DrawTextParams();
-                        rect.dlo = x - halfWidth;
-                        rect.dlp = top;
-                        rect.dlq = x + halfWidth;
-                        rect.dlr = bottom;
+                        rect.Left = x - halfWidth;
+                        rect.Top = top;
+                        rect.Right = x + halfWidth;
+                        rect.Bottom = bottom;
                         NativeDrawing.FillRect(hdc, ref rect, ((GdiObject)(style.VolumeColorSetting)).Handle);
                     }
 
@@ -688,10 +688,10 @@ namespace App.Charting
                 {
                     NativeDrawing.DrawTextParams body;
                     body = new NativeDrawing.DrawTextParams();
-                    body.dlp = top;
-                    body.dlo = x - halfWidth;
-                    body.dlq = x + halfWidth;
-                    body.dlr = bottom;
+                    body.Top = top;
+                    body.Left = x - halfWidth;
+                    body.Right = x + halfWidth;
+                    body.Bottom = bottom;
                     NativeDrawing.FillRect(hdc, ref body, ((GdiObject)(style.BullColorSetting)).Handle);
                 }
 
@@ -722,10 +722,10 @@ namespace App.Charting
                 {
                     NativeDrawing.DrawTextParams body;
                     body = new NativeDrawing.DrawTextParams();
-                    body.dlp = top;
-                    body.dlo = x - halfWidth;
-                    body.dlq = x + halfWidth;
-                    body.dlr = bottom;
+                    body.Top = top;
+                    body.Left = x - halfWidth;
+                    body.Right = x + halfWidth;
+                    body.Bottom = bottom;
                     NativeDrawing.FillRect(hdc, ref body, ((GdiObject)(style.BearColorSetting)).Handle);
                 }
 
@@ -849,10 +849,10 @@ namespace App.Charting
                 {
                     NativeDrawing.DrawTextParams rect;
                     rect = new NativeDrawing.DrawTextParams();
-                    rect.dlo = x - halfWidth;
-                    rect.dlp = top;
-                    rect.dlq = x + halfWidth;
-                    rect.dlr = bottom;
+                    rect.Left = x - halfWidth;
+                    rect.Top = top;
+                    rect.Right = x + halfWidth;
+                    rect.Bottom = bottom;
                     NativeDrawing.FillRect(hdc, ref rect, ((GdiObject)(style.VolumeColorSetting)).Handle);
                 }
 
@@ -949,10 +949,10 @@ namespace App.Charting
                             {
                                 NativeDrawing.DrawTextParams dot;
                                 dot = new NativeDrawing.DrawTextParams();
-                                dot.dlo = x - size;
-                                dot.dlq = x + size;
-                                dot.dlp = y - size;
-                                dot.dlr = y + size;
+                                dot.Left = x - size;
+                                dot.Right = x + size;
+                                dot.Top = y - size;
+                                dot.Bottom = y + size;
                                 NativeDrawing.FillRect(hdc, ref dot, brush);
                             }
 
