@@ -422,6 +422,10 @@ namespace Codes {
             return e;
         }
 
+		public virtual void AttachChild2010(Production e, Node v) {
+			e.AddChild(v);
+		}
+
 		public virtual void EnterProduction2011(Production e) {
 		}
         public virtual Node ExitProduction2011(Production e) {

@@ -11,7 +11,8 @@ namespace StockQuotes {
 		public string LastPrice = "";
 
 		public YahooQuoteSource() {
-            baseUrl = "http://quote.yahoo.co.jp/q?s=";
+            // 検索URL: 設定ファイル appSettings の QuoteBaseUrl、無ければ既定値
+            baseUrl = System.Configuration.ConfigurationSettings.AppSettings["QuoteBaseUrl"] ?? "http://quote.yahoo.co.jp/q?s=";
         }
 
         /// <summary>

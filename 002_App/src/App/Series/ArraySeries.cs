@@ -49,6 +49,13 @@ namespace App.Series {
                     return this.values[this.position++];
                 }
             }
+
+            public override bool HasNext {
+
+                get {
+                    return (this.position < this.values.Length);
+                }
+            }
         }
     }
 }

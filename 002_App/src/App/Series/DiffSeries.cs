@@ -38,7 +38,7 @@ namespace App.Series {
                     last = next;
                     next = cursor.Next;
                 }
-                return last;
+                return next;
             }
         }
 
@@ -64,6 +64,13 @@ namespace App.Series {
                     double diff = (current - this.previous);
                     this.previous = current;
                     return diff;
+                }
+            }
+
+            public override bool HasNext {
+
+                get {
+                    return this.inner.HasNext;
                 }
             }
         }

@@ -101,6 +101,10 @@ namespace App.Series {
             public Offsetter(double offset) {
                 this.offset = offset;
             }
+
+            public double Apply(double value) {
+                return (value + this.offset);
+            }
         }
 
         private class PowerFunc {
@@ -131,6 +135,13 @@ namespace App.Series {
 
                 get {
                     return this.owner.Transform.Invoke(this.inner.Next);
+                }
+            }
+
+            public override bool HasNext {
+
+                get {
+                    return this.inner.HasNext;
                 }
             }
         }

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// tests/App.Tests reads the internal classes of this program
+[assembly: InternalsVisibleTo("App.Tests")]
