@@ -109,7 +109,7 @@ namespace App.Charting
         public void Draw(Rectangle bounds, IntPtr hdc)
         {
             NativeDrawing.NativePoint previous = new NativeDrawing.NativePoint();
-            NativeDrawing.SelectObject(hdc, ((GdiObject)SettingsWriter.MainConfig.efn).Handle);
+            NativeDrawing.SelectObject(hdc, ((GdiObject)SettingsWriter.MainConfig.FLineSolidStyle).Handle);
 
             Point start = this.startPoint;
             Point end = this.endPoint;
@@ -121,7 +121,7 @@ namespace App.Charting
             {
                 ArrayList crossings = BorderIntersections(bounds, start, end);
 
-                NativeDrawing.SelectObject(hdc, this.style == EndStyle.Normal ? ((GdiObject)SettingsWriter.MainConfig.efo).Handle : ((GdiObject)SettingsWriter.MainConfig.efn).Handle);
+                NativeDrawing.SelectObject(hdc, this.style == EndStyle.Normal ? ((GdiObject)SettingsWriter.MainConfig.FLineDashStyle).Handle : ((GdiObject)SettingsWriter.MainConfig.FLineSolidStyle).Handle);
                 NativeDrawing.MoveToEx(hdc, ((Point)crossings[1]).X, ((Point)crossings[1]).Y, out previous);
                 NativeDrawing.LineTo(hdc, ((Point)crossings[crossings.Count == 2 ? 0 : 2]).X, ((Point)crossings[crossings.Count == 2 ? 0 : 2]).Y);
             }
@@ -146,7 +146,7 @@ namespace App.Charting
 
                 Point[] borderPoints = ClipToBorder(bounds, start, end);
 
-                NativeDrawing.SelectObject(hdc, this.style == EndStyle.Normal ? ((GdiObject)SettingsWriter.MainConfig.efo).Handle : ((GdiObject)SettingsWriter.MainConfig.efn).Handle);
+                NativeDrawing.SelectObject(hdc, this.style == EndStyle.Normal ? ((GdiObject)SettingsWriter.MainConfig.FLineDashStyle).Handle : ((GdiObject)SettingsWriter.MainConfig.FLineSolidStyle).Handle);
 
                 NativeDrawing.MoveToEx(hdc, end.X, end.Y, out previous);
                 // Extends past the end, towards the border lying in the start-to-end direction.

@@ -441,6 +441,14 @@ namespace App.Core
             /// 本アプリケーションのログファイルが作成される場所
             /// </summary>
             public static string LogDirectory = AppPaths.BaseDirectory + "Log";
+
+            /// <summary>
+            /// 銘柄コードの分足データファイル（DataDirectory 内の コード.dat）。フォルダが無ければ作る
+            /// </summary>
+            public static string DayFilePath(int code){
+                System.IO.Directory.CreateDirectory(AppPaths.DataDirectory);
+                return System.IO.Path.Combine(AppPaths.DataDirectory, code.ToString() + ".dat");
+            }
         }
 
         public static class DialogCaptions{

@@ -222,9 +222,7 @@ namespace App.Core {
 		bool layoutDirty;
 		public bool SkipSave {
 			get { return skipSave; }
-			// The setter ignores its value: once set, saving stays off for the life of this
-			// object.
-			set { skipSave = true; }
+			set { skipSave = value; }
 		}
 		public ChartStyle(TreeNode e, string v) : base(e, v) {
 			//フォントまわり

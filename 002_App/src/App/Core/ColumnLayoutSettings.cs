@@ -26,12 +26,11 @@ namespace App.Core {
                     string val = e[key];
                     if (val != null) {
                         string[] elm = val.Split(',');
-                        // A value with exactly two parts passes this check but elm[2] does not
-                        // exist and throws.
+                        // A value with exactly two parts has no width and gets the default 50.
                         if (elm.Length > 1) {
                             //Hashに名前で格納し、管理しやすいように属性クラスを作成し、
                             //その中に各属性を格納
-							columnStates.Add(key, new ColumnState(ClockHelper.bnn(elm[0]), ClockHelper.bnl(elm[1], 0), ClockHelper.bnl(elm[2], 50)));
+							columnStates.Add(key, new ColumnState(ClockHelper.bnn(elm[0]), ClockHelper.bnl(elm[1], 0), ClockHelper.bnl(elm.Length > 2 ? elm[2] : null, 50)));
                         }
                     }
                 }
@@ -110,6 +109,15 @@ namespace App.Core {
 
         public void ClearColumnStates() {
             columnStates.Clear();
+        }
+
+        /// <summary>
+        /// カラムの初期表示状態を記憶する（RestoreColumn で戻す先）。保存値を適用する前に呼ぶ
+        /// </summary>
+        public void RegisterColumn(DataGridViewColumn dce) {
+            if (!savedColumns.ContainsKey(dce.Name)) {
+                savedColumns.Add(dce.Name, new ColumnState(dce.Visible, dce.DisplayIndex, dce.Width));
+            }
         }
 
         /// <summary>

@@ -108,5 +108,13 @@ namespace App.Core
 
 		private delegate void LogTextHandler( string txt );
 
+		///
+		///	デバッグ用表示ボックスに追加する（appendHandler の本体）
+		///
+		private static void bin( string txt )
+		{
+			debugBox.AppendText(txt + System.Environment.NewLine);
+		}
+
 	}
 }

@@ -7,44 +7,44 @@ namespace App.Core {
 	/// written back by SaveConfig.
 	/// </summary>
 	class PanelSettings : SettingsBase {
-		public bool RankingPanelOn;//パネル配置が開いた時の設定（ボタンの表示）
-		public double PanelDivRate;//パネル配置が開いた時の設定（位置）
-		public SplitterHelper.SplitPanelOrder PanelPos;//パネル配置が開いた時の設定（ボタンの表示）
-		public Orientation PanelOrientation;//パネルの向き
-		public bool NaviOn;//NaviOnパネルの表示の設定
-		public string PathXl = "";//XLファイルのパス
+		public bool ShowInfoPanel;//パネル配置が開いた時の設定（ボタンの表示）
+		public double SplitRatio;//パネル配置が開いた時の設定（位置）
+		public SplitterHelper.SplitPanelOrder PanelOrder;//パネル配置が開いた時の設定（ボタンの表示）
+		public Orientation SplitOrientation;//パネルの向き
+		public bool ShowNavigatorAtStartup;//NaviOnパネルの表示の設定
+		public string LastBoardFile = "";//XLファイルのパス
 		public string PathBrList = "";//銘柄リストファイル
-		public string PathPractice = "";
+		public string PracticeLogFile = "";
 		public string DirCsv = "";//出力用csvディレクトリ
-		public bool OutputLog;//通知ログ出力
+		public bool WritePracticeLog;//通知ログ出力
 		public TreeNode pendingConfig;
 		public PanelSettings(TreeNode e, string v) : base(e, v) {
 			// Divider position as a fraction; 0.3 puts the splitter about a third of the way in
 			// when the key is absent.
-			PanelDivRate = cqb(e, "PanelDivRate", 0.3f);
-			PanelPos = GetStartupValue(e, "PanelPos", SplitterHelper.SplitPanelOrder.appOpenbutton);
-			PanelOrientation = GetStartupValue(e, "PanelOrientation", Orientation.Vertical);
-			RankingPanelOn = cqa(e, "RankingPanel_On", false);
-			NaviOn = cqa(e, "NaviOn", true);
-			PathXl = cpw(e, "PathXl", "");
+			SplitRatio = cqb(e, "PanelDivRate", 0.3f);
+			PanelOrder = GetStartupValue(e, "PanelPos", SplitterHelper.SplitPanelOrder.InfoPanelSecond);
+			SplitOrientation = GetStartupValue(e, "PanelOrientation", Orientation.Vertical);
+			ShowInfoPanel = cqa(e, "RankingPanel_On", false);
+			ShowNavigatorAtStartup = cqa(e, "NaviOn", true);
+			LastBoardFile = cpw(e, "PathXl", "");
 			PathBrList = cpw(e, "PathBrList", "");
-			PathPractice = cpw(e, "PathPractice", "");
+			PracticeLogFile = cpw(e, "PathPractice", "");
 			DirCsv = cpw(e, "DirCsv", "");
-			OutputLog = cqa(e, "OutputLog", true);
+			WritePracticeLog = cqa(e, "OutputLog", true);
 		}
 		public override void SaveConfig(TreeNode e) {
 			TreeNode v = new TreeNode();
 			v.Name = cpv;
-			v["RankingPanel_On"] = RankingPanelOn.ToString();
-			v["PanelDivRate"] = PanelDivRate.ToString();
-			v["PanelPos"] = ((int)PanelPos).ToString();
-			v["PanelOrientation"] = ((int)PanelOrientation).ToString();
-			v["NaviOn"] = NaviOn.ToString();
-			v["PathXl"] = PathXl;
+			v["RankingPanel_On"] = ShowInfoPanel.ToString();
+			v["PanelDivRate"] = SplitRatio.ToString();
+			v["PanelPos"] = ((int)PanelOrder).ToString();
+			v["PanelOrientation"] = ((int)SplitOrientation).ToString();
+			v["NaviOn"] = ShowNavigatorAtStartup.ToString();
+			v["PathXl"] = LastBoardFile;
 			v["PathBrList"] = PathBrList;
-			v["PathPractice"] = PathPractice;
+			v["PathPractice"] = PracticeLogFile;
 			v["DirCsv"] = DirCsv;
-			v["OutputLog"] = OutputLog.ToString();
+			v["OutputLog"] = WritePracticeLog.ToString();
 			e.bxl(v);
 			// v was created above and so is never null here; the node just saved is kept in
 			// pendingConfig.
@@ -79,9 +79,9 @@ namespace App.Core {
 				// are mapped.
 				switch (num) {
 				case 0:
-					return SplitterHelper.SplitPanelOrder.appOpenInvalid;
+					return SplitterHelper.SplitPanelOrder.InfoPanelFirst;
 				case 1:
-					return SplitterHelper.SplitPanelOrder.appOpenbutton;
+					return SplitterHelper.SplitPanelOrder.InfoPanelSecond;
 				default:
 					return @as;
 				}

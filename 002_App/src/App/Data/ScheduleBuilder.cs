@@ -14,12 +14,12 @@ namespace App.Data {
 
 		public void Build(Instrument target) {
 			instrument = target;
-			Load(AppPaths.DayFilePath(target.Code), 0, DateTime.Now);
+			Load(AppSettings.AppPaths.DayFilePath(target.Code), 0, DateTime.Now);
 		}
 
 		public override void Build(Instrument target, DateTime date) {
 			instrument = target;
-			Load(AppPaths.DayFilePath(target.Code), 0, date);
+			Load(AppSettings.AppPaths.DayFilePath(target.Code), 0, date);
 		}
 
 		/// <summary>
@@ -241,7 +241,7 @@ namespace App.Data {
 
 
 		public void Save() {
-			string spath = AppPaths.DayFilePath(instrument.Code);
+			string spath = AppSettings.AppPaths.DayFilePath(instrument.Code);
 			if (isReady == false) {
 				return;
 			}

@@ -1092,20 +1092,20 @@ namespace App.Dialogs {
 			for (int i = 0; i < 13; i++) {
 				bbColors[i] = new Color();
 			}
-			bbColors[0] = SettingsWriter.MainConfig.TextColor.Color;
-			bbColors[1] = SettingsWriter.MainConfig.BackgroundColor.Color;
-			bbColors[2] = SettingsWriter.MainConfig.BearColor.Color;
-			bbColors[3] = SettingsWriter.MainConfig.BullColor.Color;
-			bbColors[4] = SettingsWriter.MainConfig.VolumeColor.Color;
-			bbColors[5] = SettingsWriter.MainConfig.TrackLineColor.Color;
+			bbColors[0] = SettingsWriter.MainConfig.FontColorSetting.Color;
+			bbColors[1] = SettingsWriter.MainConfig.BackColorSetting.Color;
+			bbColors[2] = SettingsWriter.MainConfig.BearColorSetting.Color;
+			bbColors[3] = SettingsWriter.MainConfig.BullColorSetting.Color;
+			bbColors[4] = SettingsWriter.MainConfig.VolumeColorSetting.Color;
+			bbColors[5] = SettingsWriter.MainConfig.TrackingLine.Color;
 			// FreeLineColor is read directly, while every other setting goes through .Color.
-			bbColors[6] = SettingsWriter.MainConfig.FreeLineColor;
-			bbColors[7] = SettingsWriter.MainConfig.XAxisColor.Color;
-			bbColors[8] = SettingsWriter.MainConfig.YAxisColor.Color;
-			bbColors[9] = SettingsWriter.MainConfig.PreviousCloseColor.Color;
-			bbColors[10] = SettingsWriter.MainConfig.VolumeRatioColor.Color;
-			bbColors[11] = SettingsWriter.MainConfig.CountRatioColor.Color;
-			bbColors[12] = SettingsWriter.MainConfig.VwapColor.Color;
+			bbColors[6] = SettingsWriter.MainConfig.FLineColor;
+			bbColors[7] = SettingsWriter.MainConfig.AxisXLine.Color;
+			bbColors[8] = SettingsWriter.MainConfig.AxisYLine.Color;
+			bbColors[9] = SettingsWriter.MainConfig.AxisY2Line.Color;
+			bbColors[10] = SettingsWriter.MainConfig.VolumeRateLine.Color;
+			bbColors[11] = SettingsWriter.MainConfig.CountRateLine.Color;
+			bbColors[12] = SettingsWriter.MainConfig.VwapLine.Color;
 				
 			colorSampleLabels.Add(labelColorBack);
 			colorSampleLabels.Add(labelColorBear);
@@ -1134,7 +1134,7 @@ namespace App.Dialogs {
 				// Each sample label draws its colour name in the chart text colour, so the preview
 				// shows that text against that line colour.
 				colorSampleLabels[i - 1].ForeColor = bbColors[0];
-				colorSampleLabels[i - 1].Font = SettingsWriter.MainConfig.ChartFont;
+				colorSampleLabels[i - 1].Font = SettingsWriter.MainConfig.Font;
 				colorSampleLabels[i - 1].Text = bbColors[i].Name;
 			}
 
@@ -1142,12 +1142,12 @@ namespace App.Dialogs {
 			panelBackColor.BackColor = bbColors[1];
 
 			// フォントサンプルを設定
-			labelTextName.Text = string.Format("{0} : {1}pt", SettingsWriter.MainConfig.ChartFont.Name, SettingsWriter.MainConfig.ChartFont.SizeInPoints);
-			labelTextSize.Text = string.Format("{0} pt", SettingsWriter.MainConfig.ChartFont.SizeInPoints);
-			labelTextSize.Tag = SettingsWriter.MainConfig.ChartFont.SizeInPoints;
+			labelTextName.Text = string.Format("{0} : {1}pt", SettingsWriter.MainConfig.Font.Name, SettingsWriter.MainConfig.Font.SizeInPoints);
+			labelTextSize.Text = string.Format("{0} pt", SettingsWriter.MainConfig.Font.SizeInPoints);
+			labelTextSize.Tag = SettingsWriter.MainConfig.Font.SizeInPoints;
 
-			this.bbFontName = SettingsWriter.MainConfig.ChartFont.Name;
-			this.bbFontSize = SettingsWriter.MainConfig.ChartFont.SizeInPoints;
+			this.bbFontName = SettingsWriter.MainConfig.Font.Name;
+			this.bbFontSize = SettingsWriter.MainConfig.Font.SizeInPoints;
 
 			// ローソク足の本数など
 			textBoxCandleCount.Text = SettingsWriter.MainConfig.CandleCount.ToString();
@@ -1158,14 +1158,14 @@ namespace App.Dialogs {
 				// Matches on the string form because the combo items are strings
 				// ("1","3","5","10","30"). If the stored minutes is not among them, nothing is
 				// selected and SelectedIndex stays -1, which the OK handler then indexes with.
-				if (object.Equals(SettingsWriter.MainConfig.Minutes.ToString(), comboBoxCS.Items[i])) {
+				if (object.Equals(SettingsWriter.MainConfig.CandleSpan.ToString(), comboBoxCS.Items[i])) {
 					comboBoxCS.SelectedIndex = i;
 					break;
 				}
 			}
 
 			// 寄り前ローソク値の収集
-			if (!SettingsWriter.MainConfig.CollectPreOpenCandles) {
+			if (!SettingsWriter.MainConfig.WithPreStart) {
 				// Setting SelectedIndex here raises SelectedIndexChanged, which writes the same
 				// value back to the config.
 				comboBox1.SelectedIndex = 1;
@@ -1174,7 +1174,7 @@ namespace App.Dialogs {
 			}
 
 			// 初期化
-			checkBox1.Checked = SettingsWriter.MainConfig.IsInitialize;
+			checkBox1.Checked = SettingsWriter.MainConfig.SkipSave;
 
 			// ファイル検索条件設定
 			listView1.Items.Clear();
@@ -1211,10 +1211,10 @@ namespace App.Dialogs {
 			// checked elsewhere.
 			foreach (TextBox tb in bbOldValuesSetting.Keys) {
 				tb.Leave += new EventHandler(textBox_Leave);
-				toolTip1.SetToolTip(tb, bb.HintMessages.StockCodeWildcardHelp);
+				toolTip1.SetToolTip(tb, AppSettings.HintMessages.StockCodeWildcardHelp);
 			}
 
-			toolTip1.SetToolTip(textBox8, bb.HintMessages.CodeInputHelp);
+			toolTip1.SetToolTip(textBox8, AppSettings.HintMessages.CodeInputHelp);
 
 			string[] values;
 
@@ -1244,7 +1244,7 @@ namespace App.Dialogs {
 			}
 
 			checkBoxOtherLog.Checked = SettingsWriter.Options.WritePracticeLog;
-			toolTip3.SetToolTip(checkBoxOtherLog, bb.HintMessages.PracticeLogHelp);
+			toolTip3.SetToolTip(checkBoxOtherLog, AppSettings.HintMessages.PracticeLogHelp);
 		}
 		#endregion
 
@@ -1457,7 +1457,7 @@ namespace App.Dialogs {
 			}
 
 			// 設定を保存
-			SettingsWriter.MainConfig.ApplyChartSettings(bbFontName, bbFontSize, bbColors, bbCandleCount, bbMinutes);
+			SettingsWriter.MainConfig.ApplyValues(bbFontName, bbFontSize, bbColors, bbCandleCount, bbMinutes);
 
 			// チャートフォームに表示
 			if (BoardPlayer.Items != null && BoardPlayer.Items.Length > 0) {
@@ -1508,7 +1508,7 @@ namespace App.Dialogs {
 		private void checkBox1_CheckedChanged(object sender, EventArgs e) {
 			// Written straight into the live config when the box changes, not on OK, so Cancel
 			// does not undo it.
-			SettingsWriter.MainConfig.IsInitialize = checkBox1.Checked;
+			SettingsWriter.MainConfig.SkipSave = checkBox1.Checked;
 		}
 
 		/// <summary>
@@ -1520,9 +1520,9 @@ namespace App.Dialogs {
 			// initialize flag, this is written immediately, and Cancel does not undo it.
 			int index = comboBox1.SelectedIndex;
 			if (index == 1) {
-				SettingsWriter.MainConfig.CollectPreOpenCandles = false;
+				SettingsWriter.MainConfig.WithPreStart = false;
 			} else {
-				SettingsWriter.MainConfig.CollectPreOpenCandles = true;
+				SettingsWriter.MainConfig.WithPreStart = true;
 			}
 		}
 

@@ -585,7 +585,7 @@ namespace App.Import {
                     mainTimer.Start();
                     paused = true;
                 }
-                SplitterHelper.NavigatorForm.SetProgress((client as ReplaySession).GetProgress());
+                SplitterHelper.NavigatorForm.SetPracticeSpeed((client as ReplaySession).GetProgress());
             }
         }
         private static void OnPhaseTimer(object sender, System.EventArgs e) {
@@ -622,11 +622,11 @@ namespace App.Import {
                     mainTimer.Tick -= closeHandler;
                 }
                 if (isReplay) {
-                    SplitterHelper.NavigatorForm.OnReplayEnd(sender, e);
+                    SplitterHelper.NavigatorForm.StopPractice(sender, e);
                     return;
                 }
-                SplitterHelper.NavigatorForm.OnSaveData(sender, e);
-                SplitterHelper.NavigatorForm.OnDisconnect(sender, e);
+                SplitterHelper.NavigatorForm.SaveMinuteData(sender, e);
+                SplitterHelper.NavigatorForm.StopRssCommunication(sender, e);
             }
         }
         public static void SetSpeed(double newSpeed) {
@@ -647,12 +647,12 @@ namespace App.Import {
             realStartTicks = now;
             virtualStartTicks = currentTicks;
             (client as ReplaySession).SetClockState(newSpeed, now, currentTicks);
-            SplitterHelper.NavigatorForm.ShowTime(current);
+            SplitterHelper.NavigatorForm.SetPracticeDate(current);
         }
         public static void PauseSession() {
             paused = true;
             (client as ReplaySession).SetPaused(true);
-            SplitterHelper.NavigatorForm.SetPlaying(false);
+            SplitterHelper.NavigatorForm.SetPracticeAutoAdvance(false);
             mainTimer.Stop();
             if (phaseTimer != null) {
                 phaseTimer.Stop();
@@ -660,7 +660,7 @@ namespace App.Import {
             pauseTime = System.DateTime.Now;
             System.DateTime current = new System.DateTime((long)(speed * (pauseTime.Ticks - realStartTicks) + virtualStartTicks));
             pausedInterval = AppContext.BoardReader.GetNextInterval(current);
-            SplitterHelper.NavigatorForm.ResetControls();
+            SplitterHelper.NavigatorForm.ResetPractice();
         }
         public static void ResumeSession() {
             long pausedTicks = pauseTime.Ticks;
@@ -680,16 +680,16 @@ namespace App.Import {
             paused = false;
             mainTimer.Start();
             (client as ReplaySession).ResumeClock(pausedTicks, currentTicks);
-            SplitterHelper.NavigatorForm.SetPlaying(true);
-            SplitterHelper.NavigatorForm.ShowTime(current);
+            SplitterHelper.NavigatorForm.SetPracticeAutoAdvance(true);
+            SplitterHelper.NavigatorForm.SetPracticeDate(current);
         }
         public static void SeekTo(double position) {
             SeekTo(position, false);
         }
         public static void SeekTo(double position, bool restarting) {
             if (!restarting) {
-                SplitterHelper.NavigatorForm.ResetControls();
-                SplitterHelper.NavigatorForm.SetSeekEnabled(false);
+                SplitterHelper.NavigatorForm.ResetPractice();
+                SplitterHelper.NavigatorForm.SetPracticePaused(false);
                 StatusProgress.SetBusy(true);
                 if (phaseTimer != null) {
                     phaseTimer.Stop();
@@ -727,12 +727,12 @@ namespace App.Import {
             }
             mainTimer.Start();
             StatusProgress.StatusText = time.ToString() + AppContext.BoardReader.GetStatusText() + " (練習モード中)";
-            SplitterHelper.NavigatorForm.SetSeekEnabled(true);
-            SplitterHelper.NavigatorForm.ShowTime(time);
+            SplitterHelper.NavigatorForm.SetPracticePaused(true);
+            SplitterHelper.NavigatorForm.SetPracticeDate(time);
         }
         public static void RestartAt(double position) {
-            SplitterHelper.NavigatorForm.ResetControls();
-            SplitterHelper.NavigatorForm.SetSeekEnabled(false);
+            SplitterHelper.NavigatorForm.ResetPractice();
+            SplitterHelper.NavigatorForm.SetPracticePaused(false);
             paused = true;
             ReplaySession session = client as ReplaySession;
             if (phaseTimer != null) {
@@ -750,7 +750,7 @@ namespace App.Import {
             realStartTicks = now.Ticks;
             sessionStartTicks = virtualStartTicks = start.Ticks;
             sessionEndTicks = session.GetSessionEnd().Ticks;
-            SplitterHelper.NavigatorForm.ResetControls();
+            SplitterHelper.NavigatorForm.ResetPractice();
             StatusProgress.SetBusy(true);
             StatusProgress.StatusText = " (データの再初期化中)";
             SplitterHelper.MainForm.Refresh();
@@ -778,7 +778,7 @@ namespace App.Import {
         }
         public static void FlushAndStop() {
             if (isReplay) {
-                SplitterHelper.NavigatorForm.CloseReplay();
+                SplitterHelper.NavigatorForm.FinishPractice();
             }
             if (client != null) {
                 client.Shutdown();
@@ -798,7 +798,7 @@ namespace App.Import {
                 return false;
             }
             finished = false;
-            speedIndex = SplitterHelper.NavigatorForm.GetSpeedIndex();
+            speedIndex = SplitterHelper.NavigatorForm.GetPracticeCount();
             StatusProgress.ProgressBar.Maximum = count * 3;
             StatusProgress.StatusText = "データの構築及びExcelボードへのアイテム配置を行います";
             SplitterHelper.MainForm.Refresh();
@@ -954,9 +954,9 @@ namespace App.Import {
                 return;
             }
             if (enabled) {
-                SettingsWriter.MainConfig.ShowFeed = true;
+                SettingsWriter.MainConfig.ShowVolume = true;
             } else {
-                SettingsWriter.MainConfig.ShowFeed = false;
+                SettingsWriter.MainConfig.ShowVolume = false;
             }
             foreach (CellOverlay item in items) {
                 item.SetRedraw(true);
@@ -967,9 +967,9 @@ namespace App.Import {
                 return;
             }
             if (enabled) {
-                SettingsWriter.MainConfig.Channels[0].Visible = true;
+                SettingsWriter.MainConfig.Oscillators[0].Enabled = true;
             } else {
-                SettingsWriter.MainConfig.Channels[0].Visible = false;
+                SettingsWriter.MainConfig.Oscillators[0].Enabled = false;
             }
             foreach (CellOverlay item in items) {
                 item.SetRedraw(true);
@@ -980,9 +980,9 @@ namespace App.Import {
                 return;
             }
             if (enabled) {
-                SettingsWriter.MainConfig.Channels[1].Visible = true;
+                SettingsWriter.MainConfig.Oscillators[1].Enabled = true;
             } else {
-                SettingsWriter.MainConfig.Channels[1].Visible = false;
+                SettingsWriter.MainConfig.Oscillators[1].Enabled = false;
             }
             foreach (CellOverlay item in items) {
                 item.SetRedraw(true);

@@ -44,7 +44,7 @@ namespace App.Import
 			
 			// Read once here, so changing the option later does not affect whether this instance
 			// logs or writes the log file at shutdown.
-			logEnabled = SettingsWriter.Options.aje;
+			logEnabled = SettingsWriter.Options.WritePracticeLog;
 		}
 
 
@@ -114,16 +114,16 @@ namespace App.Import
 				String fileDate = date.ToString("yyyyMMdd");
 
 
-				if (!Directory.Exists(App.Core.bb.AppPaths.cpj))
+				if (!Directory.Exists(App.Core.AppSettings.AppPaths.LogDirectory))
 				{
-					Directory.CreateDirectory(App.Core.bb.AppPaths.cpj);
+					Directory.CreateDirectory(App.Core.AppSettings.AppPaths.LogDirectory);
 				}
 
 				//	今日のログファイルがなければ、銘柄情報のみヘッダを書く
-				bool isExist = File.Exists(App.Core.bb.AppPaths.cpj + @"\" + "marketlog_" + fileDate + ".esb");
+				bool isExist = File.Exists(App.Core.AppSettings.AppPaths.LogDirectory + @"\" + "marketlog_" + fileDate + ".esb");
 
 				
-				using (System.IO.FileStream fs = new System.IO.FileStream(App.Core.bb.AppPaths.cpj + @"\" + "marketlog_" + fileDate + ".esb", FileMode.Append, FileAccess.Write))
+				using (System.IO.FileStream fs = new System.IO.FileStream(App.Core.AppSettings.AppPaths.LogDirectory + @"\" + "marketlog_" + fileDate + ".esb", FileMode.Append, FileAccess.Write))
 				using (System.IO.BinaryWriter sw = new System.IO.BinaryWriter(fs))
 				{
 					if( !isExist )

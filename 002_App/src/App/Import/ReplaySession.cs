@@ -774,11 +774,11 @@ namespace App.Import
                 this.records = orders.Count;
             }
 
-            SplitterHelper.NavigatorForm.ShowMessage(string.Format("{0:D}秒後に開始します", (int)(5.0 / replay_rate)));
+            SplitterHelper.NavigatorForm.SetPracticeSymbol(string.Format("{0:D}秒後に開始します", (int)(5.0 / replay_rate)));
             // Truncates to whole seconds before multiplying, so at rate 3 the wait is 0 ms while
             // the message shows 1 second.
             Thread.Sleep((int)(5.0 / replay_rate) * 1000);
-            SplitterHelper.NavigatorForm.SetRange(start_time.Ticks, end_time.Ticks);
+            SplitterHelper.NavigatorForm.SetPracticeTicks(start_time.Ticks, end_time.Ticks);
             now_time = time_calc();
             int now_position = 0;
             TimedColor now = orders[0];

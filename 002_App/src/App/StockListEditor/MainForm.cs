@@ -955,24 +955,24 @@ namespace App.StockListEditor
 			SplitterHelper.RegisterMenuItem( zoom2x1MenuItem, true, true, false, true );
 			SplitterHelper.RegisterMenuItem( zoomCx1MenuItem, true, true, false, true );
 			SplitterHelper.RegisterMenuItem( volumeMenuItem, true, true, true, false );
-			SplitterHelper.RegisterMenuItem( oscillator1MenuItem, true, true, SettingsWriter.MainConfig.Oscillators[0].Visible, false );
-			SplitterHelper.RegisterMenuItem( oscillator2MenuItem, true, true, SettingsWriter.MainConfig.Oscillators[1].Visible, false );
+			SplitterHelper.RegisterMenuItem( oscillator1MenuItem, true, true, SettingsWriter.MainConfig.Oscillators[0].Enabled, false );
+			SplitterHelper.RegisterMenuItem( oscillator2MenuItem, true, true, SettingsWriter.MainConfig.Oscillators[1].Enabled, false );
 
 			// Exactly one interval item is checked. If the saved ChartInterval is not 1, 3, 5, 10
 			// or 30, fnd stays false and half day is checked instead.
-			bool sel = (SettingsWriter.MainConfig.ChartInterval == 1);
+			bool sel = (SettingsWriter.MainConfig.CandleSpan == 1);
 			bool fnd = sel;
 			SplitterHelper.RegisterMenuItem( interval1MenuItem, true, true, sel, false );
-			sel = (SettingsWriter.MainConfig.ChartInterval == 3);
+			sel = (SettingsWriter.MainConfig.CandleSpan == 3);
 			fnd = (fnd || sel);
 			SplitterHelper.RegisterMenuItem( interval3MenuItem, true, true, sel, false );
-			sel = (SettingsWriter.MainConfig.ChartInterval == 5);
+			sel = (SettingsWriter.MainConfig.CandleSpan == 5);
 			fnd = (fnd || sel);
 			SplitterHelper.RegisterMenuItem( interval5MenuItem, true, true, sel, false );
-			sel = (SettingsWriter.MainConfig.ChartInterval == 10);
+			sel = (SettingsWriter.MainConfig.CandleSpan == 10);
 			fnd = (fnd || sel);
 			SplitterHelper.RegisterMenuItem( interval10MenuItem, true, true, sel, false );
-			sel = (SettingsWriter.MainConfig.ChartInterval == 30);
+			sel = (SettingsWriter.MainConfig.CandleSpan == 30);
 			fnd = (fnd || sel);
 			SplitterHelper.RegisterMenuItem( interval30MenuItem, true, true, sel, false );
 			SplitterHelper.RegisterMenuItem( halfDayMenuItem, true, true, !fnd, false );
@@ -1015,7 +1015,7 @@ namespace App.StockListEditor
 
 			// ランキング列のメニュー作成
 			ArrayList deleteColList = new ArrayList();
-			foreach( string colName in SettingsWriter.OptionsSection.ColumnSettings.Keys ) {
+			foreach( string colName in SettingsWriter.OptionsSection.ColumnStates.Keys ) {
 				if( ! rankingGrid.Columns.Contains( colName ) ) {
 					deleteColList.Add( colName );
 				}
@@ -1023,7 +1023,7 @@ namespace App.StockListEditor
 			// Names are gathered first and removed in a second loop so the Keys collection is not
 			// changed while it is being enumerated.
 			foreach( string colName in deleteColList ) {
-				SettingsWriter.OptionsSection.RemoveColumn( colName );
+				SettingsWriter.OptionsSection.RemoveColumnState( colName );
 			}
 
 			foreach( DataGridViewColumn col in rankingGrid.Columns ) {
@@ -1031,7 +1031,7 @@ namespace App.StockListEditor
 			}
 
 			foreach( DataGridViewColumn col in rankingGrid.Columns ) {
-				SettingsWriter.OptionsSection.UpdateColumn( col );
+				SettingsWriter.OptionsSection.ApplyOrStoreColumn( col );
 				ToolStripMenuItem wrk = new ToolStripMenuItem();
 				wrk.Name = col.Name;
 				wrk.Text = col.HeaderText;
@@ -1059,10 +1059,10 @@ namespace App.StockListEditor
 				oscillator1MenuItem.DropDownItems.Add( item1 );
 				// An item is checked when its code matches the saved code. The indicator list is
 				// filled in only if none was stored yet, so a saved list is never replaced here.
-				if( item1 != null && String.Equals( item1.Name, SettingsWriter.MainConfig.Oscillators[0].SelectedCode ) ) {
+				if( item1 != null && String.Equals( item1.Name, SettingsWriter.MainConfig.Oscillators[0].Name ) ) {
 					item1.Checked = true;
-					if( SettingsWriter.MainConfig.Oscillators[0].SelectedList== null ) {
-						SettingsWriter.MainConfig.Oscillators[0].SelectedList = info;
+					if( SettingsWriter.MainConfig.Oscillators[0].Indicator== null ) {
+						SettingsWriter.MainConfig.Oscillators[0].Indicator = info;
 					}
 				}
 				item1.Click += new EventHandler(OnOscillator1ItemClick);
@@ -1072,10 +1072,10 @@ namespace App.StockListEditor
 				item2.Text = info.DisplayName;
 				item2.Tag = info;
 				oscillator2MenuItem.DropDownItems.Add( item2 );
-				if( item2 != null && String.Equals( item2.Name, SettingsWriter.MainConfig.Oscillators[1].SelectedCode ) ) {
+				if( item2 != null && String.Equals( item2.Name, SettingsWriter.MainConfig.Oscillators[1].Name ) ) {
 					item2.Checked = true;
-					if( SettingsWriter.MainConfig.Oscillators[1].SelectedList== null ) {
-						SettingsWriter.MainConfig.Oscillators[1].SelectedList = info;
+					if( SettingsWriter.MainConfig.Oscillators[1].Indicator== null ) {
+						SettingsWriter.MainConfig.Oscillators[1].Indicator = info;
 					}
 				}
 				item2.Click += new EventHandler(OnOscillator2ItemClick);
@@ -1117,7 +1117,7 @@ namespace App.StockListEditor
 				
 				ToolStripMenuItem wrk = (ToolStripMenuItem) sender;
 				wrk.Checked = true;
-				SettingsWriter.MainConfig.Oscillators[1].SelectedList = (IndicatorList) (wrk.Tag);
+				SettingsWriter.MainConfig.Oscillators[1].Indicator = (IndicatorList) (wrk.Tag);
 			}
 		}
 
@@ -1132,7 +1132,7 @@ namespace App.StockListEditor
 				
 				ToolStripMenuItem wrk = (ToolStripMenuItem) sender;
 				wrk.Checked = true;
-				SettingsWriter.MainConfig.Oscillators[0].SelectedList = (IndicatorList) (wrk.Tag);
+				SettingsWriter.MainConfig.Oscillators[0].Indicator = (IndicatorList) (wrk.Tag);
 			}
 		}
 
@@ -1148,7 +1148,7 @@ namespace App.StockListEditor
 		void OnColumnWidthChanged( object sender, DataGridViewColumnEventArgs e ) {
 
 			// 変更した値を格納しておく
-			SettingsWriter.OptionsSection.UpdateColumn( e.Column.Name, e.Column.Width, true );
+			SettingsWriter.OptionsSection.SetWidth( e.Column.Name, e.Column.Width, true );
 		}
 
 		/// <summary>
@@ -1158,7 +1158,7 @@ namespace App.StockListEditor
 		void OnColumnDisplayIndexChanged( object sender, DataGridViewColumnEventArgs e )
 		{
 			if( rankingGrid.Focused ) {
-				SettingsWriter.OptionsSection.UpdateColumn( e.Column.Name, e.Column.DisplayIndex );
+				SettingsWriter.OptionsSection.SetDisplayIndex( e.Column.Name, e.Column.DisplayIndex );
 				return;
 			}
 		}
@@ -1172,7 +1172,7 @@ namespace App.StockListEditor
 			//表示状態初期化
 			rankingGrid.SuspendLayout();
 			foreach( DataGridViewColumn col in rankingGrid.Columns ) {
-				SettingsWriter.OptionsSection.ResetColumn( col );
+				SettingsWriter.OptionsSection.RestoreColumn( col );
 				((ToolStripMenuItem) col.HeaderCell.Tag).Checked = col.Visible;
 			}
 
@@ -1195,7 +1195,7 @@ namespace App.StockListEditor
 					wrk.Checked = false;
 				}
 
-				SettingsWriter.OptionsSection.UpdateColumn( col1.Name, col1.Visible );
+				SettingsWriter.OptionsSection.SetVisible( col1.Name, col1.Visible );
 			}
 		}
 
@@ -1324,13 +1324,13 @@ namespace App.StockListEditor
 			// Excel process, and the user then has to open the board again.
 			System.Diagnostics.Process[] proc1 = System.Diagnostics.Process.GetProcessesByName( "EXCEL" );
 			if( proc1.Length > 0 ) {
-				if( MessageBox.Show( Messages.ErrorMessages.ExcelRunningPrompt, "警告", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2 ) == DialogResult.Yes ) {
+				if( MessageBox.Show( AppSettings.ErrorMessages.ExcelRunningPrompt, "警告", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2 ) == DialogResult.Yes ) {
 					proc1 = System.Diagnostics.Process.GetProcessesByName( "EXCEL" );
 					foreach( System.Diagnostics.Process p in proc1 ) {
 						p.Kill();
 					}
 	
-					System.Windows.Forms.MessageBox.Show( Messages.HintMessages.ExcelProcessEndedNotice );
+					System.Windows.Forms.MessageBox.Show( AppSettings.HintMessages.ExcelProcessEndedNotice );
 	
 				}
 			} else {
@@ -1577,7 +1577,7 @@ namespace App.StockListEditor
 					tsmi.Checked = false;
 				}
 
-				SettingsWriter.OptionsSection.UpdateColumn( wrk.Name, wrk.Visible );
+				SettingsWriter.OptionsSection.SetVisible( wrk.Name, wrk.Visible );
 			}
 		}
 
@@ -2066,9 +2066,9 @@ namespace App.StockListEditor
 		/// shown. Otherwise its visibility is toggled.
 		/// </summary>
 		private void ToggleOscillator1( object sender, EventArgs e ) {
-			if( ! SettingsWriter.MainConfig.Oscillators[0].IsConfigured ) {
+			if( ! SettingsWriter.MainConfig.Oscillators[0].HasIndicator ) {
 
-				if( SettingsWriter.MainConfig.Oscillators[0].Visible ) {
+				if( SettingsWriter.MainConfig.Oscillators[0].Enabled ) {
 					oscillator1MenuItem.Checked = false;
 					BoardPlayer.SetFirstChannel( false );
 				}
@@ -2098,9 +2098,9 @@ namespace App.StockListEditor
 		/// Same flow for oscillator 2.
 		/// </summary>
 		private void  ToggleOscillator2( object sender, EventArgs e ) {
-			if( ! SettingsWriter.MainConfig.Oscillators[1].IsConfigured ) {
+			if( ! SettingsWriter.MainConfig.Oscillators[1].HasIndicator ) {
 
-				if( SettingsWriter.MainConfig.Oscillators[1].Visible ) {
+				if( SettingsWriter.MainConfig.Oscillators[1].Enabled ) {
 					oscillator2MenuItem.Checked = false;
 					BoardPlayer.SetSecondChannel( false );
 				}
@@ -2482,7 +2482,7 @@ namespace App.StockListEditor
 		/// </summary>
 		private void StartPractice( object sender, EventArgs e ) {
 			// 練習モードの開始
-			if( saveDataMenuItem.Enabled && DialogResult.Yes == MessageBox.Show( Messages.HintMessages.SaveBeforePracticePrompt, "警告", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1 ) ) {
+			if( saveDataMenuItem.Enabled && DialogResult.Yes == MessageBox.Show( AppSettings.HintMessages.SaveBeforePracticePrompt, "警告", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1 ) ) {
 				SaveMinuteData( sender, e );
 			}
 

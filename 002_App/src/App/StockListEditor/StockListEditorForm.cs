@@ -290,7 +290,7 @@ namespace App.StockListEditor
             this.stockListView.DragDrop += new DragEventHandler (this.StockListView_DragDrop);
             this.stockListView.KeyDown += new KeyEventHandler (this.StockListView_KeyDown);
 
-            this.toolTip.SetToolTip (this.codeTextBox, HintMessages.CodeInputHelp);
+            this.toolTip.SetToolTip (this.codeTextBox, AppSettings.HintMessages.CodeInputHelp);
         }
 
 
@@ -520,9 +520,9 @@ namespace App.StockListEditor
             //存在するファイルのみ
             dialog.CheckFileExists = true;
             //初期表示ファイル設定
-            if (SettingsWriter.Options.elf_filename.Length != 0)
+            if (SettingsWriter.Options.PathBrList.Length != 0)
             {
-                dialog.FileName = SettingsWriter.Options.elf_filename;
+                dialog.FileName = SettingsWriter.Options.PathBrList;
             }
             dialog.CheckPathExists = true;
 
@@ -539,7 +539,7 @@ namespace App.StockListEditor
             }
             catch
             {
-                SettingsWriter.Options.elf_filename = "";
+                SettingsWriter.Options.PathBrList = "";
             }
         }
 
@@ -662,13 +662,13 @@ namespace App.StockListEditor
             FolderBrowserDialog dialog = new FolderBrowserDialog ();
             dialog.ShowNewFolderButton = false;
             //初期フォルダ設定
-            if (SettingsWriter.Options.ict_csvdir.Length != 0)
+            if (SettingsWriter.Options.DirCsv.Length != 0)
             {
-                dialog.SelectedPath = SettingsWriter.Options.ict_csvdir;
+                dialog.SelectedPath = SettingsWriter.Options.DirCsv;
             }
 
             //説明文を設定
-            dialog.Description = DialogTexts.SelectCsvFolder;
+            dialog.Description = AppSettings.DialogCaptions.SelectMergeFolder;
 
             //フォルダ選択ダイアログを表示
             try
@@ -676,7 +676,7 @@ namespace App.StockListEditor
                 if (dialog.ShowDialog () == DialogResult.OK)
                 {
                     string strBasePath = dialog.SelectedPath;
-                    SettingsWriter.Options.ict_csvdir = dialog.SelectedPath;
+                    SettingsWriter.Options.DirCsv = dialog.SelectedPath;
                     // The progress bar runs from 0 to the number of watch items, one step per
                     // merged item, and is reset to 0 at the end. With an empty list the maximum is
                     // 0 and the loop does not run.
@@ -693,7 +693,7 @@ namespace App.StockListEditor
             }
             catch
             {
-                SettingsWriter.Options.ict_csvdir = "";
+                SettingsWriter.Options.DirCsv = "";
             }
         }
     }

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using App.Charts;
+using App.Core;
+using Xunit;
+
+namespace App.Tests
+{
+	public class CoreTests
+	{
+		[Fact]
+		public void SavedSettingsComeBackOnLoad()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "core-settings-" + Guid.NewGuid().ToString("N"));
+			AppSettings.AppPaths.ConfigDirectory = dir;
+			try {
+				SettingsWriter.LoadConfigFiles();
+				Assert.Equal("*.csv", SettingsWriter.SettingsSection.Tse1Wildcard);
+
+				DataGridView grid = new DataGridView();
+				grid.Columns.Add("cName", "名称");
+				SettingsWriter.OptionsSection.ApplyOrStoreColumn(grid.Columns["cName"]);
+				SettingsWriter.OptionsSection.SetWidth("cName", 123, true);
+				SettingsWriter.Options.SplitRatio = 0.65;
+				SettingsWriter.SettingsSection.Tse1Wildcard = "*_T1.csv";
+				SettingsWriter.SaveConfigFiles();
+
+				SettingsWriter.LoadConfigFiles();
+				Assert.Equal(0.65, SettingsWriter.Options.SplitRatio, 5);
+				Assert.Equal("*_T1.csv", SettingsWriter.SettingsSection.Tse1Wildcard);
+				DataGridView fresh = new DataGridView();
+				fresh.Columns.Add("cName", "名称");
+				SettingsWriter.OptionsSection.ApplyOrStoreColumn(fresh.Columns["cName"]);
+				Assert.Equal(123, fresh.Columns["cName"].Width);
+			} finally {
+				if (Directory.Exists(dir)) {
+					Directory.Delete(dir, true);
+				}
+			}
+		}
+
+		[Fact]
+		public void MinuteIdRoundTripsAndGrows()
+		{
+			DateTime t = new DateTime(2026, 12, 11, 9, 31, 0);
+			int id = ClockHelper.ToInt(t);
+			Assert.Equal(t, ClockHelper.FromInt(id));
+			Assert.True(ClockHelper.ToInt(t.AddMinutes(1)) > id);
+			Assert.Equal(id, ClockHelper.ToInt(t.AddSeconds(59)));
+		}
+	}
+}
