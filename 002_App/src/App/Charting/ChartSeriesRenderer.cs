@@ -85,7 +85,7 @@ namespace App.Charting
             cursor = new IntRange();
             // A bus of -1 means no cursor bar, which keeps DrawTrackingCursor from drawing.
             cursor.Low = (-1);
-            cursor.bus = (-1);
+            cursor.High = (-1);
             hoverCursor = new IntRange();
             annotations = new ArrayList();
         }
@@ -231,7 +231,7 @@ namespace App.Charting
                 index = dataSet.NodeLimit - 1;
             }
 
-            cursor.bus = index;
+            cursor.High = index;
         }
 
         public int FirstX
@@ -582,7 +582,7 @@ namespace App.Charting
         /// </summary>
         private void DrawCandle(IntPtr hdc, int x, int previousX, BarRecord bar, BarRecord previous, Rectangle clip)
         {
-            int halfWidth = barLayout.elc;
+            int halfWidth = barLayout.BodyWidth;
             int top;
             int bottom;
             double volume;
@@ -832,7 +832,7 @@ namespace App.Charting
                 volume = 0.0;
             }
 
-            int halfWidth = barLayout.elc;
+            int halfWidth = barLayout.BodyWidth;
             int top = (int)(volumeMap.ValueAt(volume));
             int bottom = (int)(volumeMap.ValueAt(0.0));
             if (ScaleHelper.IntersectsVertically(clip, top, bottom))
@@ -890,7 +890,7 @@ namespace App.Charting
                 return;
             }
 
-            if (indicator.PenKind != null && !(indicator.PenKind.dfk(instrument.Code)))
+            if (indicator.PenKind != null && !(indicator.PenKind.Matches(instrument.Code)))
             {
                 return;
             }
@@ -915,7 +915,7 @@ namespace App.Charting
             if (indicator.MarkerKind.epq == Priority.Dots)
             {
                 IntPtr brush = IntPtr.Zero;
-                int size = barLayout.elc;
+                int size = barLayout.BodyWidth;
                 if (size < 1)
                 {
                     NativeDrawing.SelectObject(hdc, ((GdiObject)(indicator.MarkerKind.eps)).Handle);
@@ -1002,17 +1002,17 @@ namespace App.Charting
         private void DrawTrackingCursor(IntPtr hdc)
         {
             // ChartType 0 shows no tracking cursor.
-            if (SettingsWriter.MainConfig.ChartType != 0 && cursor.bus != (-1))
+            if (SettingsWriter.MainConfig.ChartType != 0 && cursor.High != (-1))
             {
                 NativeDrawing.SetTextColor(hdc, style.TrackingLine.ens);
-                int x = canvas.BarToPixelCentered(cursor.bus - scrollPosition);
+                int x = canvas.BarToPixelCentered(cursor.High - scrollPosition);
                 NativeDrawing.SelectObject(hdc, ((GdiObject)(style.TrackingLine)).Handle);
                 NativeDrawing.MoveToEx(hdc, x, 0, out lastPoint);
                 NativeDrawing.LineTo(hdc, x, canvas.Height);
-                int y = hoverCursor.bus;
-                ScaleHelper.dzj(hdc, 1, y - canvas.LabelHeight - 1, dataSet.GetOrCreateLevel(cursor.bus).DateText);
+                int y = hoverCursor.High;
+                ScaleHelper.dzj(hdc, 1, y - canvas.LabelHeight - 1, dataSet.GetOrCreateLevel(cursor.High).DateText);
                 // Saves the drawn positions in Low so the previous crosshair can be found later.
-                cursor.Low = cursor.bus;
+                cursor.Low = cursor.High;
                 if (y >= 0 && y < PriceAreaHeight())
                 {
                     NativeDrawing.SelectObject(hdc, ((GdiObject)(style.TrackingLine)).Handle);

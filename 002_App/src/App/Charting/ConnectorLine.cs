@@ -33,9 +33,10 @@ namespace App.Charting
 
         // The constructor obtains the absolute position on the screen for this object, assuming the chart
         // is drawn at position 0. The chart painting function should offset the draw points appropriately.
-        public ConnectorLine(IndicatorBase indicator, int firstIndex, FreeLine line, LinearMap map)
+        public ConnectorLine(IndicatorBase indicator, int firstIndex, FreeLine line, LinearMap map, ChartCanvas chart)
         {
-            double barWidth = this.chart.CurrentLayout.ela;
+            this.chart = chart;
+            double barWidth = this.chart.CurrentLayout.BarWidth;
             int startIndex = indicator.FindFloorIndex(line.stepSize);
             int endIndex = indicator.FindFloorIndex(line.level);
 
@@ -234,8 +235,8 @@ namespace App.Charting
             FreeLine line = new FreeLine();
             // Converts pixel X to a bar index. For example, x = 20 with bar width 8 gives
             // floor(2.5) = 2, which is added to firstIndex.
-            int startIndex = firstIndex + (int)Math.Floor(this.startPoint.X / this.chart.CurrentLayout.ela);
-            int endIndex = firstIndex + (int)Math.Floor(this.endPoint.X / this.chart.CurrentLayout.ela);
+            int startIndex = firstIndex + (int)Math.Floor(this.startPoint.X / this.chart.CurrentLayout.BarWidth);
+            int endIndex = firstIndex + (int)Math.Floor(this.endPoint.X / this.chart.CurrentLayout.BarWidth);
             // This line is in index space with pixel Y. It lets a clamped index keep a point on
             // the same line.
             LinearFunction function = LinearFunction.FromPoints2(startIndex, this.startPoint.Y, endIndex, this.endPoint.Y);
@@ -253,7 +254,7 @@ namespace App.Charting
                 startValue = function.ValueAt(startIndex);
             }
 
-            line.stepSize = indicator.GetOrCreateLevel(startIndex).ehs;
+            line.stepSize = indicator.GetOrCreateLevel(startIndex).Time;
             line.stepRate = map.XFromValue(startValue);
             double endValue = this.endPoint.Y;
             if (endIndex >= indicator.NodeLimit)
@@ -267,14 +268,14 @@ namespace App.Charting
                 endValue = function.ValueAt(0);
             }
 
-            line.level = indicator.GetOrCreateLevel(endIndex).ehs;
+            line.level = indicator.GetOrCreateLevel(endIndex).Time;
             line.amount = map.XFromValue(endValue);
 
             // A new line takes the next shared id and keeps it, so later conversions reuse the
             // same id.
             if (this.id == -1)
             {
-                line.Id = FreeLine.etw++;
+                line.Id = FreeLine.NextId++;
                 this.id = line.Id;
             }
             else

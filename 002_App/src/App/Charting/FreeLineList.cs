@@ -1,6 +1,7 @@
 namespace App.Charting {
     using System;
     using System.Collections;
+    using System.Globalization;
     using System.Text;
     using App.Charts;
     using App.Data;
@@ -137,9 +138,9 @@ namespace App.Charting {
                 }
 
                 line.stepSize = Int32.Parse(fields[2]);
-                line.stepRate = Double.Parse(fields[3]);
+                line.stepRate = Double.Parse(fields[3], CultureInfo.InvariantCulture);
                 line.level = Int32.Parse(fields[4]);
-                line.amount = Double.Parse(fields[5]);
+                line.amount = Double.Parse(fields[5], CultureInfo.InvariantCulture);
                 // Ids are not stored in the settings, so they are assigned again on every load.
                 line.Id = FreeLine.NextId++; // 識別番号を割り当て
                 this.lines.Add(line);
@@ -177,8 +178,8 @@ namespace App.Charting {
                 }
 
                 // The rates are saved with two decimals, so finer values are rounded on the next
-                // load. Formatting and parsing both use the current culture.
-                builder.Append(String.Format("{0}:{1}:{2}:{3:F2}:{4}:{5:F2}",
+                // load. Formatting and parsing both use the invariant culture, so the decimal point is never the ',' that separates entries.
+                builder.Append(String.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3:F2}:{4}:{5:F2}",
                     line.Row, frequency, line.stepSize, line.stepRate, line.level, line.amount));
             }
 

@@ -47,6 +47,10 @@ namespace App.Charting {
 			}
 			return string.Format("{0},{1}", enabled.ToString(), indicator.Code);
 		}
+		/// <summary>名前の計算式リストを登録済みのものから探す(なければnull)</summary>
+		void anr() {
+			indicator = AppContext.IndicatorSet.FindFormulaByName(name);
+		}
 		public void ClearIndicator() {
 			indicator = null;
 		}

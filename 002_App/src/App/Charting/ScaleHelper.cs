@@ -73,6 +73,11 @@ namespace App.Charting {
             NativeDrawing.DrawText(hdc, text, text.Length, ref textParams, 0);
         }
 
+        /// <summary>大きさを指定せずに描画</summary>
+        public static void dzj(IntPtr hdc, int x, int y, string text) {
+            DrawTextAt(hdc, text, x, y, short.MaxValue, short.MaxValue);
+        }
+
         /// <summary>矩形と縦方向に重なるか</summary>
         public static bool IntersectsVertically(System.Drawing.Rectangle bounds, int top, int bottom) {
             // 大小が逆だったら入れ替え

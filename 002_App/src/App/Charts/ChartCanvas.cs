@@ -38,6 +38,11 @@ namespace App.Charts
         private ConnectorLine pendingLine = null;
 
         /// <summary>
+        /// 銘柄の1分足データ(各足種のもと)
+        /// </summary>
+        private ScheduleBuilder activeSeries = null;
+
+        /// <summary>
         /// 表示しているバーの本数
         /// </summary>
         protected int VisibleBars = 0;
@@ -629,8 +634,8 @@ namespace App.Charts
         {
             // -1 marks "no crosshair"; both the target row and the current bar are reset so no
             // stale cursor is painted.
-            Painter.HoverCursor.Target = -1;
-            Painter.Cursor.Current = -1;
+            Painter.HoverCursor.High = -1;
+            Painter.Cursor.Low = -1;
             
             this.Painter.SetCursor(-1);
 
@@ -686,10 +691,10 @@ namespace App.Charts
                     verticalLineNo = (int)((point.X - Layout.BarOffset) / Layout.BarWidth);
 
                     int cursorY = Painter.SnapPixel(e.Y);
-                    int cursorBar = Painter.Cursor.Current;
+                    int cursorBar = Painter.Cursor.Low;
                     // Repaint only when the snapped row or the absolute bar changes, keeping
                     // invalidation small during fast moves.
-                    if (cursorY != Painter.HoverCursor.Current || Painter.ScrollPosition + verticalLineNo != cursorBar)
+                    if (cursorY != Painter.HoverCursor.Low || Painter.ScrollPosition + verticalLineNo != cursorBar)
                     {
                         int y = LabelHeight; //価格の時間の表記
 
@@ -697,8 +702,8 @@ namespace App.Charts
                         // extended by the label height plus 2 pixels so the price label is erased
                         // and redrawn.
                         Rectangle rcRemove = new Rectangle(
-                            0, ((int)Painter.HoverCursor.Current) - y - 2,
-                            this.Width, ((int)Painter.HoverCursor.Current) + y + 2
+                            0, ((int)Painter.HoverCursor.Low) - y - 2,
+                            this.Width, ((int)Painter.HoverCursor.Low) + y + 2
                         );
                         this.Invalidate(rcRemove, false);
 
@@ -707,7 +712,7 @@ namespace App.Charts
                             this.Width, ((int)cursorY) + y + 2
                         );
                         this.Invalidate(rcRemove, false);
-                        Painter.HoverCursor.Target = cursorY;
+                        Painter.HoverCursor.High = cursorY;
 
                         if (cursorBar != -1)
                         {
@@ -1056,6 +1061,11 @@ namespace App.Charts
             public double BarWidth
             {
                 get { return this.barWidth; }
+            }
+
+            public int BodyWidth
+            {
+                get { return this.bodyWidth; }
             }
 
             public int BarOffset

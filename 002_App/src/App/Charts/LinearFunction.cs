@@ -11,6 +11,11 @@ namespace App.Charts
             return this.slope * x + this.intercept;
         }
 
+        public override double XFromValue(double value)
+        {
+            return (value - this.intercept) / this.slope;
+        }
+
         /** @returns The straight line function that crosses both points: */
         public static LinearFunction FromPoints2(double x1, double y1, double x2, double y2)
         {

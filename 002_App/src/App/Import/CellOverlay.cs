@@ -143,6 +143,14 @@ namespace App.Import
                 this.Visible = true;
             }
         }
+        /// <summary>
+        /// The wheel scrolls this panel's bars (ChartCanvas.HandleMouseWheel); marking it handled
+        /// keeps it from also scrolling the board behind the panel.
+        /// </summary>
+        private void CellOverlay_MouseWheel(object sender, MouseEventArgs e)
+        {
+            ((HandledMouseEventArgs)e).Handled = true;
+        }
         public Label IndexLabel
         {
             get
