@@ -127,6 +127,11 @@ namespace App.Charting
             }
 
             UpdateScales();
+            // The pixel lines are rebuilt from the free lines at the new scroll and scale.
+            foreach (FreeLine line in FreeLines.Find(instrument, Layout.Daily))
+            {
+                annotations.Add(new ConnectorLine(dataSet, scrollPosition, line, priceMap, canvas));
+            }
         }
 
         /// <summary>
@@ -1523,14 +1528,22 @@ namespace App.Charting
 
         }
 
+        /// <summary>
+        /// Free lines of every panel in bar-time and price space, saved and loaded with the
+        /// settings ("free-lines").
+        /// </summary>
+        public static FreeLineList FreeLines = new FreeLineList();
+
         public void AddAnnotation(ConnectorLine line)
         {
             annotations.Add(line);
+            FreeLines.Add(instrument, Layout.Daily, line.ToSegmentData(dataSet, scrollPosition, priceMap));
         }
 
         public void ClearAnnotations()
         {
             annotations.Clear();
+            FreeLines.RemoveRow(instrument);
         }
 
         /// <summary>
@@ -1550,6 +1563,7 @@ namespace App.Charting
                 else
                 {
                     removed = true;
+                    FreeLines.RemoveById(annotation.Id);
                 }
 
             }
