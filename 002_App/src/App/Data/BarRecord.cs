@@ -13,6 +13,9 @@ namespace App.Data
         /// 全データ
         private IndicatorBase series;
 
+        /// 1分足のとき、まとめ足へ変更を伝える元の系列 (まとめ足では null)
+        private ScheduleBuilder owner;
+
         /// このデータクラスが何番目のバーか
         private int barIndex;
 

@@ -501,6 +501,17 @@ namespace App.Data
 			return instrument.big( index, UpperBound);
 		}
 
+		///
+		///	指標を計算対象にする。計算できる最後の足を、読込んだ最後の足から span 本手前まで広げる
+		///
+		public void Activate( int slot, int span )
+		{
+			if ( lastIndex < nodeLimit - 1 - span )
+			{
+				lastIndex = nodeLimit - 1 - span;
+			}
+		}
+
 		public void Release()
 		{
 			levels = null;

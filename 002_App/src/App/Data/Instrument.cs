@@ -182,6 +182,25 @@ namespace App.Data
 		}
 
 
+		///
+		///	time より後、upperBound までの調整 (Levels の Slot が時刻、Weight が倍率) を掛け合わせた値
+		///
+		public double big( int time, int upperBound )
+		{
+			double factor = 1d;
+			if ( levels != null )
+			{
+				foreach ( TimeSlot level in levels )
+				{
+					if ( time < level.Slot && level.Slot <= upperBound )
+					{
+						factor *= level.Weight;
+					}
+				}
+			}
+			return factor;
+		}
+
 		public int SortRank 
 		{
 			get { return sortRank; }

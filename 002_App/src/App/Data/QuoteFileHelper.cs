@@ -17,7 +17,7 @@ namespace App.Data
         {
             // The group's file pattern has "*" replaced by the code and is joined to the folder
             // with a backslash.
-            string path = string.Format ("{0}\\{1}", folder, GetFilePattern (group).Replace ("*",
+            string path = Path.Combine (folder, GetFilePattern (group).Replace ("*",
                 code));
             if (System.IO.File.Exists (path))
             {

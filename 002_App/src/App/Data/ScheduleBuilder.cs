@@ -9,6 +9,11 @@ using App.Charts;
 
 namespace App.Data {
 	internal class ScheduleBuilder:IndicatorBase {
+		// 一日の分足の本数
+		protected int minuteCount;
+		// 3/5/10/30分足と既定の足 (半日足)
+		protected AggregateSeries series3, series5, series10, series30, seriesDefault;
+
 		public ScheduleBuilder() {
 		}
 
@@ -17,7 +22,7 @@ namespace App.Data {
 			Load(AppPaths.DayFilePath(target.Code), 0, DateTime.Now);
 		}
 
-		public override void Build(Instrument target, DateTime date) {
+		public override void Update(Instrument target, DateTime date) {
 			instrument = target;
 			Load(AppPaths.DayFilePath(target.Code), 0, date);
 		}

@@ -81,6 +81,42 @@ namespace App.Data
         {
         }
 
+        private int reportedPhase = -1;
+
+        /// <summary>
+        /// True once after the phase has moved since the last read.
+        /// </summary>
+        public bool IsPhaseChange
+        {
+            get
+            {
+                bool changed = reportedPhase != -1 && reportedPhase != PhaseIndex;
+                reportedPhase = PhaseIndex;
+                return changed;
+            }
+        }
+
+        public string ClosedText
+        {
+            get { return " " + ScheduleName + "の取引時間外です。"; }
+        }
+
+        /// <summary>
+        /// 既定の足の分数: 最も長い場の長さなので、場ごとに一本 (半日足) になる。
+        /// </summary>
+        public int eky
+        {
+            get
+            {
+                int longest = 1;
+                for (int i = 0; i < SessionCount; i++)
+                {
+                    longest = Math.Max(longest, (SessionCloses[i].Hour - SessionOpens[i].Hour) * 60 + SessionCloses[i].Minute - SessionOpens[i].Minute);
+                }
+                return longest;
+            }
+        }
+
         /// <summary>
         /// Returns milliseconds to sleep plus 1, or -1 once the day is over. offset is the minutes
         /// of trading already elapsed.

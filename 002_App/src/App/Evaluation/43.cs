@@ -46,6 +46,17 @@ namespace App.Evaluation {
                 return range;
             }
         }
+
+        /// <summary>
+        /// Widens this range to cover the other one as well; a null other leaves it as it is.
+        /// </summary>
+        public void Union(Range2 other) {
+            if (other == null) {
+                return;
+            }
+            this.Min = System.Math.Min(this.Min, other.Min);
+            this.Max = System.Math.Max(this.Max, other.Max);
+        }
     }
 
 	internal abstract class ExpressionVisitor {
@@ -77,6 +88,10 @@ namespace App.Evaluation {
 
         protected NamedContext(string text) {
             this.text = text;
+        }
+
+        public void ReportError(string message) {
+            throw new EvaluationException(message);
         }
     }
 
@@ -152,7 +167,7 @@ namespace App.Evaluation {
             // is not queried again.
             if (node.Kind == AssignNode.AssignKind.Builtin) {
                 if (node.Slot < 0) {
-                    return App.Charts.AppContext.BoardContext.GetRange(node.Order, this, this.context, node.Parameters);
+                    return App.Charts.AppContext.BoardContext.InvokeSeries(node.Order, this, this.context, node.Parameters);
                 }
 
                 App.Data.IndicatorBase indicator = this.context.Table;
@@ -160,7 +175,7 @@ namespace App.Evaluation {
                 // Int32.MaxValue in the table marks a slot with no cached index yet.
                 if (rawIndex == System.Int32.MaxValue) {
                     try {
-                        Range2 range = App.Charts.AppContext.BoardContext.GetRange(node.Order, this, this.context, node.Parameters);
+                        Range2 range = App.Charts.AppContext.BoardContext.InvokeSeries(node.Order, this, this.context, node.Parameters);
                         // A Min of Int32.MaxValue means no range was found; the slot is set to -1
                         // so later passes skip caching.
                         if (range.Min != System.Int32.MaxValue) {
@@ -190,7 +205,7 @@ namespace App.Evaluation {
             else {
                 // シンボル参照情報を検索
                 if (node.Kind == AssignNode.AssignKind.Unresolved) {
-                    App.Filters.Indicator symbol = App.Charts.AppContext.IndicatorSet.FindByName(node.Name);
+                    App.Filters.Indicator symbol = App.Charts.AppContext.IndicatorSet.FindColumnByName(node.Name);
                     if (symbol != null) {
                         node.Kind = AssignNode.AssignKind.Resolved;
                         node.Order = symbol.Order;
@@ -201,7 +216,7 @@ namespace App.Evaluation {
                 }
 
                 // The cast throws if the entry found at that order is not a CachedFormula.
-                App.Filters.CachedFormula formula = (App.Filters.CachedFormula)(App.Charts.AppContext.IndicatorSet.GetByOrder(node.Order));
+                App.Filters.CachedFormula formula = (App.Filters.CachedFormula)(App.Charts.AppContext.IndicatorSet.GetColumnAt(node.Order));
 
                 if (node.Slot < 0) {
                     // A referenced formula's range is found by walking its own tree with this
@@ -622,7 +637,7 @@ namespace App.Evaluation {
 
             if (node.Kind == AssignNode.AssignKind.Builtin) {
                 if (node.Slot < 0) {
-                    return App.Charts.AppContext.BoardContext.GetValue(node.Order, this, node.Parameters);
+                    return App.Charts.AppContext.BoardContext.InvokeScalar(node.Order, this, node.Parameters);
                 }
 
                 App.Data.BarRecord record = this.table.GetOrCreateLevel(this.column);
@@ -631,7 +646,7 @@ namespace App.Evaluation {
                 // again each time.
                 if (Double.IsNaN(cached)) {
                     try {
-                        Value value = App.Charts.AppContext.BoardContext.GetValue(node.Order, this, node.Parameters);
+                        Value value = App.Charts.AppContext.BoardContext.InvokeScalar(node.Order, this, node.Parameters);
                         // Only numbers are cached; a boolean result sets the slot to -1, turning
                         // caching off for this node.
                         if (value.IsNumber) {
@@ -656,7 +671,7 @@ namespace App.Evaluation {
             else {
                 // シンボル参照情報を検索
                 if (node.Kind == AssignNode.AssignKind.Unresolved) {
-                    App.Filters.Indicator symbol = App.Charts.AppContext.IndicatorSet.FindByName(node.Name);
+                    App.Filters.Indicator symbol = App.Charts.AppContext.IndicatorSet.FindColumnByName(node.Name);
                     if (symbol != null) {
                         node.Kind = AssignNode.AssignKind.Resolved;
                         node.Order = symbol.Order;
@@ -666,7 +681,7 @@ namespace App.Evaluation {
                     }
                 }
 
-                App.Filters.CachedFormula formula = (App.Filters.CachedFormula)(App.Charts.AppContext.IndicatorSet.GetByOrder(node.Order));
+                App.Filters.CachedFormula formula = (App.Filters.CachedFormula)(App.Charts.AppContext.IndicatorSet.GetColumnAt(node.Order));
 
                 // Per-bar results of the referenced formula come from the record, which keeps one
                 // value for each formula.

@@ -1233,6 +1233,10 @@ namespace App.Evaluation {
                 table.GetOrCreateLevel(index).SetValue(slot, average);
             }
             index++;
+            // The seed bar is the current bar itself: its average is the seed.
+            if (index > column) {
+                return new Value(average);
+            }
             for (; index < column; index++) {
                 context.Column = index;
                 value = ((Value)args[1].Accept(context)).Number;
@@ -1278,6 +1282,10 @@ namespace App.Evaluation {
                 table.GetOrCreateLevel(index).SetValue(slot, average);
             }
             index++;
+            // The seed bar is the current bar itself: its average is the seed.
+            if (index > column) {
+                return new Value(average);
+            }
             for (; index < column; index++) {
                 context.Column = index;
                 value = ((Value)args[1].Accept(context)).Number;
@@ -1326,6 +1334,10 @@ namespace App.Evaluation {
                 table.GetOrCreateLevel(index).SetValue(slot, average);
             }
             index++;
+            // The seed bar is the current bar itself: its average is the seed.
+            if (index > column) {
+                return new Value(average);
+            }
             for (; index < column; index++) {
                 context.Column = index;
                 value = ((Value)args[1].Accept(context)).Number;

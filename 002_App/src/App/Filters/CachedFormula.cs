@@ -7,6 +7,10 @@ using App.Charts;
 
 namespace App.Filters {
     internal class CachedFormula : Indicator {
+		private App.Evaluation.FormulaNode expression;
+
+		private App.Evaluation.EvalContext context;
+
 		/// <summary>
 		/// Formula is fixed at "F2" here, and BuildLabel returns that same text.
 		/// </summary>
@@ -33,7 +37,20 @@ namespace App.Filters {
 			return (App.Evaluation.Value)expression.Accept(context);
 		}
 
-        public override double Evaluate(BarRecord data) {
+        /// <summary>
+        /// Runs the range pass over the bar's series first, which also fills the series' index
+        /// table that the look-back functions read. The bar must lie at least the look-back after
+        /// the first bar with data.
+        /// </summary>
+        public override bool CanCompute(BarRecord data) {
+            context.Table = data.Series;
+            context.Column = data.Index;
+            App.Evaluation.Range2 range = Provider;
+            int first = data.Series.OffsetAdjustment;
+            return first > -1 && data.Index + range.Min >= first;
+        }
+
+        public override double ComputeValue(BarRecord data) {
             App.Evaluation.Value goValue = EvaluateAt(data.Series, data.Index);
             return goValue.Number;
         }

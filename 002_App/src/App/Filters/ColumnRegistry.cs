@@ -175,7 +175,7 @@ namespace App.Filters
                 ArrayList pCache = new ArrayList();
                 foreach (Indicator prtItem in this.mNode)
                 {
-                    if (prtItem.Order >= 11 && prtItem.MarkerKind.Kind != 0 && (prtItem.DrawShape & Permissions.REAL) != 0 && prtItem.AxisSide != Severity.SET)
+                    if (prtItem.Order >= 11 && (prtItem.MarkerKind == null || prtItem.MarkerKind.Kind != 0) && (prtItem.DrawShape & Permissions.REAL) != 0 && prtItem.AxisSide != Severity.SET)
                     {
                         pCache.Add(prtItem);
                     }

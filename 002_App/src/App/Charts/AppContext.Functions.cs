@@ -1,0 +1,57 @@
+using System;
+using App.Filters;
+
+namespace App.Charts
+{
+	static partial class AppContext
+	{
+		/// <summary>
+		/// Each file is read with the editor's reader; every definition becomes a column, and
+		/// oscillators are grouped by their class into lists. A definition that does not parse is
+		/// left out and the others still load.
+		/// </summary>
+		static partial void LoadFunctions(string folder)
+		{
+			if (!System.IO.Directory.Exists(folder))
+			{
+				return;
+			}
+			Conversion.MarkupFileReader reader = new Conversion.MarkupFileReader();
+			foreach (string path in System.IO.Directory.GetFiles(folder))
+			{
+				foreach (object entry in reader.ParseFile(path))
+				{
+					App.Items.ItemData item = entry as App.Items.ItemData;
+					if (item == null)
+					{
+						continue;
+					}
+					CachedFormula formula;
+					try
+					{
+						formula = IndicatorSet.AddParsedColumn(item.Expression2, new q.FormulaSource(item.Name));
+					}
+					catch (Exception e)
+					{
+						Console.Error.WriteLine(item.Name + ": " + e.Message);
+						continue;
+					}
+					formula.Tooltip = item.Expression;
+					App.Items.ExtendedResultItem oscillator = item as App.Items.ExtendedResultItem;
+					if (oscillator != null)
+					{
+						IndicatorList list = IndicatorSet.FindFormulaByName(oscillator.GroupName);
+						if (list == null)
+						{
+							list = IndicatorList.Create();
+							list.Code = oscillator.GroupName;
+							list.DisplayName = oscillator.GroupName;
+							IndicatorSet.AddFormula(list);
+						}
+						list.Add(formula);
+					}
+				}
+			}
+		}
+	}
+}
