@@ -75,8 +75,30 @@ namespace App.Dde
 			}
 			// Shuts the client down before dropping it from the list, so a failure here leaves it
 			// still registered.
-			Client.cbe();
+			Client.Stop();
 			clients.Remove(Client);
+		}
+
+		/// <summary>
+		/// サービスのDDEクライアント取得(このスレッドで未登録なら作成・初期化して登録)
+		/// </summary>
+		/// <param name="service">サービス名</param>
+		/// <returns>DDEクライアント</returns>
+		public DdeClient GetClient(string service)
+		{
+			if (!services.ContainsKey(Thread.CurrentThread))
+			{
+				services.Add(Thread.CurrentThread, new Dictionary<string, DdeClient>());
+			}
+			Dictionary<string, DdeClient> clients = services[Thread.CurrentThread];	// サービス辞書
+
+			if (!clients.ContainsKey(service))
+			{
+				DdeClient client = new DdeClient();
+				client.Initialize(service);
+				clients.Add(service, client);
+			}
+			return clients[service];
 		}
 
 		/// <summary>

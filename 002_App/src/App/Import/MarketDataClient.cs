@@ -68,7 +68,7 @@ namespace App.Import
 			try
 			{
 				connector = DdeClientManager.GetInstance();
-				session = connector.ccs(serviceName);
+				session = connector.GetClient(serviceName);
 
 				session.ItemData += new DdeClient.ItemDataHandler( OnItemData );
 				session.Disconnected += new DdeClient.DisconnectHandler( OnDisconnected );

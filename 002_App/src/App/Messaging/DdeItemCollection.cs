@@ -72,6 +72,26 @@ namespace App.Messaging
 
 		#region メソッド
 
+		/// <summary>マルチデータアイテム追加</summary>
+		/// <param name="item">データアイテム</param>
+		/// <returns>追加位置</returns>
+		public int Add(DdeItem item)
+		{
+			return indexdata.Add(item);
+		}
+
+		/// <summary>マルチデータアイテム追加(キーのみ)</summary>
+		public int Add(string service, string topic, string item)
+		{
+			return indexdata.Add(new DdeItem(service, topic, item));
+		}
+
+		/// <summary>マルチデータアイテム追加</summary>
+		public int Add(string service, string topic, string item, uint format, byte[] data)
+		{
+			return indexdata.Add(new DdeItem(service, topic, item, format, data));
+		}
+
 		/// <summary>マルチデータアイテム挿入</summary>
 		/// <param name="index">挿入位置</param>
 		/// <param name="item">データアイテム</param>
