@@ -10,7 +10,9 @@
  * its DdeInitialize on: the first line at once, each later one when its time, counted from the
  * first line's time, has passed. A value goes to every conversation on its topic that has an
  * advise loop on its item (XTYP_ADVDATA callback, on the server's thread); an advise start gets
- * the item's latest value at once, and a request gets it as data. Values go out as CF_TEXT in
+ * the item's latest value at once, and a request gets it as data. DDEML hands advise data to a
+ * client through its thread's message loop, so never while that thread is busy in its own work;
+ * likewise the stand-in sends only once the client has made no DDE call for QUIET_MS. Values go out as CF_TEXT in
  * code page 932 (Shift_JIS), the ANSI code page of the program's home machines. String handles
  * hold the text as the caller marshals it (UTF-8 under Mono).
  */
@@ -34,6 +36,7 @@ typedef void *(*DdeCallback)(uint32_t type, uint32_t fmt, void *hconv, void *hsz
 #define XTYPF_ACKREQ 0x0008u
 #define TIMEOUT_ASYNC 0xFFFFFFFFu
 #define CF_TEXT 1u
+#define QUIET_MS 500L
 
 struct line { long due_ms; void *topic, *item; char *data; uint32_t size; };
 struct data { uint32_t size; char bytes[]; };
@@ -42,7 +45,7 @@ struct conv { struct inst *inst; void *topic; struct link *links; struct conv *n
 struct inst {
 	uint32_t id; DdeCallback callback; char *service;
 	struct line *lines; size_t count, played;
-	struct timespec start; int stop; pthread_t thread; pthread_cond_t wake;
+	struct timespec start; long last_call; int stop; pthread_t thread; pthread_cond_t wake;
 	struct conv *convs; struct inst *next;
 };
 
@@ -187,6 +190,26 @@ static const struct line *latest(struct inst *in, void *topic, void *item, size_
 	return NULL;
 }
 
+/* Waits for a wake-up or until ms after the start. */
+static void wait_until(struct inst *in, long ms)
+{
+	struct timespec until;
+	until.tv_sec = in->start.tv_sec + ms / 1000;
+	until.tv_nsec = in->start.tv_nsec + (ms % 1000) * 1000000L;
+	if (until.tv_nsec >= 1000000000L) {
+		until.tv_sec++;
+		until.tv_nsec -= 1000000000L;
+	}
+	pthread_cond_timedwait(&in->wake, &lock, &until);
+}
+
+/* The client instance of a DDE call is busy. */
+static void busy(struct inst *in)
+{
+	if (in)
+		in->last_call = elapsed_ms(in);
+}
+
 struct delivery { struct conv *conv; void *topic, *item; const struct line *line; };
 
 /* The quote server's thread: plays the due lines and sends them on the advise loops. */
@@ -199,6 +222,10 @@ static void *serve(void *arg)
 	struct link *lk;
 	pthread_mutex_lock(&lock);
 	while (!in->stop) {
+		if (elapsed_ms(in) - in->last_call < QUIET_MS) {
+			wait_until(in, in->last_call + QUIET_MS);
+			continue;
+		}
 		n = 0;
 		for (; in->played < in->count && in->lines[in->played].due_ms <= elapsed_ms(in); in->played++)
 			for (c = in->convs; c; c = c->next)
@@ -232,16 +259,7 @@ static void *serve(void *arg)
 			continue;
 		}
 		if (in->played < in->count) {
-			struct timespec until;
-			long due = in->lines[in->played].due_ms;
-			clock_gettime(CLOCK_MONOTONIC, &until);
-			until.tv_sec = in->start.tv_sec + due / 1000;
-			until.tv_nsec = in->start.tv_nsec + (due % 1000) * 1000000L;
-			if (until.tv_nsec >= 1000000000L) {
-				until.tv_sec++;
-				until.tv_nsec -= 1000000000L;
-			}
-			pthread_cond_timedwait(&in->wake, &lock, &until);
+			wait_until(in, in->lines[in->played].due_ms);
 		} else {
 			pthread_cond_wait(&in->wake, &lock);
 		}
@@ -315,6 +333,7 @@ void *DdeCreateStringHandle(uint32_t idInst, const char *psz, int32_t iCodePage)
 	pthread_mutex_lock(&lock);
 	if (psz && find_inst(idInst))
 		h = atom_add(psz);
+	busy(find_inst(idInst));
 	pthread_mutex_unlock(&lock);
 	return h;
 }
@@ -357,6 +376,7 @@ void *DdeConnect(uint32_t idInst, void *hszService, void *hszTopic, void *pCC)
 	size_t i;
 	pthread_mutex_lock(&lock);
 	in = find_inst(idInst);
+	busy(in);
 	service = atom_text(hszService);
 	topic = atom_text(hszTopic);
 	if (in && in->service && service && topic && strcasecmp(in->service, service) == 0) {
@@ -382,6 +402,7 @@ int DdeDisconnect(void *hConv)
 		pthread_mutex_unlock(&lock);
 		return 0;
 	}
+	busy(c->inst);
 	for (pp = &c->inst->convs; *pp != c; pp = &(*pp)->next);
 	*pp = c->next;
 	pthread_mutex_unlock(&lock);
@@ -402,6 +423,7 @@ void *DdeClientTransaction(uint8_t *pData, uint32_t cbData, void *hConv, void *h
 	void *result = NULL;
 	pthread_mutex_lock(&lock);
 	if ((c = find_conv(hConv)) && atom_text(hszItem) && wFmt == CF_TEXT) {
+		busy(c->inst);
 		switch (wType & ~(XTYPF_NODATA | XTYPF_ACKREQ)) {
 		case XTYP_REQUEST:
 			v = NULL;
