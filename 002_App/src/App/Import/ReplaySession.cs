@@ -499,7 +499,7 @@ namespace App.Import
                     Region current_kind = symbol_set.kind;
                     switch (current_kind)
                     {
-                        case Region.LastPrice:
+                        case Region.Volume:
                             {
                                 price = 0;
                                 // While IsReady is false a rising last price is recorded as a
@@ -539,7 +539,7 @@ namespace App.Import
                             }
                             break;
 
-                        case Region.TradeValue:
+                        case Region.VolWap:
                             price = 0;
                             if (double.TryParse(text, out price) && price > 0)
                             {
@@ -640,7 +640,7 @@ namespace App.Import
                                     text = symbol_set.text;
                                     break;
 
-                                case Region.Volume:
+                                case Region.OpenPrice:
                                     price = 0;
                                     if (double.TryParse(text, out price) && price > 0)
                                     {
@@ -774,11 +774,11 @@ namespace App.Import
                 this.records = orders.Count;
             }
 
-            SplitterHelper.NavigatorForm.ShowMessage(string.Format("{0:D}秒後に開始します", (int)(5.0 / replay_rate)));
+            SplitterHelper.NavigatorForm.SetPracticeSymbol(string.Format("{0:D}秒後に開始します", (int)(5.0 / replay_rate)));
             // Truncates to whole seconds before multiplying, so at rate 3 the wait is 0 ms while
             // the message shows 1 second.
             Thread.Sleep((int)(5.0 / replay_rate) * 1000);
-            SplitterHelper.NavigatorForm.SetRange(start_time.Ticks, end_time.Ticks);
+            SplitterHelper.NavigatorForm.SetPracticeTicks(start_time.Ticks, end_time.Ticks);
             now_time = time_calc();
             int now_position = 0;
             TimedColor now = orders[0];
