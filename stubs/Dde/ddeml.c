@@ -4,7 +4,8 @@
  * Only the calls that App.Dde.DdeClient makes are here.
  *
  * The "server" plays the feed file named by the environment variable DDE_FEED (UTF-8 text):
- *   service,NAME              the only service name it answers to (DdeConnect)
+ *   service,NAME              the only service name it answers to (DdeConnect); without this
+ *                             line it answers to the name of the instance's first DdeConnect
  *   HH:MM:SS,CODE,ITEM,VALUE  at that time the item ITEM of the stock (topic) CODE takes VALUE
  * Blank lines and lines starting with '#' are skipped. Each client instance plays the feed from
  * its DdeInitialize on: the first line at once, each later one when its time, counted from the
@@ -379,6 +380,8 @@ void *DdeConnect(uint32_t idInst, void *hszService, void *hszTopic, void *pCC)
 	busy(in);
 	service = atom_text(hszService);
 	topic = atom_text(hszTopic);
+	if (in && !in->service && service)
+		in->service = strdup(service);
 	if (in && in->service && service && topic && strcasecmp(in->service, service) == 0) {
 		for (i = 0; i < in->count && in->lines[i].topic != hszTopic; i++);
 		if (i < in->count) {
