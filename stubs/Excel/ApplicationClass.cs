@@ -13,7 +13,7 @@ namespace Excel {
         private readonly WorkbooksClass workbooks;
 
         public ApplicationClass() {
-            workbooks = new WorkbooksClass(this);
+            workbooks = new WorkbooksClass();
             ScreenUpdating = true;
             DisplayFormulaBar = true;
         }
@@ -37,19 +37,14 @@ namespace Excel {
     }
 
     public class WorkbooksClass : ComObject, Workbooks {
-        private readonly ApplicationClass application;
         internal readonly List<WorkbookClass> Books = new List<WorkbookClass>();
-
-        internal WorkbooksClass(ApplicationClass application) {
-            this.application = application;
-        }
 
         public int Count {
             get { return Books.Count; }
         }
 
         public Workbook Open(string Filename) {
-            WorkbookClass book = new WorkbookClass(application, Filename);
+            WorkbookClass book = new WorkbookClass(Filename);
             Books.Add(book);
             return book;
         }
@@ -67,7 +62,6 @@ namespace Excel {
         internal readonly DataFormatter Formatter = new DataFormatter();
         internal readonly List<WorksheetClass> Sheets = new List<WorksheetClass>();
         private readonly string path;
-        private readonly ApplicationClass application;
         private readonly SheetsClass worksheets;
         private readonly WindowsClass windows;
         // Fill styles made by SetFill, by (original style, colour index), and the original of each.
@@ -75,21 +69,16 @@ namespace Excel {
         private readonly Dictionary<short, ICellStyle> origins = new Dictionary<short, ICellStyle>();
         private volatile bool saved = true;
 
-        internal WorkbookClass(ApplicationClass application, string path) {
+        internal WorkbookClass(string path) {
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                 Book = new HSSFWorkbook(stream);
             }
             this.path = path;
-            this.application = application;
             for (int i = 0; i < Book.NumberOfSheets; i++) {
                 Sheets.Add(new WorksheetClass(this, Book.GetSheetAt(i)));
             }
             worksheets = new SheetsClass(this);
             windows = new WindowsClass(new WindowClass(this));
-        }
-
-        public Application Application {
-            get { return application.AddRef<Application>(); }
         }
 
         public Sheets Worksheets {
@@ -160,10 +149,6 @@ namespace Excel {
             this.book = book;
         }
 
-        public int Count {
-            get { return book.Sheets.Count; }
-        }
-
         public object this[object Index] {
             get {
                 string name = Index as string;
@@ -171,7 +156,7 @@ namespace Excel {
                     return book.Sheets[Convert.ToInt32(Index) - 1].AddRef<Worksheet>();
                 }
                 foreach (WorksheetClass sheet in book.Sheets) {
-                    if (string.Equals(sheet.Name, name, StringComparison.OrdinalIgnoreCase)) {
+                    if (string.Equals(sheet.Sheet.SheetName, name, StringComparison.OrdinalIgnoreCase)) {
                         return sheet.AddRef<Worksheet>();
                     }
                 }
@@ -185,10 +170,6 @@ namespace Excel {
 
         internal WindowsClass(WindowClass window) {
             list.Add(window);
-        }
-
-        public int Count {
-            get { return list.Count; }
         }
 
         public Window this[object Index] {

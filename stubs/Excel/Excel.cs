@@ -1,7 +1,8 @@
 // Stand-in for the Excel object model that the board (002_App, App/Import) drives. Excel itself is a
 // host program this machine lacks; these interfaces carry only the members the board calls, shaped
-// as it calls them, and the classes in this folder implement them over an in-memory workbook read
-// from the board file with NPOI (ApplicationClass.cs, WorksheetClass.cs).
+// as it calls them, and those that reach them from a board file (Workbooks.Open, Worksheets,
+// Windows, Cells, the window's size). The classes in this folder implement them over an in-memory
+// workbook read from the file with NPOI (ApplicationClass.cs, WorksheetClass.cs).
 namespace Excel {
     public interface _Application {
         Application Application { get; }
@@ -21,7 +22,6 @@ namespace Excel {
     }
 
     public interface _Workbook {
-        Application Application { get; }
         Sheets Worksheets { get; }
         Windows Windows { get; }
         bool Saved { get; set; }
@@ -32,13 +32,11 @@ namespace Excel {
     }
 
     public interface Sheets {
-        int Count { get; }
         /// <summary>By sheet name or 1-based position.</summary>
         object this[object Index] { get; }
     }
 
     public interface Windows {
-        int Count { get; }
         Window this[object Index] { get; }
     }
 
@@ -59,7 +57,6 @@ namespace Excel {
     }
 
     public interface _Worksheet {
-        string Name { get; }
         Range Cells { get; }
         void Unprotect(object Password);
         Range get_Range(object Cell1, object Cell2);

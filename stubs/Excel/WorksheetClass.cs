@@ -22,10 +22,6 @@ namespace Excel {
             Sheet = sheet;
         }
 
-        public string Name {
-            get { return Sheet.SheetName; }
-        }
-
         public Range Cells {
             get { return new RangeClass(this, 1, 1, MaxRows, MaxColumns); }
         }
