@@ -39,6 +39,9 @@ namespace Excel {
     public class WorkbooksClass : ComObject, Workbooks {
         internal readonly List<WorkbookClass> Books = new List<WorkbookClass>();
 
+        internal WorkbooksClass() : base(0) {
+        }
+
         public int Count {
             get { return Books.Count; }
         }
@@ -145,7 +148,7 @@ namespace Excel {
     public class SheetsClass : ComObject, Sheets {
         private readonly WorkbookClass book;
 
-        internal SheetsClass(WorkbookClass book) {
+        internal SheetsClass(WorkbookClass book) : base(0) {
             this.book = book;
         }
 
@@ -168,7 +171,7 @@ namespace Excel {
     public class WindowsClass : ComObject, Windows {
         private readonly List<WindowClass> list = new List<WindowClass>();
 
-        internal WindowsClass(WindowClass window) {
+        internal WindowsClass(WindowClass window) : base(0) {
             list.Add(window);
         }
 
@@ -187,7 +190,7 @@ namespace Excel {
         private int scrollRow;
         private int scrollColumn;
 
-        internal WindowClass(WorkbookClass book) {
+        internal WindowClass(WorkbookClass book) : base(0) {
             this.book = book;
             ISheet sheet = Sheet.Sheet;
             SCLRecord scale = ((HSSFSheet)sheet).Sheet.FindFirstRecordBySid(SCLRecord.sid) as SCLRecord;

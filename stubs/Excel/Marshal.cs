@@ -25,11 +25,18 @@ namespace System.Runtime.InteropServices {
 
 namespace Excel {
     /// <summary>
-    /// Base of the stand-in's objects. Like a COM wrapper, an object starts with one reference and
-    /// gains one each time a member hands it out again.
+    /// Base of the stand-in's objects. Like a COM wrapper, an object has one reference for each time
+    /// it was handed out: one when it is made for the caller, none while only its owner holds it.
     /// </summary>
     public abstract class ComObject {
-        private int references = 1;
+        private int references;
+
+        protected ComObject() : this(1) {
+        }
+
+        protected ComObject(int references) {
+            this.references = references;
+        }
 
         internal T AddRef<T>() where T : class {
             lock (this) {

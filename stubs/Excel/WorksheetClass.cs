@@ -17,7 +17,7 @@ namespace Excel {
         internal readonly WorkbookClass Book;
         internal readonly ISheet Sheet;
 
-        internal WorksheetClass(WorkbookClass book, ISheet sheet) {
+        internal WorksheetClass(WorkbookClass book, ISheet sheet) : base(0) {
             Book = book;
             Sheet = sheet;
         }
