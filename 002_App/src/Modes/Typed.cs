@@ -330,8 +330,6 @@ namespace App.Import
         FullColumn = ZoomCx1
     }
 
-    internal delegate void DataReceivedHandler(CellBinding ip, byte[] data);
-
     enum Channel : int
     {
         Value0 = 0,

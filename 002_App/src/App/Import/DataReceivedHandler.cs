@@ -1,0 +1,4 @@
+namespace App.Import
+{
+    internal delegate void DataReceivedHandler(CellBinding ip, byte[] data);
+}
