@@ -142,11 +142,11 @@ namespace Modes
 
             foreach (int prtCode in p)
             {
-                if (SettingsWriter.BrandIndex.mIssNode.ContainsKey(prtCode))
+                if (SettingsWriter.BrandIndex.eom.ContainsKey(prtCode))
                 {
                     // 銘柄データを取得する。
-                    StockInfo tClass = SettingsWriter.BrandIndex.mIssNode[prtCode];
-                    WatchItem tData = WatchItemFactory.get_iss_data(tClass.iIssCode, tClass.iHeaderModelName, tClass.iComp, out sMsg);
+                    MarketInfo tClass = SettingsWriter.BrandIndex.eom[prtCode];
+                    WatchItem tData = WatchItemFactory.get_iss_data(tClass.ckg, tClass.cki, tClass.ckj, out sMsg);
                     if (sMsg.Length == 0){
                         AddItem(tData);
                     }                     

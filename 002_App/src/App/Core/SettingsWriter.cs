@@ -23,12 +23,15 @@ namespace App.Core {
 
 		static partial void LoadMainConfig();
 		static partial void SaveMainConfig();
+		static partial void LoadBrandIndex();
+		static partial void SaveBrandIndex();
 
 		public static void LoadConfigFiles() {
 			LoadMainConfig();
 			Options = new PanelSettings(ReadSection("Options"), "Options");
 			OptionsSection = new ColumnLayoutSettings(ReadSection("OptionsSection"), "OptionsSection");
 			SettingsSection = new SettingsSectionStore(ReadSection("SettingsSection"), "SettingsSection");
+			LoadBrandIndex();
 		}
 
 		public static void SaveConfigFiles() {
@@ -36,6 +39,7 @@ namespace App.Core {
 			WriteSection("Options", Options);
 			WriteSection("OptionsSection", OptionsSection);
 			WriteSection("SettingsSection", SettingsSection);
+			SaveBrandIndex();
 		}
 
 		static string FilePath(string name) {

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+
+using App.Data;
+using TreeNode = Tree.TreeNode;
+
+namespace App.Core {
+	static partial class SettingsWriter {
+		/// <summary>銘柄インデックス（BrandIndex.xml）</summary>
+		public static BrandIndexStore BrandIndex;
+
+		static partial void LoadBrandIndex() {
+			BrandIndex = new BrandIndexStore(ReadSection("BrandIndex"), "BrandIndex");
+		}
+
+		static partial void SaveBrandIndex() {
+			WriteSection("BrandIndex", BrandIndex);
+		}
+	}
+
+	/// <summary>
+	/// Every stock the board has loaded, by code, with its name, market and kind
+	/// (InstrumentCache.Refresh adds them; WatchList.LoadFromCodes rebuilds a list from them).
+	/// </summary>
+	class BrandIndexStore : SettingsBase {
+		public Dictionary<int, MarketInfo> eom = new Dictionary<int, MarketInfo>();
+
+		public BrandIndexStore(TreeNode e, string v) : base(e, v) {
+			if (e != null) {
+				foreach (TreeNode n in e.Children) {
+					int code = cpz(n, "Code", -1);
+					if (code >= 0 && !eom.ContainsKey(code)) {
+						eom.Add(code, new MarketInfo(cpw(n, "Name", ""), code, cpw(n, "Market", ""), cpw(n, "Kind", "")));
+					}
+				}
+			}
+		}
+
+		public override void SaveConfig(TreeNode e) {
+			TreeNode v = new TreeNode();
+			v.Name = cpv;
+			foreach (MarketInfo info in eom.Values) {
+				TreeNode n = new TreeNode();
+				n.Name = "Stock";
+				n["Code"] = info.code.ToString();
+				n["Name"] = info.ckg;
+				n["Market"] = info.cki;
+				n["Kind"] = info.ckj;
+				v.bxl(n);
+			}
+			e.bxl(v);
+		}
+	}
+}
