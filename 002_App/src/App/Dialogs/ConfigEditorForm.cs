@@ -108,7 +108,7 @@ namespace App.Dialogs {
 		int bbCandleCount;
 		int bbMinutes;
 		Dictionary<TextBox, string> bbOldValuesSetting;
-		s.AppBootstrap bbColorDialog;
+		c.ColorPickerDialog bbColorDialog;
 		#endregion
 
 		#region コンストラクタ
@@ -1085,7 +1085,7 @@ namespace App.Dialogs {
 		/// </summary>
 		private void ConfigEditor_Load(object sender, EventArgs e) {
 			// カラーダイアログ
-			bbColorDialog = new s.AppBootstrap();
+			bbColorDialog = new c.ColorPickerDialog();
 			bbColorDialog.StartPosition = FormStartPosition.CenterParent;
 			// Every slot is overwritten just below; the loop only guarantees no slot is left unset
 			// if an assignment is removed.
