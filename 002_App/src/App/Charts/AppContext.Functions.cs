@@ -37,9 +37,12 @@ namespace App.Charts
 						continue;
 					}
 					formula.Tooltip = item.Expression;
+					// 価格・出来高・オシレーターのどの軸に描くか (class 属性)
+					formula.AxisSide = item.Category == global::App.Settings.AppContext.Host.VolumeTag ? Severity.Volume : Severity.Price;
 					App.Items.ExtendedResultItem oscillator = item as App.Items.ExtendedResultItem;
 					if (oscillator != null)
 					{
+						formula.AxisSide = Severity.Oscillator;
 						IndicatorList list = IndicatorSet.FindFormulaByName(oscillator.GroupName);
 						if (list == null)
 						{

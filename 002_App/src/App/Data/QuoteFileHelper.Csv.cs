@@ -10,14 +10,14 @@ namespace App.Data
         /// <summary>
         /// Merges the per-day CSV files under folder into the code's day file. Each day is a
         /// sub-folder named yyyyMMdd; its file is found by the market's wildcard ("*" is the
-        /// four-digit code), and if none matches, the largest file of any market's wildcard is
-        /// taken. A CSV line holds the time HH:MM then open, high, low, close and volume; lines
+        /// four-digit code). With SearchAllMarkets the largest file of any market's wildcard is
+        /// taken, and with UseCustomSearchPath a stock's own wildcard comes first. A CSV line holds the time HH:MM then open, high, low, close and volume; lines
         /// that do not parse (headers) are skipped. Minutes already in the day file are kept.
         /// </summary>
         public static void MergeCsv (string folder, int code, Group group)
         {
             string codeText = string.Format ("{0:D4}", code);
-            string dayFile = AppPaths.DayFilePath (code);
+            string dayFile = AppSettings.AppPaths.DayFilePath (code);
             SortedDictionary<int, QuoteRecord> records = ReadDayFile (dayFile);
             int before = records.Count;
 
@@ -29,12 +29,18 @@ namespace App.Data
                 long maxSize = -1;
                 bool found = false;
                 string path = PickLargerFile (group, day, codeText, ref maxSize, null, ref found);
-                if (!found)
+                if (SettingsWriter.SettingsSection.SearchAllMarkets)
                 {
                     foreach (Group other in Enum.GetValues (typeof (Group)))
                     {
                         path = PickLargerFile (other, day, codeText, ref maxSize, path, ref found);
                     }
+                }
+                SettingsSectionStore.StockEntry entry;
+                if (SettingsWriter.SettingsSection.UseCustomSearchPath && SettingsWriter.SettingsSection.StockEntries.TryGetValue (code, out entry)
+                    && entry.FileWildcard.Length > 0 && File.Exists (Path.Combine (day, entry.FileWildcard.Replace ("*", codeText))))
+                {
+                    path = Path.Combine (day, entry.FileWildcard.Replace ("*", codeText));
                 }
                 if (path == null)
                 {

@@ -15,8 +15,7 @@ namespace App.Data
         static string PickLargerFile (Group group, string folder, string code, ref System.Int64
             maxSize, string current, ref bool found)
         {
-            // The group's file pattern has "*" replaced by the code and is joined to the folder
-            // with a backslash.
+            // The group's file pattern has "*" replaced by the code and is joined to the folder.
             string path = Path.Combine (folder, GetFilePattern (group).Replace ("*",
                 code));
             if (System.IO.File.Exists (path))
@@ -42,43 +41,43 @@ namespace App.Data
             {
                 case (Group.Daily):
                 {
-                    return SettingsWriter.SettingsSection.dat_daily;
+                    return SettingsWriter.SettingsSection.Tse1Wildcard;
                 }
 
                 case (Group.Weekly):
                 {
-                    return SettingsWriter.SettingsSection.dat_weekly;
+                    return SettingsWriter.SettingsSection.Tse2Wildcard;
                 }
 
                 case (Group.Min5):
                 {
-                    return SettingsWriter.SettingsSection.dat_min5;
+                    return SettingsWriter.SettingsSection.Ose1Wildcard;
                 }
 
                 case (Group.Monthly):
                 {
-                    return SettingsWriter.SettingsSection.dat_monthly;
+                    return SettingsWriter.SettingsSection.Ose2Wildcard;
                 }
 
                 case (Group.Min10):
                 {
-                    return SettingsWriter.SettingsSection.dat_min10;
+                    return SettingsWriter.SettingsSection.JasdaqWildcard;
                 }
 
                 case (Group.Min30):
                 {
-                    return SettingsWriter.SettingsSection.dat_min30;
+                    return SettingsWriter.SettingsSection.HerculesWildcard;
                 }
 
                 case (Group.Min60):
                 {
-                    return SettingsWriter.SettingsSection.dat_min60;
+                    return SettingsWriter.SettingsSection.MothersWildcard;
                 }
 
                 // Any group without its own case uses the daily pattern.
                 default:
                 {
-                    return SettingsWriter.SettingsSection.dat_daily;
+                    return SettingsWriter.SettingsSection.Tse1Wildcard;
                 }
 
             }
