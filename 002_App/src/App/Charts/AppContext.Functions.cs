@@ -37,6 +37,11 @@ namespace App.Charts
 						continue;
 					}
 					formula.Tooltip = item.Expression;
+					// 描き方は一つ目の部品 (線の種類と色) から。無ければ黒の実線
+					App.Items.ParameterRecord part = item.Parts[1] as App.Items.ParameterRecord;
+					System.Drawing.Color color = part == null ? System.Drawing.Color.Black : System.Drawing.Color.FromName(part.ColorName);
+					string style = part == null ? "" : part.StyleName;
+					formula.MarkerKind = new MarkerKind(1, style == "Point" ? Priority.Dots : default(Priority), new App.Charting.LineStyle(color, style == "Dotted" ? App.Charting.LineStyle.LineMode.Line5 : App.Charting.LineStyle.LineMode.Line3), color);
 					// 価格・出来高・オシレーターのどの軸に描くか (class 属性)
 					formula.AxisSide = item.Category == global::App.Settings.AppContext.Host.VolumeTag ? Severity.Volume : Severity.Price;
 					App.Items.ExtendedResultItem oscillator = item as App.Items.ExtendedResultItem;
