@@ -306,7 +306,7 @@ namespace App.Charting
         /// </summary>
         private void DrawContent(IntPtr hdc, Rectangle clip)
         {
-            Indicator[] mainIndicators = (AppContext.IndicatorSet).aqu();
+            Indicator[] mainIndicators = (App.Charts.AppContext.IndicatorSet).GetSelectableColumns();
             // end is exclusive; lastIndex is the newest loaded bar, so bars past it get time lines
             // but no candle.
             int end = Math.Min(dataSet.NodeLimit, scrollPosition + barLayout.BarCount);
@@ -1026,7 +1026,7 @@ namespace App.Charting
                     // Converts the hover pixel back to a price and rounds it to the nearest tick:
                     // a value of 1003.4 with tick 5 gives floor(200.68+0.5)*5 = 1005.
                     double value = (priceMap.XFromValue(y));
-                    double tick = ClockHelper.bne(value);
+                    double tick = ClockHelper.GetTickSize(value);
                     value = Math.Floor((value / tick + 0.5)) * tick;
                     ScaleHelper.dzj(hdc, 1, y + 2, value.ToString("F0"));
                     hoverCursor.Low = y;
@@ -1145,7 +1145,7 @@ namespace App.Charting
                     // Without a baseline, the step is five ticks at the mid price, padded one step
                     // beyond high and low; a step below 1 falls back to 1-unit padding with no
                     // label.
-                    priceStep = ClockHelper.bne(middle) * 5;
+                    priceStep = ClockHelper.GetTickSize(middle) * 5;
                     if (priceStep < 1)
                     {
                         priceBottom = (low - 1);
@@ -1584,13 +1584,13 @@ namespace App.Charting
             }
 
             double value = priceMap.XFromValue(pixel);
-            double tick = ClockHelper.bne(value);
+            double tick = ClockHelper.GetTickSize(value);
             return (int)(priceMap.ValueAt(tick * Math.Round(value / tick)));
         }
 
         public int SnapValue(double value)
         {
-            double tick = ClockHelper.bne(value);
+            double tick = ClockHelper.GetTickSize(value);
             return (int)(priceMap.ValueAt(tick * Math.Round(value / tick)));
         }
 

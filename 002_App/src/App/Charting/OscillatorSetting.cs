@@ -49,7 +49,7 @@ namespace App.Charting {
 		}
 		/// <summary>名前の計算式リストを登録済みのものから探す(なければnull)</summary>
 		void anr() {
-			indicator = AppContext.IndicatorSet.FindFormulaByName(name);
+			indicator = App.Charts.AppContext.IndicatorSet.FindFormulaByName(name);
 		}
 		public void ClearIndicator() {
 			indicator = null;

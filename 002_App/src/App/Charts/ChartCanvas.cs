@@ -179,7 +179,7 @@ namespace App.Charts
                 SeriesHeights = new int[2];
                 for (int n = 0; n < SeriesHeights.Length; n++)
                 {
-                    if (gridAppearance.Oscillators[n].Visible) // 可視
+                    if (gridAppearance.Oscillators[n].Enabled) // 可視
                     {
                         SeriesHeights[n] = ochl;
                         SeriesHeightSum += ochl;
@@ -257,7 +257,7 @@ namespace App.Charts
             SeriesHeights = new int[2];
             for (int n = 0; n < SeriesHeights.Length; n++)
             {
-                if (gridAppearance.Oscillators[n].Visible) // 可視
+                if (gridAppearance.Oscillators[n].Enabled) // 可視
                 {
                     SeriesHeights[n] = ochl;
                     SeriesHeightSum += ochl;
