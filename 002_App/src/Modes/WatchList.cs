@@ -105,11 +105,11 @@ namespace Modes
                             sLine = sBuffer.Split(",".ToCharArray());
                             sMsg = "";
 
-                            // Lines with fewer than four fields are skipped. Field 0 is not used,
-                            // and fields 1 to 3 follow SaveToFile's order: name, market, kind.
+                            // Lines with fewer than four fields are skipped. Fields 0 to 3
+                            // follow SaveToFile's order: code, name, market, kind.
                             if (sLine != null && sLine.Length > 3)
                             {
-                                WatchItem tIssData = WatchItemFactory.get_iss_data(sLine[1].Trim(), sLine[2].Trim(), sLine[3].Trim(), out sMsg);
+                                WatchItem tIssData = WatchItemFactory.get_iss_data(sLine[0].Trim(), sLine[1].Trim(), sLine[2].Trim(), sLine[3].Trim(), out sMsg);
                                 // Items the factory reports a message for are dropped silently.
                                 if (sMsg.Length == 0)
                                 {
@@ -146,7 +146,7 @@ namespace Modes
                 {
                     // 銘柄データを取得する。
                     MarketInfo tClass = SettingsWriter.BrandIndex.eom[prtCode];
-                    WatchItem tData = WatchItemFactory.get_iss_data(tClass.ckg, tClass.cki, tClass.ckj, out sMsg);
+                    WatchItem tData = WatchItemFactory.get_iss_data(prtCode.ToString(), tClass.ckg, tClass.cki, tClass.ckj, out sMsg);
                     if (sMsg.Length == 0){
                         AddItem(tData);
                     }                     

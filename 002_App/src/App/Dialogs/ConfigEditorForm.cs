@@ -108,7 +108,7 @@ namespace App.Dialogs {
 		int bbCandleCount;
 		int bbMinutes;
 		Dictionary<TextBox, string> bbOldValuesSetting;
-		s.AppBootstrap bbColorDialog;
+		c.ColorPickerDialog bbColorDialog;
 		#endregion
 
 		#region コンストラクタ
@@ -1085,7 +1085,7 @@ namespace App.Dialogs {
 		/// </summary>
 		private void ConfigEditor_Load(object sender, EventArgs e) {
 			// カラーダイアログ
-			bbColorDialog = new s.AppBootstrap();
+			bbColorDialog = new c.ColorPickerDialog();
 			bbColorDialog.StartPosition = FormStartPosition.CenterParent;
 			// Every slot is overwritten just below; the loop only guarantees no slot is left unset
 			// if an assignment is removed.
@@ -1157,7 +1157,7 @@ namespace App.Dialogs {
 			for (int i = 0; i < comboBoxCS.Items.Count; i++) {
 				// Matches on the string form because the combo items are strings
 				// ("1","3","5","10","30"). If the stored minutes is not among them, nothing is
-				// selected and SelectedIndex stays -1, which the OK handler then indexes with.
+				// selected and SelectedIndex stays -1; the OK handler then keeps the stored minutes.
 				if (object.Equals(SettingsWriter.MainConfig.CandleSpan.ToString(), comboBoxCS.Items[i])) {
 					comboBoxCS.SelectedIndex = i;
 					break;
@@ -1268,6 +1268,22 @@ namespace App.Dialogs {
 				foreach (Label lb in colorSampleLabels) {
 					lb.Font = fDlg.Font;
 				}
+			}
+		}
+
+		/// <summary>
+		/// 「文字色」ボタンクリック時、色選択を行
+		/// </summary>
+		private void button1_Click(object sender, EventArgs e) {
+			if (bbColorDialog.ShowDialog(this) == DialogResult.OK) {
+				labelTextColor.BackColor = bbColorDialog.SelectedColor;
+				labelTextColor.Text = bbColorDialog.SelectedColor.Name;
+				// The colour samples draw their names in the text colour (see ConfigEditor_Load).
+				foreach (Label lb in colorSampleLabels) {
+					lb.ForeColor = bbColorDialog.SelectedColor;
+				}
+
+				bbColors[0] = bbColorDialog.SelectedColor;
 			}
 		}
 
@@ -1448,7 +1464,7 @@ namespace App.Dialogs {
 		///</summary>
 		private void buttonOK_Click(object sender, EventArgs e) {
 			// 分足
-			bbMinutes = Convert.ToInt32(comboBoxCS.Items[comboBoxCS.SelectedIndex]);
+			bbMinutes = comboBoxCS.SelectedIndex < 0 ? SettingsWriter.MainConfig.CandleSpan : Convert.ToInt32(comboBoxCS.Items[comboBoxCS.SelectedIndex]);
 
 			// ローソク足の本数変更の確認
 			if (!TrexCandleCount()) {
@@ -1551,7 +1567,7 @@ namespace App.Dialogs {
 			if (!listView1.Items.ContainsKey(text)) {
 				string errorPath = "";
 				// 検索csvファイル名、コードが存在するかつコードから取得できそうか
-				WatchItem bcTmp = StockLookup.Find(text, out errorPath);
+				WatchItem bcTmp = StockLookup.CreateItem(text, out errorPath);
 				if (bcTmp == null) {
 					// 存在しないファイルを入力した場合
 					MessageBox.Show(errorPath);

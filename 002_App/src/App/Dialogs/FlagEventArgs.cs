@@ -3,7 +3,7 @@ using System;
 namespace App.Dialogs
 {
     /// <summary>
-    /// Event argument types carrying one flag or number. Only ValueEventArgs exposes its value.
+    /// Event argument types carrying one flag or number.
     /// </summary>
     public class FlagEventArgs : EventArgs
     {
@@ -12,6 +12,11 @@ namespace App.Dialogs
         public FlagEventArgs(bool bStart)
         {
             this.bDDEStart=bStart;
+        }
+
+        public bool Start
+        {
+            get { return bDDEStart; }
         }
     }
     public class ValueEventArgs : EventArgs
@@ -35,6 +40,11 @@ namespace App.Dialogs
         public RateEventArgs(double p1)
         {
             this.mVal = p1;
+        }
+
+        public double Rate
+        {
+            get { return mVal; }
         }
     }
 }

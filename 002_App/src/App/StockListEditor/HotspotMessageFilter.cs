@@ -46,7 +46,7 @@ namespace App.StockListEditor {
                                 SplitterHelper.BrowserController.Location = new Point(screenPoint.X - 75, screenPoint.Y - 75);
                             }
                         } else {
-                            SplitterHelper.BrowserController.Dismiss();
+                            SplitterHelper.BrowserController.HideWhenCursorOutside();
                         }
                     }
                 }

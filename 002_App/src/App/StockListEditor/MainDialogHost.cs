@@ -15,11 +15,19 @@ namespace App.StockListEditor
         {
             return mHelpForm.ShowDialog();
         }
-        public static void ForwardDialogEvent(object pSender, System.EventArgs pEvent)
+        public static void ImportList(object pSender, System.EventArgs pEvent)
         {
-            // Forwards the call straight to the form's save handler, using the same sender and
+            // Forwards the call straight to the form's open handler, using the same sender and
             // arguments.
-            mHelpForm.SaveListFile_Click(pSender, pEvent);
+            mHelpForm.OpenListFile_Click(pSender, pEvent);
+        }
+        public static void LoadList(string pPath)
+        {
+            mHelpForm.LoadListFromPath(pPath);
+        }
+        public static void SelectSymbols(System.Collections.Generic.List<int> pCodes)
+        {
+            mHelpForm.LoadListFromCodes(pCodes);
         }
         public static bool IsVisible
         {

@@ -461,7 +461,6 @@ namespace App.StockListEditor
 			// toolStripMenuItemSランキング
 			// 
 			this.showInfoPanelMenuItem.Name = "toolStripMenuItemSランキング";
-			this.showInfoPanelMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.W)));
 			this.showInfoPanelMenuItem.Size = new System.Drawing.Size(215, 22);
 			this.showInfoPanelMenuItem.Text = "情報パネルを表示する";
 			this.showInfoPanelMenuItem.Click += new System.EventHandler(this.ToggleInfoPanel);
@@ -729,6 +728,7 @@ namespace App.StockListEditor
 			this.trayRestoreMenuItem.Name = "toolStripMenuItemS元に戻す";
 			this.trayRestoreMenuItem.Size = new System.Drawing.Size(151, 22);
 			this.trayRestoreMenuItem.Text = "元に戻す";
+			this.trayRestoreMenuItem.Click += new System.EventHandler(this.OnTrayRestoreClick);
 			// 
 			// webBrowser1
 			// 
@@ -901,7 +901,7 @@ namespace App.StockListEditor
 			scrollPad = new ScrollPadForm();
 			SplitterHelper.BrowserController = scrollPad;
 
-			webBrowser.Enabled = false;
+			try { webBrowser.Enabled = false; } catch( NotSupportedException ) { }	// Mono's WebBrowser has no Enabled
 			webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(OnDocumentCompleted);
 			webBrowser.Visible = false;
 
@@ -1051,7 +1051,7 @@ namespace App.StockListEditor
 			// イベントの登録
 			rankingGrid.ColumnWidthChanged += new DataGridViewColumnEventHandler(OnColumnWidthChanged);
 
-			foreach( IndicatorList info in App.Charts.AppContext.IndicatorSet.Lists ) {
+			foreach( IndicatorList info in App.Charts.AppContext.IndicatorSet.Formulas ) {
 				ToolStripMenuItem item1 = new ToolStripMenuItem();
 				item1.Name = info.Code;
 				item1.Text = info.DisplayName;
@@ -1221,7 +1221,7 @@ namespace App.StockListEditor
 			webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler( OnDocumentCompleted );
 			webBrowser.Dock = DockStyle.Fill;
 			webBrowser.WebBrowserShortcutsEnabled = false;
-			webBrowser.Enabled = false;
+			try { webBrowser.Enabled = false; } catch( NotSupportedException ) { }	// Mono's WebBrowser has no Enabled
 
 			SplitterHelper.RestoreMenuStates();
 		}
@@ -1273,6 +1273,23 @@ namespace App.StockListEditor
 		}
 
 		/// <summary>
+		/// Mono's WebBrowser loads nothing and raises no DocumentCompleted, so there the handler
+		/// runs once the message loop is back, as the event would.
+		/// </summary>
+		private void CompleteDocumentOnMono( string path )
+		{
+			if( Type.GetType( "Mono.Runtime" ) == null ) return;
+			System.Windows.Forms.Timer once = new System.Windows.Forms.Timer();
+			once.Interval = 1;
+			once.Tick += delegate {
+				once.Stop();
+				once.Dispose();
+				OnDocumentCompleted( webBrowser, new WebBrowserDocumentCompletedEventArgs( new Uri( System.IO.Path.GetFullPath( path ) ) ) );
+			};
+			once.Start();
+		}
+
+		/// <summary>
 		/// Communication may start only when both a board and a non-empty list exist. Practice is
 		/// only ever enabled here, never disabled.
 		/// </summary>
@@ -1295,7 +1312,19 @@ namespace App.StockListEditor
 			BoardPlayer.FlushAndStop();
 		}
 
+		/// <summary>
+		/// A minimised window leaves the taskbar for the tray icon (OnNotifyIconDoubleClick brings
+		/// it back).
+		/// </summary>
 		private void OnFormSizeChanged( object sender, EventArgs e ) {
+			if( WindowState == FormWindowState.Minimized ) {
+				ShowInTaskbar = false;
+				notifyIcon.Visible = true;
+			}
+		}
+
+		private void OnTrayRestoreClick( object sender, EventArgs e ) {
+			OnNotifyIconDoubleClick( sender, null );
 		}
 
 		/// <summary>
@@ -1341,6 +1370,7 @@ namespace App.StockListEditor
 					AppState.LastFilePath = wbw.Message;
 					AppState.IsPaused = true;
 					webBrowser.Navigate( wbw.Message );
+					CompleteDocumentOnMono( wbw.Message );
 					openBoardMenuItem.Enabled = false;
 					closeBoardMenuItem.Enabled = true;
 					NavigatorForm we1 = (NavigatorForm) sender;
@@ -1360,7 +1390,9 @@ namespace App.StockListEditor
 						if( opnfd.ShowDialog() == DialogResult.OK ) {
 							AppState.LastFilePath = opnfd.FileName;
 							AppState.IsPaused = true;
+							SettingsWriter.Options.LastBoardFile = opnfd.FileName;
 							webBrowser.Navigate( opnfd.FileName );
+							CompleteDocumentOnMono( opnfd.FileName );
 							openBoardMenuItem.Enabled = false;
 							closeBoardMenuItem.Enabled = true;
 						}
@@ -1396,7 +1428,7 @@ namespace App.StockListEditor
 			webBrowser.Visible = false;
 			webBrowser.WebBrowserShortcutsEnabled = false;
 			SplitterHelper.WebBrowser = webBrowser;
-			webBrowser.Enabled = false;
+			try { webBrowser.Enabled = false; } catch( NotSupportedException ) { }	// Mono's WebBrowser has no Enabled
 
 			openBoardMenuItem.Enabled = true;
 			closeBoardMenuItem.Enabled = false;
@@ -1764,7 +1796,7 @@ namespace App.StockListEditor
 					OnOpenExcelClick( this, new EventArgs() );
 				} else if( e.KeyCode == Keys.E ) {
 					OnEditListClick( this, new EventArgs() );
-				} else if( e.KeyCode == Keys.D )
+				} else if( e.KeyCode == Keys.D && startCommMenuItem.Enabled )
 				{
 					StartRssCommunication( this, new EventArgs() );
 				} else if( e.KeyCode == Keys.Next ) {
@@ -2170,7 +2202,7 @@ namespace App.StockListEditor
 
 				BarRecord df1 = bdh.NextItem;
 				if( df1 != null ) {
-					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetIndicators();
+					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 					int h1 = SheetOutput.FixedColumnCount;
 					foreach( Indicator df3 in df2 ) {
 						double ds2 = df1.GetIndicatorValue( df3 );
@@ -2212,7 +2244,7 @@ namespace App.StockListEditor
 
 				BarRecord df1 = bdh.NextItem;
 				if( df1 != null ) {
-					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetIndicators();
+					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 					int h1 = SheetOutput.FixedColumnCount;
 					foreach( Indicator df3 in df2 ) {
 						double ds2 = df1.GetIndicatorValue( df3 );
@@ -2254,7 +2286,7 @@ namespace App.StockListEditor
 
 				BarRecord df1 = bdh.NextItem;
 				if( df1 != null ) {
-					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetIndicators();
+					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 					int h1 = SheetOutput.FixedColumnCount;
 					foreach( Indicator df3 in df2 ) {
 						double ds2 = df1.GetIndicatorValue( df3 );
@@ -2296,7 +2328,7 @@ namespace App.StockListEditor
 
 				BarRecord df1 = bdh.NextItem;
 				if( df1 != null ) {
-					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetIndicators();
+					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 					int h1 = SheetOutput.FixedColumnCount;
 					foreach( Indicator df3 in df2 ) {
 						double ds2 = df1.GetIndicatorValue( df3 );
@@ -2338,7 +2370,7 @@ namespace App.StockListEditor
 
 				BarRecord df1 = bdh.NextItem;
 				if( df1 != null ) {
-					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetIndicators();
+					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 					int h1 = SheetOutput.FixedColumnCount;
 					foreach( Indicator df3 in df2 ) {
 						double ds2 = df1.GetIndicatorValue( df3 );
@@ -2380,7 +2412,7 @@ namespace App.StockListEditor
 
 				BarRecord df1 = bdh.NextItem;
 				if( df1 != null ) {
-					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetIndicators();
+					Indicator[] df2 = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 					int h1 = SheetOutput.FixedColumnCount;
 					foreach( Indicator df3 in df2 ) {
 						double ds2 = df1.GetIndicatorValue( df3 );
@@ -2568,6 +2600,17 @@ namespace App.StockListEditor
 
 		private void OnValueDecreased( object sender, RateEventArgs e ) {
 			BoardPlayer.RestartAt( e.Rate );
+		}
+
+		/// <summary>
+		/// The practice bar's play/pause picture: play resumes the replay, pause holds it.
+		/// </summary>
+		private void OnPlayStateChanged( object sender, FlagEventArgs e ) {
+			if( e.Start ) {
+				BoardPlayer.ResumeSession();
+			} else {
+				BoardPlayer.PauseSession();
+			}
 		}
 
 		private void OnSpeedChanged( object sender, ValueEventArgs e ) {

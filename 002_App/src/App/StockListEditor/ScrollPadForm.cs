@@ -64,6 +64,11 @@ namespace App.StockListEditor
             BoardPlayer.ScrollHorizontal( false );
         }
 
+        private void ButtonDown_Click( object sender, EventArgs e )
+        {
+            BoardPlayer.ScrollHorizontal( true );
+        }
+
         private void ButtonLeft_Click( object sender, EventArgs e )
         {
             BoardPlayer.ScrollVertical( false );

@@ -534,6 +534,7 @@ namespace App.StockListEditor
             {
                 if (dialog.ShowDialog () == DialogResult.OK)
                 {
+                    SettingsWriter.Options.PathBrList = dialog.FileName;
                     LoadListFromPath (dialog.FileName);
                 }
             }
