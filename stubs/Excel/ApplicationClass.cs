@@ -13,7 +13,7 @@ namespace Excel {
         private readonly WorkbooksClass workbooks;
 
         public ApplicationClass() {
-            workbooks = new WorkbooksClass(this);
+            workbooks = new WorkbooksClass();
             ScreenUpdating = true;
             DisplayFormulaBar = true;
         }
@@ -37,11 +37,9 @@ namespace Excel {
     }
 
     public class WorkbooksClass : ComObject, Workbooks {
-        private readonly ApplicationClass application;
         internal readonly List<WorkbookClass> Books = new List<WorkbookClass>();
 
-        internal WorkbooksClass(ApplicationClass application) {
-            this.application = application;
+        internal WorkbooksClass() : base(0) {
         }
 
         public int Count {
@@ -49,7 +47,7 @@ namespace Excel {
         }
 
         public Workbook Open(string Filename) {
-            WorkbookClass book = new WorkbookClass(application, Filename);
+            WorkbookClass book = new WorkbookClass(Filename);
             Books.Add(book);
             return book;
         }
@@ -67,7 +65,6 @@ namespace Excel {
         internal readonly DataFormatter Formatter = new DataFormatter();
         internal readonly List<WorksheetClass> Sheets = new List<WorksheetClass>();
         private readonly string path;
-        private readonly ApplicationClass application;
         private readonly SheetsClass worksheets;
         private readonly WindowsClass windows;
         // Fill styles made by SetFill, by (original style, colour index), and the original of each.
@@ -75,21 +72,16 @@ namespace Excel {
         private readonly Dictionary<short, ICellStyle> origins = new Dictionary<short, ICellStyle>();
         private volatile bool saved = true;
 
-        internal WorkbookClass(ApplicationClass application, string path) {
+        internal WorkbookClass(string path) {
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                 Book = new HSSFWorkbook(stream);
             }
             this.path = path;
-            this.application = application;
             for (int i = 0; i < Book.NumberOfSheets; i++) {
                 Sheets.Add(new WorksheetClass(this, Book.GetSheetAt(i)));
             }
             worksheets = new SheetsClass(this);
             windows = new WindowsClass(new WindowClass(this));
-        }
-
-        public Application Application {
-            get { return application.AddRef<Application>(); }
         }
 
         public Sheets Worksheets {
@@ -156,12 +148,8 @@ namespace Excel {
     public class SheetsClass : ComObject, Sheets {
         private readonly WorkbookClass book;
 
-        internal SheetsClass(WorkbookClass book) {
+        internal SheetsClass(WorkbookClass book) : base(0) {
             this.book = book;
-        }
-
-        public int Count {
-            get { return book.Sheets.Count; }
         }
 
         public object this[object Index] {
@@ -171,7 +159,7 @@ namespace Excel {
                     return book.Sheets[Convert.ToInt32(Index) - 1].AddRef<Worksheet>();
                 }
                 foreach (WorksheetClass sheet in book.Sheets) {
-                    if (string.Equals(sheet.Name, name, StringComparison.OrdinalIgnoreCase)) {
+                    if (string.Equals(sheet.Sheet.SheetName, name, StringComparison.OrdinalIgnoreCase)) {
                         return sheet.AddRef<Worksheet>();
                     }
                 }
@@ -183,12 +171,8 @@ namespace Excel {
     public class WindowsClass : ComObject, Windows {
         private readonly List<WindowClass> list = new List<WindowClass>();
 
-        internal WindowsClass(WindowClass window) {
+        internal WindowsClass(WindowClass window) : base(0) {
             list.Add(window);
-        }
-
-        public int Count {
-            get { return list.Count; }
         }
 
         public Window this[object Index] {
@@ -206,7 +190,7 @@ namespace Excel {
         private int scrollRow;
         private int scrollColumn;
 
-        internal WindowClass(WorkbookClass book) {
+        internal WindowClass(WorkbookClass book) : base(0) {
             this.book = book;
             ISheet sheet = Sheet.Sheet;
             SCLRecord scale = ((HSSFSheet)sheet).Sheet.FindFirstRecordBySid(SCLRecord.sid) as SCLRecord;

@@ -17,13 +17,9 @@ namespace Excel {
         internal readonly WorkbookClass Book;
         internal readonly ISheet Sheet;
 
-        internal WorksheetClass(WorkbookClass book, ISheet sheet) {
+        internal WorksheetClass(WorkbookClass book, ISheet sheet) : base(0) {
             Book = book;
             Sheet = sheet;
-        }
-
-        public string Name {
-            get { return Sheet.SheetName; }
         }
 
         public Range Cells {
