@@ -15,11 +15,11 @@ namespace Modes
     /// </summary>
     public class WatchItem
     {
-        public string name;
-        public string code;
-        public int order;
-        public string market;
-        public string kind;
+        public string name; // 銘柄名称（.elf の 2 列目）
+        public string code; // 銘柄コード（.elf の 1 列目、DDE のトピック）
+        public int order; // 銘柄コードの数値
+        public string market; // 市場名称（.elf の 3 列目）
+        public string kind; // 種別（.elf の 4 列目）
         public string memo;
         public Token definition;
         public Group source;

@@ -13,5 +13,13 @@ namespace App.Core
         public static bool IsPracticeMode = false;
         public static bool IsFinished = false;
         public static bool IsPaused = false;
+        /// <summary>ボードで通信または練習を開始したか（ボードを閉じると戻る）</summary>
+        public static bool IsBoardRunning = false;
+
+        /// <summary>ボードを閉じたときに、ボードの状態を初期値に戻す</summary>
+        public static void ResetBoard()
+        {
+            IsBoardRunning = false;
+        }
     }
 }

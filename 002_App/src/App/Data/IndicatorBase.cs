@@ -8,7 +8,7 @@ namespace App.Data
 	/// <summary>
 	/// IndicatorBase の概要の説明です。
 	/// </summary>
-	internal abstract class IndicatorBase : IDisposable
+	internal abstract partial class IndicatorBase : IDisposable
 	{
 		public const int TableBytes		= 44;
 		public const int Slot0Offset	= 4;

@@ -2,7 +2,7 @@ namespace App.Data
 {
 	using System;
 
-	internal abstract class Instrument
+	internal abstract partial class Instrument
 	{
 		protected string name;
 		protected int code;

@@ -180,7 +180,7 @@ namespace App.Data
 			foreach( WatchItem merg in WatchList.Items )
 			{
 				intMarket = merg.order;	//	市場コードが入る
-				boardkind = new InstrumentInfo ( merg.market, merg.order, merg.source, this );
+				boardkind = new InstrumentInfo ( merg.name, merg.order, merg.source, this );
 
 				// Existing market entries are updated in place so other holders of the same entry
 				// object see the new name, market and kind.

@@ -76,7 +76,7 @@ namespace App.Grid {
             }
 
 			//オシレーター対応
-			Indicator[] oss = App.Charts.AppContext.IndicatorSet.aqv();
+			Indicator[] oss = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
 						// Oscillator columns are appended after the 11 fixed ones in IndicatorSet
 						// order.
 						int cnt = FixedColumnCount;
@@ -313,8 +313,8 @@ namespace App.Grid {
                 int curPos = 0;
 				foreach (WatchItem v in WatchList.Items) {
 					grid[0, curPos].Value = curPos + 1;
-					grid[1, curPos].Value = v.name;
-					grid[2, curPos].Value = v.market;
+					grid[1, curPos].Value = v.code;
+					grid[2, curPos].Value = v.name;
 					grid.Rows[curPos].Height = size.Height;
 					++curPos;
 				}

@@ -139,6 +139,54 @@ namespace App.Import {
         }
         private static void OnWorkbookEvent(Excel.Workbook book) {
         }
+        /// <summary>
+        /// Opens the board workbook that the browser was sent to, keeps its Excel objects, unprotects
+        /// the Main sheet, reads the Config sheet (LoadSettings) and lays the chart panels over the
+        /// cells it names. Returns false when the book or its settings cannot be read; hasItems
+        /// tells whether a stock list is loaded.
+        /// </summary>
+        public static bool LoadWorkbook(string path, out bool hasItems, System.Windows.Forms.WebBrowser webBrowser) {
+            hasItems = false;
+            browser = webBrowser;
+            try {
+                excelApp = new Excel.ApplicationClass();
+                workbooks = ((Excel._Application)excelApp).Workbooks;
+                workbook = workbooks.Open(path);
+                bookName = System.IO.Path.GetFileName(path);
+                sheets = ((Excel._Workbook)workbook).Worksheets;
+                boardSheet = (Excel._Worksheet)sheets[AppSettings.SheetMain];
+                settingsSheet = (Excel._Worksheet)sheets[AppSettings.SheetConfig];
+                boardCells = boardSheet.Cells;
+                settingsCells = settingsSheet.Cells;
+                windows = ((Excel._Workbook)workbook).Windows;
+                window = windows[1];
+                boardSheet.Unprotect("123");
+            } catch (System.Exception ex) {
+                Log2.LogException("Excelボードを開けませんでした : " + path, ex);
+                return false;
+            }
+            // ボードの表示に合わせる（CloseBoard で元に戻す）
+            displayFormulaBar = ((Excel._Application)excelApp).DisplayFormulaBar;
+            displayWorkbookTabs = window.DisplayWorkbookTabs;
+            displayHeadings = window.DisplayHeadings;
+            ((Excel._Application)excelApp).DisplayFormulaBar = false;
+            window.DisplayWorkbookTabs = false;
+            window.DisplayHeadings = false;
+            window.DisplayHorizontalScrollBar = false;
+            window.DisplayVerticalScrollBar = false;
+            using (System.Drawing.Graphics graphics = webBrowser.CreateGraphics()) {
+                window.Width = webBrowser.Width * 72d / graphics.DpiX;
+                window.Height = webBrowser.Height * 72d / graphics.DpiY;
+            }
+            if (!LoadSettings(out hasItems)) {
+                return false;
+            }
+            if (hasItems) {
+                AppContext.StockBook.Refresh();
+                BuildItems();
+            }
+            return true;
+        }
         public static void SaveAllData() {
             if (!saved && items != null) {
                 ScheduleBuilder builder;
@@ -197,11 +245,12 @@ namespace App.Import {
             if (items != null) {
                 foreach (CellOverlay item in items) {
                     SplitterHelper.FirstPanel.Controls.Remove(item);
+                    SplitterHelper.FirstPanel.Controls.Remove(item.IndexLabel);
                     item.ActiveSeries.Dispose();
                     item.Dispose();
                 }
                 items = null;
-                AppContext.StockBook.Clear();
+                AppContext.StockBook.ResetCaches();
             }
             if (excelApp != null) {
                 if (!AppState.IsPracticeMode || workbooks != null && workbooks.Count == 1) {
@@ -409,12 +458,12 @@ namespace App.Import {
             StatusProgress.ProgressBar.Value = 0;
             if (client.Connect()) {
                 excelApp.Application.ScreenUpdating = false;
-                AppContext.StockBook.Load();
+                AppContext.StockBook.Refresh();
                 BuildItems();
                 mainTimer = new System.Windows.Forms.Timer();
                 phaseTimer = null;
                 int offset = 0;
-                int interval = AppContext.BoardReader.GetInitialInterval(out offset, System.DateTime.Now);
+                int interval = AppContext.BoardReader.ComputeNextPhase(out offset, System.DateTime.Now);
                 currentOffset = offset;
                 int index;
                 foreach (CellOverlay item in items) {
@@ -440,7 +489,7 @@ namespace App.Import {
                     paused = false;
                     mainTimer.Start();
                     System.DateTime now = System.DateTime.Now;
-                    StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.GetStatusText();
+                    StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.CurrentPhaseName();
                 } else {
                     foreach (CellOverlay item in items) {
                         item.ActiveSeries.Offset = item.ActiveSeries.NodeLimit - 1;
@@ -473,7 +522,7 @@ namespace App.Import {
         }
         private static void OnLiveTick(object sender, System.EventArgs e) {
             if (!paused) {
-                int interval = AppContext.BoardReader.GetNextInterval(System.DateTime.Now);
+                int interval = AppContext.BoardReader.AdvanceToTime(System.DateTime.Now);
                 bool phaseChange = AppContext.BoardReader.IsPhaseChange;
                 tickCount++;
                 if (interval > -1) {
@@ -501,7 +550,7 @@ namespace App.Import {
                     mainTimer.Interval = interval;
                     if (phaseChange) {
                         System.DateTime now = System.DateTime.Now;
-                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.GetPhaseText() + " (練習モード中)";
+                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.PreviousPhaseName() + " (練習モード中)";
                         phaseTimer = new System.Windows.Forms.Timer();
                         phaseTimer.Interval = 60000;
                         phaseHandler = new System.EventHandler(OnPhaseTimer);
@@ -509,11 +558,11 @@ namespace App.Import {
                         phaseTimer.Start();
                     } else {
                         System.DateTime now = System.DateTime.Now;
-                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.GetStatusText() + " (練習モード中)";
+                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.CurrentPhaseName() + " (練習モード中)";
                     }
                 } else {
                     System.DateTime now = System.DateTime.Now;
-                    StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.GetClosingText();
+                    StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.FinalPhaseName();
                     mainTimer.Stop();
                     if (liveTickHandler != null) {
                         mainTimer.Tick -= liveTickHandler;
@@ -526,7 +575,7 @@ namespace App.Import {
                     closing = true;
                 }
             }
-            if (SettingsWriter.MainConfig.MaxTicks <= tickCount) {
+            if (AppContext.BoardReader.TotalMinutes <= tickCount) {
                 if (client != null) {
                     client.Shutdown();
                 }
@@ -537,7 +586,7 @@ namespace App.Import {
         private static void OnReplayTick(object sender, System.EventArgs e) {
             if (!paused) {
                 System.DateTime current = new System.DateTime((long)(speed * (System.DateTime.Now.Ticks - realStartTicks) + virtualStartTicks));
-                int interval = AppContext.BoardReader.GetNextInterval(current);
+                int interval = AppContext.BoardReader.AdvanceToTime(current);
                 bool phaseChange = AppContext.BoardReader.IsPhaseChange;
                 BarRecord previous;
                 double volume;
@@ -563,7 +612,7 @@ namespace App.Import {
                     }
                     mainTimer.Interval = (int)(interval / speed + 0.5);
                     if (phaseChange) {
-                        StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.GetPhaseText() + " (練習モード中)";
+                        StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.PreviousPhaseName() + " (練習モード中)";
                         phaseTimer = new System.Windows.Forms.Timer();
                         phaseTimer.Interval = (int)(60000d / speed);
                         phaseTimer.Tag = current.Ticks;
@@ -571,10 +620,10 @@ namespace App.Import {
                         phaseTimer.Tick += phaseHandler;
                         phaseTimer.Start();
                     } else {
-                        StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.GetStatusText() + " (練習モード中)";
+                        StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.CurrentPhaseName() + " (練習モード中)";
                     }
                 } else {
-                    StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.GetClosingText() + " (練習モード中)";
+                    StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.FinalPhaseName() + " (練習モード中)";
                     mainTimer.Stop();
                     if (replayTickHandler != null) {
                         mainTimer.Tick -= replayTickHandler;
@@ -596,7 +645,7 @@ namespace App.Import {
                     phaseHandler = null;
                 }
                 phaseTimer = null;
-                StatusProgress.StatusText = AppContext.BoardReader.GetStatusText();
+                StatusProgress.StatusText = AppContext.BoardReader.CurrentPhaseName();
                 return;
             }
             mainTimer.Stop();
@@ -633,7 +682,7 @@ namespace App.Import {
             long now = System.DateTime.Now.Ticks;
             System.DateTime current = new System.DateTime((long)(speed * (now - realStartTicks) + virtualStartTicks));
             long currentTicks = current.Ticks;
-            int interval = AppContext.BoardReader.GetNextInterval(current);
+            int interval = AppContext.BoardReader.AdvanceToTime(current);
             long tagTicks;
             int remaining;
             if (phaseTimer != null) {
@@ -659,14 +708,14 @@ namespace App.Import {
             }
             pauseTime = System.DateTime.Now;
             System.DateTime current = new System.DateTime((long)(speed * (pauseTime.Ticks - realStartTicks) + virtualStartTicks));
-            pausedInterval = AppContext.BoardReader.GetNextInterval(current);
+            pausedInterval = AppContext.BoardReader.AdvanceToTime(current);
             SplitterHelper.NavigatorForm.ResetPractice();
         }
         public static void ResumeSession() {
             long pausedTicks = pauseTime.Ticks;
             System.DateTime current = new System.DateTime((long)(speed * (pausedTicks - realStartTicks) + virtualStartTicks));
             long currentTicks = current.Ticks;
-            int interval = AppContext.BoardReader.GetNextInterval(current);
+            int interval = AppContext.BoardReader.AdvanceToTime(current);
             mainTimer.Interval = (int)(interval / speed + 0.5);
             if (phaseTimer != null) {
                 long tagTicks = (long)phaseTimer.Tag;
@@ -701,8 +750,8 @@ namespace App.Import {
             mainTimer.Stop();
             pauseTime = System.DateTime.Now;
             System.DateTime current = new System.DateTime((long)(speed * (pauseTime.Ticks - realStartTicks) + virtualStartTicks));
-            pausedInterval = AppContext.BoardReader.GetNextInterval(current);
-            StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.GetStatusText() + " (シーク中)";
+            pausedInterval = AppContext.BoardReader.AdvanceToTime(current);
+            StatusProgress.StatusText = current.ToString() + AppContext.BoardReader.CurrentPhaseName() + " (シーク中)";
             seekCallback = new SeekCallback(ApplySeek);
         }
         public static System.DateTime GetTimeAt(double position) {
@@ -718,7 +767,7 @@ namespace App.Import {
         private static void ApplySeek(System.DateTime time) {
             virtualStartTicks = time.Ticks;
             realStartTicks = System.DateTime.Now.Ticks;
-            int interval = AppContext.BoardReader.GetNextInterval(time);
+            int interval = AppContext.BoardReader.AdvanceToTime(time);
             mainTimer.Interval = (int)(interval / speed + 0.5);
             paused = false;
             foreach (CellOverlay item in items) {
@@ -726,7 +775,7 @@ namespace App.Import {
                 item.SetRedraw(false);
             }
             mainTimer.Start();
-            StatusProgress.StatusText = time.ToString() + AppContext.BoardReader.GetStatusText() + " (練習モード中)";
+            StatusProgress.StatusText = time.ToString() + AppContext.BoardReader.CurrentPhaseName() + " (練習モード中)";
             SplitterHelper.NavigatorForm.SetPracticePaused(true);
             SplitterHelper.NavigatorForm.SetPracticeDate(time);
         }
@@ -742,7 +791,7 @@ namespace App.Import {
             foreach (CellOverlay item in items) {
                 item.ResetSeries();
             }
-            AppContext.StockBook.Load(session.GetSessionDate());
+            AppContext.StockBook.RefreshAt(session.GetSessionDate());
             session.SetPaused(true);
             int index;
             System.DateTime start = session.RestartAndGetDate();
@@ -756,7 +805,7 @@ namespace App.Import {
             SplitterHelper.MainForm.Refresh();
             SplitterHelper.MainForm.ResumeLayout(true);
             int offset = 0;
-            int interval = AppContext.BoardReader.GetInitialInterval(out offset, start);
+            int interval = AppContext.BoardReader.ComputeNextPhase(out offset, start);
             currentOffset = offset;
             StatusProgress.ProgressBar.Maximum = items.Length;
             StatusProgress.ProgressBar.Value = 0;
@@ -805,7 +854,7 @@ namespace App.Import {
             SplitterHelper.MainForm.ResumeLayout(true);
             StatusProgress.ProgressBar.Value = 0;
             excelApp.Application.ScreenUpdating = false;
-            AppContext.StockBook.Load(session.GetSessionDate());
+            AppContext.StockBook.RefreshAt(session.GetSessionDate());
             BuildItems();
             client = session;
             ClockHelper.SetTimerResolution(ClockHelper.GetTimerResolution(), 1);
@@ -831,7 +880,7 @@ namespace App.Import {
             mainTimer = new System.Windows.Forms.Timer();
             phaseTimer = null;
             int offset = 0;
-            int interval = AppContext.BoardReader.GetInitialInterval(out offset, start);
+            int interval = AppContext.BoardReader.ComputeNextPhase(out offset, start);
             currentOffset = offset;
             int index;
             foreach (CellOverlay item in items) {
@@ -853,7 +902,7 @@ namespace App.Import {
                 mainTimer.Tick += replayTickHandler;
                 paused = false;
                 mainTimer.Start();
-                StatusProgress.StatusText = start.ToString() + AppContext.BoardReader.GetStatusText() + " (練習モード中)";
+                StatusProgress.StatusText = start.ToString() + AppContext.BoardReader.CurrentPhaseName() + " (練習モード中)";
             } else {
                 foreach (CellOverlay item in items) {
                     item.ActiveSeries.Offset = item.ActiveSeries.NodeLimit - 1;
@@ -1087,13 +1136,21 @@ namespace App.Import {
         }
         public static void UpdateLabels() {
             for (int i = 0; i < WatchList.Items.Count; i++) {
-                Instrument instrument = AppContext.StockBook.GetInstrument(i);
+                Instrument instrument = AppContext.StockBook.GetInstrumentAt(i);
                 items[i].LoadBrand(instrument);
                 System.Windows.Forms.Label label = items[i].IndexLabel;
                 label.Text = label.Text + " " + instrument.Name;
             }
         }
         public static void BuildItems() {
+            if (items != null) {
+                // ボードを開いたときのパネルを作り直す
+                foreach (CellOverlay item in items) {
+                    SplitterHelper.FirstPanel.Controls.Remove(item);
+                    SplitterHelper.FirstPanel.Controls.Remove(item.IndexLabel);
+                    item.Dispose();
+                }
+            }
             zoom = (double)ExcelWindowView.Zoom;
             splitRow = window.SplitRow;
             splitColumn = window.SplitColumn;
@@ -1109,7 +1166,7 @@ namespace App.Import {
                 int row = i / gridCols;
                 int col = i % gridCols;
                 items[i] = new CellOverlay(row, col);
-                Instrument instrument = AppContext.StockBook.GetInstrument(i);
+                Instrument instrument = AppContext.StockBook.GetInstrumentAt(i);
                 items[i].LoadBrand(instrument);
                 System.Windows.Forms.Label label = items[i].IndexLabel;
                 label.Text = string.Concat(label.Text, " ", instrument.Name);

@@ -179,6 +179,23 @@ namespace App.Import {
             }
         }
 
+        /// <summary>点滅に使うセルの背景と、点滅後に戻す背景色を取得（セルのない場合は何もしない）</summary>
+        public void InitializeCell() {
+            // ロックする
+            lock(this.syncRoot) {
+                if (this.range != null) {
+                    this.interior = this.range.Interior;
+                    this.baseColorIndex = System.Convert.ToInt32(this.interior.ColorIndex);
+                }
+            }
+        }
+
+        /// <summary>最良気配のセルとして、値の変化で背景色を点滅させる</summary>
+        public void SettingPropertyBackColor() {
+            this.kind = Region.Quote;
+            this.InitializeCell();
+        }
+
         /// <summary>
         /// Releases the COM references to Excel so the range and interior are not held after the
         /// binding is gone.

@@ -120,10 +120,10 @@ namespace App.Import
 				}
 
 				//	今日のログファイルがなければ、銘柄情報のみヘッダを書く
-				bool isExist = File.Exists(App.Core.AppSettings.AppPaths.LogDirectory + @"\" + "marketlog_" + fileDate + ".esb");
+				bool isExist = File.Exists(Path.Combine(App.Core.AppSettings.AppPaths.LogDirectory, "marketlog_" + fileDate + ".esb"));
 
 				
-				using (System.IO.FileStream fs = new System.IO.FileStream(App.Core.AppSettings.AppPaths.LogDirectory + @"\" + "marketlog_" + fileDate + ".esb", FileMode.Append, FileAccess.Write))
+				using (System.IO.FileStream fs = new System.IO.FileStream(Path.Combine(App.Core.AppSettings.AppPaths.LogDirectory, "marketlog_" + fileDate + ".esb"), FileMode.Append, FileAccess.Write))
 				using (System.IO.BinaryWriter sw = new System.IO.BinaryWriter(fs))
 				{
 					if( !isExist )
@@ -143,8 +143,8 @@ namespace App.Import
 						if(market.Raw.Length > 255)
 						{
 							Log2.LogMessage(string.Format("データオーバー{0} {1}",
-								SettingsWriter.RssDefinition.epn[market.Rgb],
-								System.Text.Encoding.Default.GetString(market.Raw)));
+								SettingsWriter.RssDefinition.Codes[market.Rgb],
+								System.Text.Encoding.GetEncoding(932).GetString(market.Raw)));
 							continue;
 						}
 						

@@ -27,14 +27,14 @@ namespace App.Import
         DdeClient output_table; //データベースに出力するテーブル
         Dictionary<string, CellBinding> cell_dicitnary; //シートのセルの操作用のディクショナリ
         #region  データベースにセット可能な値
-        public double PreviousPrice;
-        public double Volume;
-        public double CurrentPrice;
-        public double HighPrice;
-        public double LowPrice;
-        public double OpenPrice;
-        public double VwapPrice;
-        public double LastTrade;
+        public double Volume; //出来高（累計）
+        public double OpenPrice; //始値
+        public double CurrentPrice; //現在値
+        public double HighPrice; //高値
+        public double LowPrice; //安値
+        public double BidPrice; //最良買気配値
+        public double AskPrice; //最良売気配値
+        public double VwapPrice; //出来高加重平均
         #endregion
         private double last_prev_price; //前日終値
         public object[,] CellValues;
@@ -158,7 +158,7 @@ namespace App.Import
         /// </summary>
         public void SetPreviousClose(double p)
         {
-            before_st.Renderer.previous_close = p;
+            before_st.Renderer.Baseline = p;
             this.last_prev_price = p;
         }
 
@@ -230,9 +230,9 @@ namespace App.Import
                         ego.Series.latest_time = ego.Series.current_time;
                     }
                     ego.Series.is_update = true;
-                    // The change passed is measured against the last trade price seen. This only
-                    // works because PreviousPrice is set at the end of each call.
-                    ego.Append(this.CurrentPrice, this.CurrentPrice, price - this.PreviousPrice, v, (t.Ticks / 1000000) * (1000000));
+                    // The change passed is measured against the last cumulative volume seen. This only
+                    // works because Volume is set at the end of each call.
+                    ego.Append(this.CurrentPrice, this.CurrentPrice, price - this.Volume, v, (t.Ticks / 1000000) * (1000000));
                     update_cell(true);
                     before_st.SetRedraw(false);
                 }
@@ -243,7 +243,7 @@ namespace App.Import
                     {
                         is_update = true;
                     }
-                    ego.Append(CurrentPrice, price - this.PreviousPrice, v, (t.Ticks / 1000000) * (1000000));
+                    ego.Append(CurrentPrice, price - this.Volume, v, (t.Ticks / 1000000) * (1000000));
                     if (!is_update)
                     {
                         // The close did not move, so the price cell is skipped and only indicators
@@ -251,7 +251,7 @@ namespace App.Import
                         update_cell(false);
                         // old_signal is assigned before the comparison, so the difference is
                         // always zero here and this path never redraws.
-                        int new_old_signal = before_st.Renderer.GetSignal(ego.Volume);
+                        int new_old_signal = before_st.Renderer.ToPixelY(ego.Volume);
                         old_signal = new_old_signal;
                         if (Math.Abs(old_signal - new_old_signal) > 1)
                         {
@@ -266,7 +266,7 @@ namespace App.Import
                 }
             }
             // Must stay last; the deltas above depend on the previous trade.
-            this.PreviousPrice = price;
+            this.Volume = price;
         }
         
         //セットのみ
@@ -274,7 +274,7 @@ namespace App.Import
         {
             // NextItem is used without a null check, unlike in WriteAllIndicators.
             BarRecord gego = before_st.NextItem;
-            Indicator[] ops = App.Charts.AppContext.IndicatorSet.GetIndicators();
+            Indicator[] ops = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
             double val;
             int ct = SheetOutput.FixedColumnCount;
             foreach (Indicator op in ops)
@@ -295,14 +295,14 @@ namespace App.Import
                 SheetOutput.SetCellValueWithColor(t_row, 4, this.CurrentPrice);
             }
 
-            SheetOutput.SetCellValueWithColor(t_row, 9, this.PreviousPrice);
+            SheetOutput.SetCellValueWithColor(t_row, 9, this.Volume);
         }
 
         //セットのみ
         private void update_cell(bool is_price, bool is_price_both)
         {
             BarRecord gego = before_st.NextItem;
-            Indicator[] ops = App.Charts.AppContext.IndicatorSet.GetIndicators();
+            Indicator[] ops = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
             double val;
             int ct = SheetOutput.FixedColumnCount;
             foreach (Indicator op in ops)
@@ -328,10 +328,10 @@ namespace App.Import
             {
                 before_st.PreviousItem.Append(s);
             }
-            // Called with the previous trade price and the new last trade value before LastTrade
+            // Called with the cumulative volume and the new VWAP value before VwapPrice
             // is replaced.
-            SheetOutput.SetVwapAndTurnover(t_row, this.PreviousPrice, s);
-            this.LastTrade = s;
+            SheetOutput.SetVwapAndTurnover(t_row, this.Volume, s);
+            this.VwapPrice = s;
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace App.Import
         }
 
         /// <summary>
-        /// Must keep the same PreviousPrice order as UpdateTrade, or the next delta is measured
+        /// Must keep the same Volume order as UpdateTrade, or the next delta is measured
         /// from the wrong trade.
         /// </summary>
         public void UpdateTradeOnly(double price, double v, DateTime t)
@@ -377,14 +377,14 @@ namespace App.Import
                         ego.Series.latest_time = ego.Series.current_time;
                     }
                     ego.Series.is_update = true;
-                    ego.Append(this.CurrentPrice, this.CurrentPrice, price - this.PreviousPrice, v, (t.Ticks / 1000000) * (1000000));
+                    ego.Append(this.CurrentPrice, this.CurrentPrice, price - this.Volume, v, (t.Ticks / 1000000) * (1000000));
                 }
                 else
                 {
-                    ego.Append(CurrentPrice, price - this.PreviousPrice, v, (t.Ticks / 1000000) * (1000000));
+                    ego.Append(CurrentPrice, price - this.Volume, v, (t.Ticks / 1000000) * (1000000));
                 }
             }
-            this.PreviousPrice = price;
+            this.Volume = price;
         }
 
         public void UpdateValueOnly(double p)
@@ -393,7 +393,7 @@ namespace App.Import
             {
                 before_st.PreviousItem.Append(p);
             }
-            this.LastTrade = p;
+            this.VwapPrice = p;
         }
 
         /// <summary>
@@ -405,7 +405,7 @@ namespace App.Import
             BarRecord gego = before_st.NextItem;
             if (gego != null)
             {
-                Indicator[] ops = App.Charts.AppContext.IndicatorSet.GetIndicators();
+                Indicator[] ops = App.Charts.AppContext.IndicatorSet.GetDisplayColumns();
                 double val;
                 int ct = SheetOutput.FixedColumnCount;
                 foreach (Indicator op in ops)
@@ -416,11 +416,11 @@ namespace App.Import
             }
             SheetOutput.SetCellValueWithColor(t_row, 3, this.ChangePercent);
             SheetOutput.SetCellValueWithColor(t_row, 4, this.CurrentPrice);
-            SheetOutput.SetCellValueWithColor(t_row, 5, this.Volume);
+            SheetOutput.SetCellValueWithColor(t_row, 5, this.OpenPrice);
             SheetOutput.SetCellValueWithColor(t_row, 6, this.HighPrice);
             SheetOutput.SetCellValueWithColor(t_row, 7, this.LowPrice);
-            SheetOutput.SetCellValueWithColor(t_row, 9, this.PreviousPrice);
-            SheetOutput.SetVwapAndTurnover(t_row, this.PreviousPrice, this.LastTrade);
+            SheetOutput.SetCellValueWithColor(t_row, 9, this.Volume);
+            SheetOutput.SetVwapAndTurnover(t_row, this.Volume, this.VwapPrice);
             before_st.SetRedraw(false);
         }
 
@@ -754,12 +754,12 @@ namespace App.Import
                 {
                     // Name cells are written once here and are left out of the map, so the feed
                     // never overwrites them.
-                    contact.CellRange.Value = st.market;
+                    contact.CellRange.Value = st.name;
                     b = false;
                 }
                 else if (string.Equals(vii.Tag, "市場名称"))//market_name
                 {
-                    contact.CellRange.Value = st.memo;
+                    contact.CellRange.Value = st.market;
                     b = false;
                 }
                 if (b)

@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Threading;
 using App.Charts;
+using AppContext = App.Charts.AppContext;
 using App.Core;
 using App.Data;
 using App.StockListEditor;
@@ -102,7 +103,8 @@ namespace App.Import
                     while (fs.Position < fs.Length)
                     {
                         // Each record is a 4-byte packed time, a 2-byte board number, a 3-byte
-                        // big-endian local time, a 1-byte length and that many quote bytes.
+                        // big-endian item index (CellBinding.sourceId), a 1-byte length and that
+                        // many quote bytes.
                         loop_num = br.ReadInt32();
                         ushort number = br.ReadUInt16();
 
@@ -152,6 +154,11 @@ namespace App.Import
             }
 
             orders = replayed;
+            lock (index_sync)
+            {
+                // GetTimeAtFraction may be called before run starts.
+                this.records = orders.Count;
+            }
             // シミュレーション開始日時更新
             if (this.orders.Count > 0)
             {
@@ -211,6 +218,21 @@ namespace App.Import
             }
 
             BoardPlayer.Paused = true;
+        }
+
+        // シミュレーションスレッドの終了を待つ（cancel を立ててから呼ぶ）
+        private void stop_replay_thread()
+        {
+            if (replay_thread != null)
+            {
+                // The loop checks cancel at least once a second; a thread stuck in an Invoke
+                // to the UI thread (which is the caller here) is aborted.
+                if (!replay_thread.Join(3000))
+                {
+                    replay_thread.Abort();
+                }
+                replay_thread = null;
+            }
         }
 
         // 開始日時を返す
@@ -394,7 +416,7 @@ namespace App.Import
             int show_time = 0;
 
             // 書き込み待ちがなくなるまで待つ
-            while (dispatcher.PendingCount != 0)
+            while (dispatcher.Count != 0)
             {
                 Thread.Sleep(200);
             }
@@ -453,18 +475,20 @@ namespace App.Import
                             tra.PreviousItem.IsEnabled = true;
                         }
 
-                        tra.ActiveSeries.CurrentIndex += 1;
+                        tra.ActiveSeries.Offset += 1;
                         // candle row setting
-                        tra.PreviousItem = tra.ActiveSeries.GetBar(tra.ActiveSeries.CurrentIndex);
-                        tra.NextItem = tra.DisplaySeries.GetBar(tra.DisplaySeries.CurrentIndex);
+                        tra.PreviousItem = tra.ActiveSeries.GetOrCreateLevel(tra.ActiveSeries.Offset);
+                        tra.NextItem = tra.DisplaySeries.GetOrCreateLevel(tra.DisplaySeries.Offset);
                         tra.PreviousItem.IsEnabled = false;
                     }
                 }
 
                 exist = false;
                 // 板情報番号・シンボルテーブルに登録されているか調べる
+                // (an item outside the table is logged with index 0xFFFFFF and is skipped)
                 if ((numbertomarket.ContainsKey(record.Index) == true)
-                  && (groups.ContainsKey(numbertomarket[record.Index])))
+                  && (groups.ContainsKey(numbertomarket[record.Index]))
+                  && record.Rgb < SettingsWriter.RssDefinition.Codes.Length)
                 {
                     exchange_set = groups[numbertomarket[record.Index]];
 
@@ -483,7 +507,7 @@ namespace App.Import
                 {
                     try
                     {
-                        string decoded = Encoding.Default.GetString(message);
+                        string decoded = Encoding.GetEncoding(932).GetString(message);
                         // Strips trailing NUL padding from the fixed-width quote field.
                         text = decoded.TrimEnd(new char[1]);
                     }
@@ -502,15 +526,15 @@ namespace App.Import
                         case Region.Volume:
                             {
                                 price = 0;
-                                // While IsReady is false a rising last price is recorded as a
-                                // trade, signed -1 when the current price is below VWAP.
+                                // While IsReady is false a rising cumulative volume is recorded as a
+                                // trade, signed -1 when the current price is below the best ask.
                                 if (!symbol_set.config.IsReady)
                                 {
                                     if (double.TryParse(text, out price)
-                                        && price > symbol_set.config.PreviousPrice)
+                                        && price > symbol_set.config.Volume)
                                     {
                                         double sign = symbol_set.config.CurrentPrice
-                                                    < symbol_set.config.VwapPrice
+                                                    < symbol_set.config.AskPrice
                                                     ? -1
                                                     : 1;
                                         symbol_set.config.UpdateTradeOnly(price,
@@ -525,9 +549,9 @@ namespace App.Import
                                 else
                                 {
                                     if (double.TryParse(text, out price)
-                                        && price > symbol_set.config.PreviousPrice)
+                                        && price > symbol_set.config.Volume)
                                     {
-                                        symbol_set.config.PreviousPrice = price;
+                                        symbol_set.config.Volume = price;
                                         //表示価格を変える
                                         double temp_price = price / symbol_set.config.ShareUnit;
                                         text = temp_price.ToString();
@@ -574,28 +598,28 @@ namespace App.Import
                             price = 0;
                             if (double.TryParse(text, out price) && price > 0)
                             {
-                                // The upper-limit side tracks OpenPrice and reports a lower quote
-                                // as current price; the other side tracks VwapPrice and reports a
+                                // The upper-limit side tracks BidPrice and reports a lower quote
+                                // as current price; the other side tracks AskPrice and reports a
                                 // higher one.
                                 if (symbol_set.usesUpperLimit)
                                 {
-                                    if (AppContext.BoardReader.UseQuotePrice
-                                        && symbol_set.config.OpenPrice > price)
+                                    if (AppContext.BoardReader.IsIntermediatePhase
+                                        && symbol_set.config.BidPrice > price)
                                     {
                                         symbol_set.config.CurrentPrice = price;
                                         symbol_set.config.UpdateTimeOnly(time);
                                     }
-                                    symbol_set.config.OpenPrice = price;
+                                    symbol_set.config.BidPrice = price;
                                 }
                                 else
                                 {
-                                    if (AppContext.BoardReader.UseQuotePrice
-                                        && symbol_set.config.VwapPrice < price)
+                                    if (AppContext.BoardReader.IsIntermediatePhase
+                                        && symbol_set.config.AskPrice < price)
                                     {
                                         symbol_set.config.CurrentPrice = price;
                                         symbol_set.config.UpdateTimeOnly(time);
                                     }
-                                    symbol_set.config.VwapPrice = price;
+                                    symbol_set.config.AskPrice = price;
                                 }
                             }
                             break;
@@ -644,8 +668,8 @@ namespace App.Import
                                     price = 0;
                                     if (double.TryParse(text, out price) && price > 0)
                                     {
-                                        symbol_set.config.Volume = price;
-                                        // Volume, share unit and previous close are taken once,
+                                        symbol_set.config.OpenPrice = price;
+                                        // Open price, share unit and previous close are taken once,
                                         // after which the cell is treated as plain text.
                                         symbol_set.kind = Region.Text;
                                     }
@@ -793,11 +817,12 @@ namespace App.Import
 
                 if (is_seek_requested())
                 {
+                    // set_board waits for the UI thread (StatusProgress and InvokeSeek use
+                    // Invoke), and the UI thread takes index_sync in GetTimeAt, SetPaused and
+                    // RequestSeek: holding the lock here would deadlock them, so it runs outside.
+                    this.set_board();
                     lock (index_sync)
                     {
-                        // Runs under the lock so the index and clock bases cannot change while the
-                        // board is rebuilt.
-                        this.set_board();
                         now_time = time_calc();
                         forced_positioning = false;
                     }
@@ -840,7 +865,8 @@ namespace App.Import
                 int board_no = now.Index;
 
                 if (numbertomarket.ContainsKey(board_no)
-                    && groups.ContainsKey(numbertomarket[board_no]))
+                    && groups.ContainsKey(numbertomarket[board_no])
+                    && now.Rgb < SettingsWriter.RssDefinition.Codes.Length)
                 {
                     QuoteSheet esymbol = groups[numbertomarket[board_no]];
                     string symbol_id;

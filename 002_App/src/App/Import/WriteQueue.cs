@@ -94,6 +94,14 @@ namespace App.Import {
             }
         }
 
+        /// <summary>反映待ちのデータをすべて捨てる</summary>
+        public void Clear() {
+            // ロックする
+            lock(syncRoot) {
+                this.queue.Clear();
+            }
+        }
+
         /// <summary>停止フラグを設定する</summary>
         public void SetStopping(bool value) {
             // ロックする
@@ -193,7 +201,7 @@ namespace App.Import {
                     // Data arrives as a fixed-size buffer padded with NUL characters, which are
                     // trimmed before parsing. A decode failure skips the whole request, including
                     // the cell write.
-                    text = System.Text.Encoding.Default.GetString(data).TrimEnd('\0');
+                    text = System.Text.Encoding.GetEncoding(932).GetString(data).TrimEnd('\0');
                 } catch {
                     decoded = false;
                 }
@@ -203,11 +211,11 @@ namespace App.Import {
                     switch (binding.kind) {
                     case Region.Volume:
                         value = 0;
-                        // The first trade value after IsReady only seeds PreviousPrice. No depth
+                        // The first trade value after IsReady only seeds Volume. No depth
                         // row is shifted and no trade is recorded for it.
                         if (binding.config.IsReady) {
-                            if (double.TryParse(text, out value) && value > binding.config.PreviousPrice) {
-                                binding.config.PreviousPrice = value;
+                            if (double.TryParse(text, out value) && value > binding.config.Volume) {
+                                binding.config.Volume = value;
                                 text = (value / binding.config.ShareUnit).ToString();
                             }
 
@@ -218,11 +226,11 @@ namespace App.Import {
 
                             // Only a rising cumulative value counts as a new trade. Equal or lower
                             // values leave the depth table and the text untouched.
-                            if (double.TryParse(text, out value) && value > binding.config.PreviousPrice) {
-                                // A trade at a price below VwapPrice gets sign -1, otherwise +1.
+                            if (double.TryParse(text, out value) && value > binding.config.Volume) {
+                                // A trade at a price below AskPrice gets sign -1, otherwise +1.
                                 // The sign is stored with the price and the quantity in the new
                                 // depth row.
-                                sign = (binding.config.CurrentPrice < binding.config.VwapPrice ? -1 : 1);
+                                sign = (binding.config.CurrentPrice < binding.config.AskPrice ? -1 : 1);
 
                                 if (binding.config.HasAskRange) {
                                     columns = binding.config.DepthColumns;
@@ -235,9 +243,9 @@ namespace App.Import {
                                         binding.config.DepthValues[0, 0] = sign * binding.config.CurrentPrice;
                                         // Quantity is the increase over the previous cumulative
                                         // value in share units. Example: 1500 after 1200 with
-                                        // ShareUnit 100 gives 3. PreviousPrice is still the old
+                                        // ShareUnit 100 gives 3. Volume is still the old
                                         // value here, so the update must come after this line.
-                                        binding.config.DepthValues[0, columns - 1] = sign * (value - binding.config.PreviousPrice) / binding.config.ShareUnit;
+                                        binding.config.DepthValues[0, columns - 1] = sign * (value - binding.config.Volume) / binding.config.ShareUnit;
 
                                         binding.config.AskRange.Value = binding.config.DepthValues;
                                     } catch(Exception ex) {
@@ -292,7 +300,7 @@ namespace App.Import {
                                 // 点滅の開始
                                 if (binding.BlinkCount < 0) {
                                     binding.BlinkCount = 0;
-                                } else if (binding.isLinked && binding.BlinkStep == -1 && binding.config.OpenPrice != value) {
+                                } else if (binding.isLinked && binding.BlinkStep == -1 && binding.config.BidPrice != value) {
                                     binding.BlinkStep = 0;
                                     binding.BlinkCount = DelayStep;
                                     binding.StartTimer(blinkCallback, binding, 0, -1);
@@ -300,30 +308,30 @@ namespace App.Import {
 
                                 // During the intermediate phase a lower upper-side value or a
                                 // higher lower-side value is taken as the current price.
-                                if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && binding.config.OpenPrice > value) {
+                                if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && binding.config.BidPrice > value) {
                                     binding.config.CurrentPrice = value;
                                     binding.config.UpdateSnapshotTime(request.timestamp);
                                 }
 
                                 // Stored after the comparisons above, which need the previous
                                 // value.
-                                binding.config.OpenPrice = value;
+                                binding.config.BidPrice = value;
                             } else {
                                 // 点滅の開始
                                 if (binding.BlinkCount < 0) {
                                     binding.BlinkCount = 0;
-                                } else if (binding.isLinked && binding.BlinkStep == -1 && binding.config.VwapPrice != value) {
+                                } else if (binding.isLinked && binding.BlinkStep == -1 && binding.config.AskPrice != value) {
                                     binding.BlinkStep = 0;
                                     binding.BlinkCount = DelayStep;
                                     binding.StartTimer(blinkCallback, binding, 0, -1);
                                 }
 
-                                if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && binding.config.VwapPrice < value) {
+                                if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && binding.config.AskPrice < value) {
                                     binding.config.CurrentPrice = value;
                                     binding.config.UpdateSnapshotTime(request.timestamp);
                                 }
 
-                                binding.config.VwapPrice = value;
+                                binding.config.AskPrice = value;
                             }
                         }
 
@@ -371,8 +379,8 @@ namespace App.Import {
                         case Region.OpenPrice:
                             value = 0;
                             if (double.TryParse(text, out value) && value > 0) {
-                                binding.config.Volume = value;
-                                // Volume, ShareUnit and PreviousClose are handled specially only
+                                binding.config.OpenPrice = value;
+                                // OpenPrice, ShareUnit and PreviousClose are handled specially only
                                 // until their first positive value. After that the binding is
                                 // treated as a plain row.
                                 binding.kind = Region.Text; // 通常の行に戻す
@@ -456,7 +464,7 @@ namespace App.Import {
                         string decodedText;
 
                         try {
-                            decodedText = System.Text.Encoding.Default.GetString(next.data).TrimEnd('\0');
+                            decodedText = System.Text.Encoding.GetEncoding(932).GetString(next.data).TrimEnd('\0');
                             if (double.TryParse(decodedText, out parsed)) {
                                 // Applies the same share-unit division and the same blink and
                                 // phase rules as Run, because requests consumed here never reach
@@ -467,33 +475,33 @@ namespace App.Import {
                                     if (nextBinding.usesUpperLimit) {
                                         if (nextBinding.BlinkCount < 0) {
                                             nextBinding.BlinkCount = 0;
-                                        } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.OpenPrice != parsed) {
+                                        } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.BidPrice != parsed) {
                                             nextBinding.BlinkStep = 0;
                                             nextBinding.BlinkCount = DelayStep;
                                             nextBinding.StartTimer(blinkCallback, nextBinding, 0, -1);
                                         }
 
-                                        if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.OpenPrice > parsed) {
+                                        if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.BidPrice > parsed) {
                                             nextBinding.config.CurrentPrice = parsed;
                                             nextBinding.config.UpdateSnapshotTime(next.timestamp);
                                         }
 
-                                        nextBinding.config.OpenPrice = parsed;
+                                        nextBinding.config.BidPrice = parsed;
                                     } else {
                                         if (nextBinding.BlinkCount < 0) {
                                             nextBinding.BlinkCount = 0;
-                                        } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.VwapPrice != parsed) {
+                                        } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.AskPrice != parsed) {
                                             nextBinding.BlinkStep = 0;
                                             nextBinding.BlinkCount = DelayStep;
                                             nextBinding.StartTimer(blinkCallback, nextBinding, 0, -1);
                                         }
 
-                                        if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.VwapPrice < parsed) {
+                                        if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.AskPrice < parsed) {
                                             nextBinding.config.CurrentPrice = parsed;
                                             nextBinding.config.UpdateSnapshotTime(next.timestamp);
                                         }
 
-                                        nextBinding.config.VwapPrice = parsed;
+                                        nextBinding.config.AskPrice = parsed;
                                     }
                                 }
                             } else {
@@ -522,7 +530,7 @@ namespace App.Import {
                             // dropped rather than retried.
                             this.Dequeue();
                             try {
-                                decodedText = System.Text.Encoding.Default.GetString(next.data).TrimEnd('\0');
+                                decodedText = System.Text.Encoding.GetEncoding(932).GetString(next.data).TrimEnd('\0');
                                 if (double.TryParse(decodedText, out parsed)) {
                                     values[nextBinding.groupRow, nextBinding.groupColumn] = (nextBinding.kind == Region.ScaledPrice ? parsed / nextBinding.config.ShareUnit : parsed);
 
@@ -530,33 +538,33 @@ namespace App.Import {
                                         if (nextBinding.usesUpperLimit) {
                                             if (nextBinding.BlinkCount < 0) {
                                                 nextBinding.BlinkCount = 0;
-                                            } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.OpenPrice != parsed) {
+                                            } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.BidPrice != parsed) {
                                                 nextBinding.BlinkStep = 0;
                                                 nextBinding.BlinkCount = DelayStep;
                                                 nextBinding.StartTimer(blinkCallback, nextBinding, 0, -1);
                                             }
 
-                                            if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.OpenPrice > parsed) {
+                                            if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.BidPrice > parsed) {
                                                 nextBinding.config.CurrentPrice = parsed;
                                                 nextBinding.config.UpdateSnapshotTime(next.timestamp);
                                             }
 
-                                            nextBinding.config.OpenPrice = parsed;
+                                            nextBinding.config.BidPrice = parsed;
                                         } else {
                                             if (nextBinding.BlinkCount < 0) {
                                                 nextBinding.BlinkCount = 0;
-                                            } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.VwapPrice != parsed) {
+                                            } else if (nextBinding.isLinked && nextBinding.BlinkStep == -1 && nextBinding.config.AskPrice != parsed) {
                                                 nextBinding.BlinkStep = 0;
                                                 nextBinding.BlinkCount = DelayStep;
                                                 nextBinding.StartTimer(blinkCallback, nextBinding, 0, -1);
                                             }
 
-                                            if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.VwapPrice < parsed) {
+                                            if (App.Charts.AppContext.BoardReader.IsIntermediatePhase && nextBinding.config.AskPrice < parsed) {
                                                 nextBinding.config.CurrentPrice = parsed;
                                                 nextBinding.config.UpdateSnapshotTime(next.timestamp);
                                             }
 
-                                            nextBinding.config.VwapPrice = parsed;
+                                            nextBinding.config.AskPrice = parsed;
                                         }
                                     }
                                 } else {
