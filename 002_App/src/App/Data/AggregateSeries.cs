@@ -109,6 +109,15 @@ namespace App.Data
 		}
 
 		/// <summary>
+		/// 元の1分足の現在位置を含む足の番号（板は 1 分足の Offset だけを進める）。
+		/// </summary>
+		public override int Offset
+		{
+			get { return source.Offset < 0 ? source.Offset : bucketOf[ source.Offset ]; }
+			set { offset = value; }
+		}
+
+		/// <summary>
 		/// 元の1分足の番号から、それを含む足を返す。
 		/// </summary>
 		public BarRecord GetBar( int baseIndex )
