@@ -12,6 +12,43 @@ namespace Conversion
 		{
 			this.reader = reader;
 		}
+
+		/// <summary>
+		/// &lt;user-func name="..."&gt; から終了タグまでを読み、ユーザ関数 (ul / ulc) のアイテムにする。
+		/// 名前と式が揃わない要素は何も加えない。
+		/// </summary>
+		public void Bind( Markup.MarkupElement element, ArrayList list )
+		{
+			Hashtable node = new Hashtable();
+			if ( element[ App.Settings.AppContext.Host.NameTag ] != null )
+				node[ App.Settings.AppContext.Host.NameTag ] = element[ App.Settings.AppContext.Host.NameTag ].Value;
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			while ( !reader.AtEnd() )
+			{
+				string part = reader.ReadText();
+				if ( part != null ) { text.Append( part ); continue; }
+				string tag = reader.ReadElement().Name.ToLower();
+				string txt = System.Text.RegularExpressions.Regex.Replace( text.ToString().Trim(), @"\s+", " " );
+				text.Length = 0;
+				if ( tag == "/" + App.Settings.AppContext.Host.UserFunctionTag ) break;
+				if ( tag == "/" + App.Settings.AppContext.Host.ExpressionTag || tag == "/" + App.Settings.AppContext.Host.TitleTag ) node[ tag.Substring( 1 ) ] = txt;
+			}
+			if ( !node.ContainsKey( App.Settings.AppContext.Host.NameTag ) || !node.ContainsKey( App.Settings.AppContext.Host.ExpressionTag ) ) return;
+			App.Items.ItemData item = new App.Items.ItemData();
+			string name = (string)node[ App.Settings.AppContext.Host.NameTag ];
+			// "ul_" で始まる名前は系列付き関数 (名前_n)、それ以外はユーザ定数関数
+			if ( name.StartsWith( App.Settings.AppConstants.ConfigKeys.UpperLimitKey + "_" ) ) {
+				item.Category = App.Settings.AppConstants.ConfigKeys.UpperLimitKey;
+				name = System.Text.RegularExpressions.Regex.Replace( name, @"_\d+$", "" );
+			} else item.Category = App.Settings.AppConstants.ConfigKeys.UpperLimitCustomKey;
+			item.Name = name;
+			item.Expression = GetTitle( node );
+			item.Description = GetDescription( node );
+			item.Expression2 = System.Text.RegularExpressions.Regex.Replace( (string)node[ App.Settings.AppContext.Host.ExpressionTag ], @"\{(?<ind>\d)\}", "@${ind}@" );
+			item.Precision = 1;
+			item.Parts.Add( 1, new App.Items.ParameterRecord( "1,0,0,0,None,Black" ) );
+			list.Add( item );
+		}
 	}
 
 	class AttributeMapper : ItemParser

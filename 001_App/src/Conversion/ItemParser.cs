@@ -5,6 +5,7 @@ using System.Collections;
 
 using Markup;
 using App.Settings;
+using AppContext = App.Settings.AppContext;
 using App.Items;
 
 namespace Conversion
@@ -12,7 +13,7 @@ namespace Conversion
 	/// <summary>
 	/// Builds an ItemData or ExtendedResultItem from one indicator element and its body.
 	/// </summary>
-	internal class ItemParser
+	public class ItemParser
 	{
     private MarkupReader _xmlReader;
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using App.Settings;
+using AppContext = App.Settings.AppContext;
 using Markup;
 
 namespace Conversion
@@ -12,7 +13,7 @@ namespace Conversion
 	/// Reads an indicator definition file and hands each known top-level element to its matching
 	/// parser.
 	/// </summary>
-	internal class MarkupFileReader
+	public class MarkupFileReader
 	{
 		string _text = "";
 
@@ -24,6 +25,8 @@ namespace Conversion
 
     public MarkupFileReader()
 		{
+			// タグ名の設定が未読込みなら読み込む（エディタ以外から使われる場合）
+			if (AppContext.Host == null) AppContext.akb();
 		}
 
 		public ArrayList ParseFile( string xmlname )

@@ -43,6 +43,7 @@ namespace Markup
       get { return _val; }
       set { _val = value; }
     }
+    public char Quote { get { return _attr; } }
     public virtual object Clone()
     {
       return new MarkupAttribute(_key, _val, _attr);

@@ -140,6 +140,15 @@ namespace Markup
       }
     }
     /// <summary>
+    /// 読み込んだ内包要素を記録し、続く空白を飛ばす。
+    /// </summary>
+    protected void ParseeSkip()
+    {
+      if (Word.Length > 0) SetAttribute(Word, ValueText, QuoteChar.ToString());
+      SkipWhitespace();
+    }
+
+    /// <summary>
     /// Readerに渡された文字列を解析し、要素を１つ取り出す。
     /// 外包要素の始まりまたは終わり
     /// </summary>

@@ -71,6 +71,20 @@ namespace App.Controls
 			base.WndProc (ref m);
 		}
 
+		/// <summary>
+		/// ヘッダの列幅変更開始 (HDN_BEGINTRACK A/W) を、ColumnWidths で幅を固定した列では止める。
+		/// </summary>
+		private bool ProcessNotify( ref Message m )
+		{
+			HeaderNotify nm = ( HeaderNotify )Marshal.PtrToStructure( m.LParam, typeof( HeaderNotify ) );
+			if( ( nm.code == -306 || nm.code == -326 ) && nm.item >= 0 && nm.item < columnWidths.Length && columnWidths[ nm.item ] > 0 )
+			{
+				m.Result = ( IntPtr )1;
+				return true;
+			}
+			return false;
+		}
+
         public	HeaderListView():base()
         {
         }

@@ -151,7 +151,7 @@ namespace App.Controls
 				// Set before the popup opens so that parsing handlers ignore text changes until
 				// the insertion ends.
 				this.IsSuppressed = true;
-				App.Highlighting.CompletionHost.Completion.akt (this, clientPoint, position, "", e.KeyCode);
+				App.Highlighting.CompletionHost.Completion.ShowAt (this, clientPoint, position, "", e.KeyCode);
 			} else {
 				if (this.Text.Length < 2)
 					return;
@@ -186,6 +186,18 @@ namespace App.Controls
 				this.ApplyHighlighting (App.Highlighting.StyleRegistry.SyntaxHighlighter);
 				this.lastText = this.Text;
 			}
+		}
+
+		// リストからドロップされたアイテム名を、ドロップ位置に挿入する
+		protected void hl (object sender, System.Windows.Forms.DragEventArgs e)
+		{
+			System.Windows.Forms.ListViewItem item = (System.Windows.Forms.ListViewItem)e.Data.GetData (typeof(System.Windows.Forms.ListViewItem));
+			if (item == null)
+				return;
+			int position = System.Math.Min (this.GetCharIndexFromPosition (this.PointToClient (new System.Drawing.Point (e.X, e.Y))), this.Text.Length);
+			this.Text = this.Text.Insert (position, item.Name);
+			this.Select (position + item.Name.Length, 0);
+			this.ApplyHighlighting (App.Highlighting.StyleRegistry.SyntaxHighlighter);
 		}
 
 		protected virtual void HandleDragEnter (object sender, System.Windows.Forms.DragEventArgs e)

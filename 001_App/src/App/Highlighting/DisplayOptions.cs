@@ -8,6 +8,11 @@ namespace App.Highlighting
     private static string _csLogname = "if";
     private static string _errLogname;
 
+    public static string AlternateConditionKeyword
+    {
+      get { return _errLogname; }
+      set { _errLogname = value; }
+    }
     public static string ConditionKeyword
     {
       get { return _csLogname; }

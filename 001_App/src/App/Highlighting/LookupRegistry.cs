@@ -9,6 +9,8 @@ namespace App.Highlighting
     /// </summary>
     public static Hashtable Entries { get { return _cross_referenced_items; } }
 
+    public static void Register(string key, string value) { _cross_referenced_items[key] = value; }
+
     private static Hashtable _cross_referenced_items = new Hashtable();
 
   }

@@ -9,6 +9,7 @@ using App.Items;
 using Conversion;
 using App.Settings;
 using Xml;
+using AppContext = App.Settings.AppContext;
 
 using System.IO;
 using System.Drawing;
@@ -17,7 +18,6 @@ using System.Drawing;
 namespace App.Highlighting {
 	public partial class MainForm : System.Windows.Forms.Form
 	{
-		private IContainer tx = null;
 
 		private int redrawLock = 0;
 
@@ -69,25 +69,25 @@ namespace App.Highlighting {
 			ConfigLoader.LoadConfig();
 
 			// メインフォームから参照できるボタンに、検証ボタンの情報を渡す
-			ActionButtonHolder.SetActionButton(ahz);
+			ActionButtonHolder.SetActionButton(button1);
 
 			// ディレクトリを指定してキーワード作成クラスの生成
-			aix = new ItemEditPanel(uf, xo, AppConstants.ConfigKeys.PriceKey);	// 四則演算
-			aiy = new ItemEditPanel(xy, xp, AppConstants.ConfigKeys.VolumeKey);	// 道グラフ
-			// aja is built before ajb because ajb takes it in its constructor; the link back to
-			// ajb is set on the next line.
-			aiz = new ConstantEditor(ael, xt, xr, AppConstants.ConfigKeys.UpperLimitKey);	// 売買付きプログラム
-			aja = new ClassEditor(aho, AppConstants.ConfigKeys.OpenCloseKey);	// シグナルプログラム
-			ajb = new OscillatorEditor(abe, xm, AppConstants.ConfigKeys.OscillatorKey, aja);	// カウンタ型パラメータ
-			aja.OscillatorPage = ajb;	// カウンタ型パラメータとシグナルプログラムを連携させる。
+			itemEditPanel1 = new ItemEditPanel(group1Box, dragListView2, AppConstants.ConfigKeys.PriceKey);	// 四則演算
+			itemEditPanel2 = new ItemEditPanel(group2Box, dragListView3, AppConstants.ConfigKeys.VolumeKey);	// 道グラフ
+			// classEditor is built before oscillatorEditor because oscillatorEditor takes it in its constructor; the link back to
+			// oscillatorEditor is set on the next line.
+			constantEditor = new ConstantEditor(group4Box, dragListView5, dragListView4, AppConstants.ConfigKeys.UpperLimitKey);	// 売買付きプログラム
+			classEditor = new ClassEditor(itemGroupBox, AppConstants.ConfigKeys.OpenCloseKey);	// シグナルプログラム
+			oscillatorEditor = new OscillatorEditor(group3Box, dragListView1, AppConstants.ConfigKeys.OscillatorKey, classEditor);	// カウンタ型パラメータ
+			classEditor.OscillatorPage = oscillatorEditor;	// カウンタ型パラメータとシグナルプログラムを連携させる。
 			
 			// キーワードの選択エリアを更新し、操作を取り付ける。
-			ListViewSync.AttachView(xo, 0);	// 四則
-			ListViewSync.AttachView(xp, 1);	// 道グラフ
-			ListViewSync.AttachView(xm, 2); 	// カウンタ
-			ListViewSync.AttachView(xt, 3);	// 売買シグナル
-			ListViewSync.AttachView(xr, 4);  // プログラム（売買付き）
-			ListViewSync.AttachView(xw, 5);	// ライブラリ機能
+			ListViewSync.AttachView(dragListView2, 0);	// 四則
+			ListViewSync.AttachView(dragListView3, 1);	// 道グラフ
+			ListViewSync.AttachView(dragListView1, 2); 	// カウンタ
+			ListViewSync.AttachView(dragListView5, 3);	// 売買シグナル
+			ListViewSync.AttachView(dragListView4, 4);  // プログラム（売買付き）
+			ListViewSync.AttachView(dragListView6, 5);	// ライブラリ機能
 
 			////////////////////////////////////////////////
 			// 操作優先順（上から順に）
@@ -119,7 +119,7 @@ namespace App.Highlighting {
 			CompletionHost.Completion.Register("vols", "vols()", "買出来高");
 			CompletionHost.Completion.Register("cntl", "cntl()", "買件数");
 			CompletionHost.Completion.Register("vwap", "vwap()", "VWAP");
-			StyleRegistry.SyntaxHighlighter.nn(functionPatterns
+			StyleRegistry.SyntaxHighlighter.Add(functionPatterns
 				, FontStyle.Underline
 				, Color.Black
 				, Color.Silver);
@@ -132,7 +132,7 @@ namespace App.Highlighting {
 			placeholderPatterns.Add(@"@3@", 1);
 			placeholderPatterns.Add(@"_\d{1,2}", 1);
 			placeholderPatterns.Add(@"-\d", 1);
-			StyleRegistry.SyntaxHighlighter.nn(placeholderPatterns
+			StyleRegistry.SyntaxHighlighter.Add(placeholderPatterns
 				, Color.Crimson);
 			
 			//	制御構文
@@ -150,14 +150,14 @@ namespace App.Highlighting {
 			CompletionHost.Completion.Register("else", "else {", "不成立の場合");
 			CompletionHost.Completion.Register("elsif", "elsif {", "次の条件");
 			CompletionHost.Completion.Register("return", "return ", "返り値");
-			StyleRegistry.SyntaxHighlighter.nn(controlPatterns, Color.DarkCyan);
+			StyleRegistry.SyntaxHighlighter.Add(controlPatterns, Color.DarkCyan);
 
 			//	四則演算キーワード
 			Dictionary<string, int> keywordPatterns = new Dictionary<string, int>();
 
-			// keywordPatterns is shared by the xo, xp and xm lists, so the same Name in two of
+			// keywordPatterns is shared by the dragListView2, dragListView3 and dragListView1 lists, so the same Name in two of
 			// those lists makes Add throw during startup.
-			foreach (ListViewItem item in xo.Items) {
+			foreach (ListViewItem item in dragListView2.Items) {
 
 				keywordPatterns.Add(item.Name, 1);
 				// Only the number of parts is used, as a test for whether the name contains "_".
@@ -188,7 +188,7 @@ namespace App.Highlighting {
 			}
 
 			//	道グラフキーワード
-			foreach (ListViewItem item in xp.Items) {
+			foreach (ListViewItem item in dragListView3.Items) {
 				keywordPatterns.Add(item.Name, 1);
 				String[] parts = item.Name.Split("_".ToCharArray());
 				
@@ -213,7 +213,7 @@ namespace App.Highlighting {
 			}
 
 			// カウンタキーワード
-			foreach (ListViewItem item in xm.Items) {
+			foreach (ListViewItem item in dragListView1.Items) {
 				keywordPatterns.Add(item.Name, 1);
 				String[] parts = item.Name.Split("_".ToCharArray());
 				
@@ -237,11 +237,11 @@ namespace App.Highlighting {
 				}
 			}
 			Color keywordColor = Color.ForestGreen;
-			StyleRegistry.SyntaxHighlighter.nn(keywordPatterns, keywordColor);
+			StyleRegistry.SyntaxHighlighter.Add(keywordPatterns, keywordColor);
 
 			//	シグナルプログラムキーワード
 			Dictionary<string, int> signalPatterns = new Dictionary<string, int>();
-			foreach (ListViewItem item in xt.Items) {
+			foreach (ListViewItem item in dragListView5.Items) {
 				signalPatterns.Add(item.Name, 1);
 				String[] parts = item.Name.Split("_".ToCharArray());
 				
@@ -266,11 +266,11 @@ namespace App.Highlighting {
 				}
 			}
 			Color signalColor = Color.DarkOrchid;
-			StyleRegistry.SyntaxHighlighter.nn(signalPatterns, signalColor);
+			StyleRegistry.SyntaxHighlighter.Add(signalPatterns, signalColor);
 
 			//	プログラム（売買エントリ付き）キーワード
 			Dictionary<string, int> programPatterns = new Dictionary<string, int>();
-			foreach (ListViewItem item in xr.Items) {
+			foreach (ListViewItem item in dragListView4.Items) {
 				programPatterns.Add(item.Name, 1);
 				String[] parts = item.Name.Split("_".ToCharArray());
 
@@ -296,7 +296,7 @@ namespace App.Highlighting {
 			
 			//	プログラムサンプル（売買付きプログラム） 
 			Color programColor = Color.MediumOrchid;
-			StyleRegistry.SyntaxHighlighter.nn(programPatterns, programColor);
+			StyleRegistry.SyntaxHighlighter.Add(programPatterns, programColor);
 			
 			//////////////////////////////////////////////////////////////////////////
 			// ライブラリ関数サンプルコードを取得してコンボボックスにセットする
@@ -307,7 +307,7 @@ namespace App.Highlighting {
 				Color foreColor = Color.Black;
 				Color backColor = Color.FromArgb(153, 255, 153);
 
-				// Keys are sorted so the running numbers shown in xw follow alphabetical order of
+				// Keys are sorted so the running numbers shown in dragListView6 follow alphabetical order of
 				// catalog keys, not Hashtable order.
 				System.Collections.ArrayList keys = new ArrayList(AppContext.Catalog.Entries.Keys);
 				keys.Sort();
@@ -350,19 +350,19 @@ namespace App.Highlighting {
 						if (fields[2].StartsWith("#条件分岐#")) {
 							DisplayOptions.ConditionKeyword = fields[0];
 						}
-						xw.Items.Add(item);
+						dragListView6.Items.Add(item);
 					}
 				}
-				StyleRegistry.SyntaxHighlighter.nn(libraryPatterns, programColor);
+				StyleRegistry.SyntaxHighlighter.Add(libraryPatterns, programColor);
 			}
 			// The handler is attached after the list is filled, so filling it does not trigger
 			// status updates.
-			xw.SelectedIndexChanged += new System.EventHandler(OnLibrarySelectedIndexChanged);
+			dragListView6.SelectedIndexChanged += new System.EventHandler(OnLibrarySelectedIndexChanged);
 
 			////////////////////////////////////////////////
 			// フォームの初期化終盤操作
 			////////////////////////////////////////////////
-			SessionHolder.amg(this);
+			SessionHolder.Session = this;
 
 			////////////////////////////////////////////////
 			// ステータスメッセージ消去用タイマー
@@ -382,9 +382,10 @@ namespace App.Highlighting {
 		private void OnLibrarySelectedIndexChanged(object sender, EventArgs e)
 		{
 			// Multi-selection or none leaves the status as it is.
-			if (xw.SelectedItems.Count == 1) {
-				string[] fields = (string[])xw.SelectedItems[0].Tag;
+			if (dragListView6.SelectedItems.Count == 1) {
+				string[] fields = (string[])dragListView6.SelectedItems[0].Tag;
 				StatusReporter.SetStatus(fields[0] + "  : " + fields[1] + System.Environment.NewLine + "    " + fields[2]);
+				tmStMsg.Start();
 			}
 		}
 
@@ -428,28 +429,28 @@ namespace App.Highlighting {
 						node2.Name = oscillator.Name;
 						node2.Text = "?" + oscillator.Name;
 						node2.Tag = oscillator;
-						(aja.ClassTree.axt).Nodes.Add(node2);
+						(classEditor.ClassTree.Tree).Nodes.Add(node2);
 
 					} else if (result is ExtendedResultItem) {
 						ExtendedResultItem extended = (ExtendedResultItem)result;
 						item1.Name = extended.Name;
 						item1.Text = "?" + extended.Name;
 						item1.Tag = extended;
-						xm.Items.Add(item1);
+						dragListView1.Items.Add(item1);
 					} else if (result is ItemData) {
 						ItemData data = (ItemData)result;
 						item1.Name = data.Name;
 						item1.Text = "?" + data.Name;
 						item1.Tag = data;
-						// Any category other than these three goes to xp.
+						// Any category other than these three goes to dragListView3.
 						if (data.Category == AppConstants.ConfigKeys.PriceKey) {
-							xo.Items.Add(item1);	
+							dragListView2.Items.Add(item1);	
 						} else if (data.Category == AppConstants.ConfigKeys.UpperLimitKey) {
-							xt.Items.Add(item1);
+							dragListView5.Items.Add(item1);
 						} else if (data.Category == AppConstants.ConfigKeys.UpperLimitCustomKey) {
-							xr.Items.Add(item1);
+							dragListView4.Items.Add(item1);
 						} else {
-							xp.Items.Add(item1);
+							dragListView3.Items.Add(item1);
 						}
 					}
 				}
@@ -470,44 +471,44 @@ namespace App.Highlighting {
 			// and F2 on index 0 goes to 4.
 			if (e.KeyCode == Keys.F3) {
 				// タブショートカットキー
-				tabIndex = ty.TabPages.IndexOf(ty.SelectedTab) + 1;
-				if (tabIndex > ty.TabCount - 1) {
+				tabIndex = mainTabControl.TabPages.IndexOf(mainTabControl.SelectedTab) + 1;
+				if (tabIndex > mainTabControl.TabCount - 1) {
 					tabIndex = 0;
 				}
-				ty.SelectTab(tabIndex);
+				mainTabControl.SelectTab(tabIndex);
 			} else if (e.KeyCode == Keys.F2) {
 				// タブショートカットキー
-				tabIndex = ty.TabPages.IndexOf(ty.SelectedTab) - 1;
+				tabIndex = mainTabControl.TabPages.IndexOf(mainTabControl.SelectedTab) - 1;
 				if (tabIndex < 0) {
-					tabIndex = ty.TabCount - 1;
+					tabIndex = mainTabControl.TabCount - 1;
 				}
-				ty.SelectTab(tabIndex);
+				mainTabControl.SelectTab(tabIndex);
 			} else {
 				// キーワードショートカットキー
 				switch (e.KeyCode) {
 					case Keys.F5:
-						xo.Select();
-						xo.Focus();
+						dragListView2.Select();
+						dragListView2.Focus();
 						break;
 					case Keys.F7:
-						xm.Select();
-						xm.Focus();
+						dragListView1.Select();
+						dragListView1.Focus();
 						break;
 					case Keys.F6:
-						xp.Select();
-						xp.Focus();
+						dragListView3.Select();
+						dragListView3.Focus();
 						break;
 					case Keys.F8:
-						xt.Select();
-						xt.Focus();
+						dragListView5.Select();
+						dragListView5.Focus();
 						break;
 					case Keys.F4:
-						xw.Select();
-						xw.Focus();
+						dragListView6.Select();
+						dragListView6.Focus();
 						break;
 					case Keys.F9:
-						xr.Select();
-						xr.Focus();
+						dragListView4.Select();
+						dragListView4.Focus();
 						break;
 				}
 			}
@@ -516,48 +517,48 @@ namespace App.Highlighting {
 		private void OnEditValueChanged(Object sender, EventArgs e) {
 			// Edit events are dropped while one of these keyword lists has focus, so list
 			// navigation does not reach the editors.
-			if (xo.Focused || xp.Focused || xm.Focused || xr.Focused || xt.Focused) {
+			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
 				// 無効
-			} else if (ty.SelectedTab == tz) {
-				aix.OnValueChanged(sender, e);
-			} else if (ty.SelectedTab == ua) {
-				aiy.OnValueChanged(sender, e);
-			} else if (ty.SelectedTab == ue) {
-				aja.OnValueChanged(sender, e);
-			} else if (ty.SelectedTab == ub) {
-				ajb.OnValueChanged(sender, e);
-			} else if (ty.SelectedTab == uc) {
-				aiz.OnValueChanged(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage1) {
+				itemEditPanel1.OnValueChanged(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage2) {
+				itemEditPanel2.OnValueChanged(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage5) {
+				classEditor.OnValueChanged(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage3) {
+				oscillatorEditor.OnValueChanged(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage4) {
+				constantEditor.OnValueChanged(sender, e);
 			}
 		}
 		private void OnEditCommitted(Object sender, EventArgs e) {
-			if (xo.Focused || xp.Focused || xm.Focused || xr.Focused || xt.Focused) {
+			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
 				// 無効
-			} else if (ty.SelectedTab == tz) {
-				aix.OnCommitted(sender, e);
-			} else if (ty.SelectedTab == ua) {
-				aiy.OnCommitted(sender, e);
-			} else if (ty.SelectedTab == ue) {
-				aja.OnCommitted(sender, e);
-			} else if (ty.SelectedTab == ub) {
-				ajb.OnCommitted(sender, e);
-			} else if (ty.SelectedTab == uc) {
-				aiz.OnCommitted(sender, e); 
+			} else if (mainTabControl.SelectedTab == tabPage1) {
+				itemEditPanel1.OnCommitted(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage2) {
+				itemEditPanel2.OnCommitted(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage5) {
+				classEditor.OnCommitted(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage3) {
+				oscillatorEditor.OnCommitted(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage4) {
+				constantEditor.OnCommitted(sender, e); 
 			}
 		}
 		private void OnEditCancelled(Object sender, EventArgs e) {
-			if (xo.Focused || xp.Focused || xm.Focused || xr.Focused || xt.Focused) {
+			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
 				// 無効
-			} else if (ty.SelectedTab == tz) {
-				aix.OnCancelled(sender, e);
-			} else if (ty.SelectedTab == ua) {
-				aiy.OnCancelled(sender, e);
-			} else if (ty.SelectedTab == ue) {
-				aja.OnCancelled(sender, e);
-			} else if (ty.SelectedTab == ub) {
-				ajb.OnCancelled(sender, e);
-			} else if (ty.SelectedTab == uc) {
-				aiz.OnCancelled(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage1) {
+				itemEditPanel1.OnCancelled(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage2) {
+				itemEditPanel2.OnCancelled(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage5) {
+				classEditor.OnCancelled(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage3) {
+				oscillatorEditor.OnCancelled(sender, e);
+			} else if (mainTabControl.SelectedTab == tabPage4) {
+				constantEditor.OnCancelled(sender, e);
 			}
 		}
 
@@ -565,17 +566,37 @@ namespace App.Highlighting {
 		/// Returns "" for any tab not mapped here; callers should treat that as no category.
 		/// </summary>
 		public string GetActiveTabKey() {
-			if (ty.SelectedTab == tz) {
+			if (mainTabControl.SelectedTab == tabPage1) {
 				return AppConstants.ConfigKeys.PriceKey;
-			} else if (ty.SelectedTab == ua) {
+			} else if (mainTabControl.SelectedTab == tabPage2) {
 				return AppConstants.ConfigKeys.VolumeKey;
-			} else if (ty.SelectedTab == ue) {
+			} else if (mainTabControl.SelectedTab == tabPage5) {
 				return AppConstants.ConfigKeys.OpenCloseKey;
-			} else if (ty.SelectedTab == ub) {
+			} else if (mainTabControl.SelectedTab == tabPage3) {
 				return AppConstants.ConfigKeys.OscillatorKey;
-			} else if (ty.SelectedTab == uc) {
-				return AppConstants.ConfigKeys.UpperLimitKey;
+			} else if (mainTabControl.SelectedTab == tabPage4) {
+				return constantEditor.KeyPrefix;	// ul または ulc
 			} else return "";
+		}
+
+		/// <summary>
+		/// 検証エンジンのライブラリ (Functions フォルダ) へ、各リストのアイテムの BuildXml 出力を
+		/// リストごとに1ファイル (prc.xml, vol.xml, osc.xml, ul.xml, ulc.xml) で書き出す。
+		/// </summary>
+		public void WriteFunctionFiles() {
+			DragListView[] lists = { dragListView2, dragListView3, dragListView1, dragListView5, dragListView4 };
+			string[] keys = { AppConstants.ConfigKeys.PriceKey, AppConstants.ConfigKeys.VolumeKey, AppConstants.ConfigKeys.OscillatorKey, AppConstants.ConfigKeys.UpperLimitKey, AppConstants.ConfigKeys.UpperLimitCustomKey };
+			for (int i = 0; i < lists.Length; i++) {
+				System.Text.StringBuilder xml = new System.Text.StringBuilder();
+				foreach (ListViewItem item in lists[i].Items) {
+					if (!(item.Tag is ItemData)) continue;
+					string[] parts = ((ItemData)item.Tag).BuildXml(false);
+					if (parts != null) foreach (string part in parts) if (part.Length > 0) xml.AppendLine(part);
+				}
+				File.WriteAllText(AppConstants.PathSettings.FunctionsFolder + "/" + keys[i] + ".xml", xml.ToString(), System.Text.Encoding.GetEncoding(932));
+			}
+			StatusReporter.SetStatus("検証エンジンのライブラリを更新しました。");
+			tmStMsg.Start();
 		}
 
 
@@ -584,18 +605,18 @@ namespace App.Highlighting {
 		}
 
 		private void OnPreviousTabClick(object sender, EventArgs e) {
-			int istop = ty.TabPages.IndexOf(ty.SelectedTab) - 1;	// タブショートカットキー
+			int istop = mainTabControl.TabPages.IndexOf(mainTabControl.SelectedTab) - 1;	// タブショートカットキー
 			if (istop < 0) {
-				istop = ty.TabCount - 1;
+				istop = mainTabControl.TabCount - 1;
 			}
-			ty.SelectTab(istop);
+			mainTabControl.SelectTab(istop);
 		}
 		private void OnNextTabClick(object sender, EventArgs e) {
-			int iNext = ty.TabPages.IndexOf(ty.SelectedTab) + 1;	// タブショートカットキー
-			if (iNext > ty.TabCount - 1) {
+			int iNext = mainTabControl.TabPages.IndexOf(mainTabControl.SelectedTab) + 1;	// タブショートカットキー
+			if (iNext > mainTabControl.TabCount - 1) {
 				iNext = 0;
 			}
-			ty.SelectTab(iNext);
+			mainTabControl.SelectTab(iNext);
 		}
 
 	}

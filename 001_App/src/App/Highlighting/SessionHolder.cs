@@ -14,6 +14,7 @@ namespace App.Highlighting
     public static MainForm Session
     {
       get { return _session; }
+      set { _session = value; }
     }
   }
 }

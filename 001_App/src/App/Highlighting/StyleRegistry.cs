@@ -5,5 +5,6 @@ namespace App.Highlighting
     public static class StyleRegistry
     {
         private static StyleRuleList registeredRules = new StyleRuleList();
+        public static StyleRuleList SyntaxHighlighter { get { return registeredRules; } }
     }
 }

@@ -115,6 +115,14 @@ namespace App.Items
 				this.SecondBox.Text = value;
 			}
 		}
+		public string Description {
+			get {
+				return this.ThirdBox.Text;
+			}
+			set { 
+				this.ThirdBox.Text = value;
+			}
+		}
 		/// <summary>
 		/// Returns 1 when no flags are set, because only the level-1 row is shown then; -1 means
 		/// the panel has no choice list.
@@ -176,7 +184,7 @@ namespace App.Items
 						foreach(ParameterRecord record in value.Values)
 						{
 							rowNumber = record.RowNumber;
-							((ParameterRow)this.RowMap[rowNumber]).FirstText = record.awi;
+							((ParameterRow)this.RowMap[rowNumber]).FirstText = record.FirstText;
 							((ParameterRow)this.RowMap[rowNumber]).SecondText = record.SecondText;
 							((ParameterRow)this.RowMap[rowNumber]).ThirdText = record.ThirdText;
 							((ParameterRow)this.RowMap[rowNumber]).LineStyle = record.StyleName;
@@ -703,10 +711,10 @@ namespace App.Items
 			if(this.ColorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
 				((System.Windows.Forms.Button)sender).ForeColor
-					= this.ColorDialog.awy;
+					= this.ColorDialog.SelectedColor;
 				((System.Windows.Forms.Button)sender).BackColor = System.Drawing.Color.Black;
 				((System.Windows.Forms.Button)sender).Tag
-					= this.ColorDialog.awy.Name;
+					= this.ColorDialog.SelectedColor.Name;
 			}
 		}
 
@@ -756,7 +764,7 @@ namespace App.Items
 		public ParameterRecord(ParameterRecord source)
 		{
 			this.Row = source.RowNumber;
-			this.First = source.awi;
+			this.First = source.FirstText;
 			this.Second = source.SecondText;
 			this.Third = source.ThirdText;
 			this.Style = source.StyleName;
@@ -777,6 +785,15 @@ namespace App.Items
 				builder.Append(this.Style + @"%");
 				builder.Append(this.Color + @"%");
 				return builder.ToString();
+			}
+		}
+
+		public string FirstText {
+			get {
+				return this.First;
+			}
+			set { 
+				this.First = value;
 			}
 		}
 

@@ -97,6 +97,23 @@ namespace App.Items
                 e.Effect = DragDropEffects.Move;
             }
         }
+
+        /// <summary>
+        /// ドロップされた行を、ドロップ位置の行の前へ移す（位置が行の外なら末尾へ）
+        /// </summary>
+        protected virtual void OnDragDrop( object sender , DragEventArgs e ){
+            ListView.SelectedListViewItemCollection dropped = ( ListView.SelectedListViewItemCollection )e.Data.GetData( typeof( ListView.SelectedListViewItemCollection ) );
+            ListViewItem target = dragList_.GetItemAt( dragList_.PointToClient( new System.Drawing.Point( e.X , e.Y ) ).X , dragList_.PointToClient( new System.Drawing.Point( e.X , e.Y ) ).Y );
+            ListViewItem[] moving = new ListViewItem[ dropped.Count ];
+            dropped.CopyTo( moving , 0 );
+            if( target != null && Array.IndexOf( moving , target ) > -1 ) return;
+            dragList_.BeginUpdate();
+            foreach( ListViewItem item in moving ){
+                dragList_.Items.Remove( item );
+                if( target == null ) dragList_.Items.Add( item ); else dragList_.Items.Insert( target.Index , item );
+            }
+            dragList_.EndUpdate();
+        }
         #endregion
 
         /// <summary>
@@ -112,7 +129,7 @@ namespace App.Items
         /// <param name="sender"></param>
         /// <param name="e"></param>
         public override void OnValueChanged( object sender , EventArgs e ){
-            if( FirstValue.Length == 0 || SecondValue.Length == 0 || ThirdValue.Length == 0 ){
+            if( FirstValue.Length == 0 || SecondValue.Length == 0 || Description.Length == 0 ){
                 MessageBox.Show( "必須入力項目が入力されていません。\n[名前,表示名,説明]のどれか" );
             }else{
                 OscillatorItem item = new OscillatorItem( this );
@@ -132,7 +149,7 @@ namespace App.Items
         /// <param name="sender"></param>
         /// <param name="e"></param>
         public override void OnCommitted( object sender , EventArgs e ){
-            if( FirstValue.Length == 0 || SecondValue.Length == 0 || ThirdValue.Length == 0 ){
+            if( FirstValue.Length == 0 || SecondValue.Length == 0 || Description.Length == 0 ){
                 MessageBox.Show( "必須入力項目が入力されていません。\n[名前,表示名,説明]のどれか" );
             }else{
                 OscillatorItem item = new OscillatorItem( this );

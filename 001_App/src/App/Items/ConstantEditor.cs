@@ -151,7 +151,7 @@ namespace App.Items
 			if( FirstValue.Length == 0 ||
 				SecondValue.Length == 0 ||
 				((ParameterPanelBase)this).Description.Length == 0  ||
-				FormulaText.Length == 0  )
+				Expression2.Length == 0  )
 			{
 				MessageBox.Show("必須入力項目が入力されていません。\n" +
 					"[名前,表示名,説明,計算式]のどれか");
@@ -184,7 +184,7 @@ namespace App.Items
 			if( FirstValue.Length == 0 ||
 				SecondValue.Length == 0 ||
 				((ParameterPanelBase)this).Description.Length == 0  ||
-				FormulaText.Length == 0  )
+				Expression2.Length == 0  )
 			{
 				MessageBox.Show("必須入力項目が入力されていません。\n" +
 					"[名前,表示名,説明,計算式]のどれか");

@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using App.Highlighting;
 using App.Settings;
+using AppContext = App.Settings.AppContext;
 
 namespace App.Items
 {
@@ -99,7 +100,7 @@ namespace App.Items
         /// </summary>
         /// <param name="mode">都度取得かどうかを判定するフラグ</param>
         /// <returns></returns>
-        public virtual string[] BuildXml(bool mode)
+        public override string[] BuildXml(bool mode)
         {
             // 関数定義
             string pamType = "";

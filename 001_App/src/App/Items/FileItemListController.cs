@@ -214,12 +214,12 @@ namespace App.Items
             editor_.FirstValue     = item_.Name;
             editor_.KeyPrefix      = item_.Category;
             editor_.SecondValue    = item_.Expression;
-            editor_.ThirdValue     = item_.Description;
+            editor_.Description     = item_.Description;
             editor_.SelectedClass  = item_.GroupName;
             editor_.SingleFlag     = item_.Level;
             editor_.PrimaryFlags   = item_.Style;
             editor_.SecondaryFlags = item_.Variant;
-            editor_.ScriptText     = item_.Expression2;
+            editor_.Expression2    = item_.Expression2;
             editor_.ChoiceIndex    = item_.Precision;
             editor_.DisplayFlags   = item_.Width;
             editor_.Rows           = item_.Parts;

@@ -26,7 +26,7 @@ namespace App.Items
 		public Formula( ParameterPanelBase panel ) {
 			this.name = panel.FirstValue;
 			this.expression = panel.SecondValue;
-			this.description = panel.ThirdValue;
+			this.description = panel.Description;
 			this.mode = panel.Index;
 			this.category = panel.KeyPrefix;
 			this.parts = new Hashtable();

@@ -211,6 +211,12 @@ namespace App.Items
             }
         }
  
+        public string Expression2
+        {
+            get { return textEditor.Text; }
+            set { textEditor.Text = value; textEditor.ApplyHighlighting(App.Highlighting.StyleRegistry.SyntaxHighlighter); }
+        }
+
         #region イベントハンドラ
         //保存処理
         public override bool Validate()

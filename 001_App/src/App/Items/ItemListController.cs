@@ -78,30 +78,30 @@ namespace App.Items
                     if( p.Category.StartsWith( "u" ) ){
                         // ユニット削除
                         if( p.Category.Length < 3 ){
-                            if( StyleRegistry.SyntaxHighlighter.GetGroup( 4 ).Entries.ContainsKey( name ) )
-                                StyleRegistry.SyntaxHighlighter.GetGroup( 4 ).Entries.Remove( name );
-                            CompletionHost.Completion.RemoveString( "u" + sname, name );
+                            if( StyleRegistry.SyntaxHighlighter.Rules[ 4 ].KeywordIndexes.ContainsKey( name ) )
+                                StyleRegistry.SyntaxHighlighter.Rules[ 4 ].KeywordIndexes.Remove( name );
+                            CompletionHost.Completion.Unregister( "u" + sname, name );
                         } else {
-                            if( StyleRegistry.SyntaxHighlighter.GetGroup( 5 ).Entries.ContainsKey( name ) )
-                                StyleRegistry.SyntaxHighlighter.GetGroup( 5 ).Entries.Remove( name );
-                            CompletionHost.Completion.RemoveString( "c" + sname, name );
+                            if( StyleRegistry.SyntaxHighlighter.Rules[ 5 ].KeywordIndexes.ContainsKey( name ) )
+                                StyleRegistry.SyntaxHighlighter.Rules[ 5 ].KeywordIndexes.Remove( name );
+                            CompletionHost.Completion.Unregister( "c" + sname, name );
                         }
                         
                     }else if( p.Category.Equals( AppConstants.ConfigKeys.PriceKey ) ){
                         // パラメータ削除
-                        if( StyleRegistry.SyntaxHighlighter.GetGroup( 3 ).Entries.ContainsKey( name ) )
-                            StyleRegistry.SyntaxHighlighter.GetGroup( 3 ).Entries.Remove( name );
-                        CompletionHost.Completion.RemoveString( "p" + sname, name );
+                        if( StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.ContainsKey( name ) )
+                            StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.Remove( name );
+                        CompletionHost.Completion.Unregister( "p" + sname, name );
                     }else if( p.Category.Equals( AppConstants.ConfigKeys.VolumeKey ) ){
                         // バリアブル削除
-                        if( StyleRegistry.SyntaxHighlighter.GetGroup( 3 ).Entries.ContainsKey( name ) )
-                            StyleRegistry.SyntaxHighlighter.GetGroup( 3 ).Entries.Remove( name );
-                        CompletionHost.Completion.RemoveString( "v" + sname, name );
+                        if( StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.ContainsKey( name ) )
+                            StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.Remove( name );
+                        CompletionHost.Completion.Unregister( "v" + sname, name );
                     }else if( p.Category.Equals( AppConstants.ConfigKeys.OscillatorKey ) ){
                         // オシレータ削除
-                        if( StyleRegistry.SyntaxHighlighter.GetGroup( 3 ).Entries.ContainsKey( name ) )
-                            StyleRegistry.SyntaxHighlighter.GetGroup( 3 ).Entries.Remove( name );
-                        CompletionHost.Completion.RemoveString( "o" + sname, name );
+                        if( StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.ContainsKey( name ) )
+                            StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.Remove( name );
+                        CompletionHost.Completion.Unregister( "o" + sname, name );
                     }
                     // 表示削除
                     ListView.BeginUpdate();
@@ -127,6 +127,45 @@ namespace App.Items
             }
             return string.Empty;
         }
+        /// <summary>
+        /// 行の追加または更新。"+" 印付きの行にして .eti の状態を適用し、強調表示と補完に登録する。
+        /// 登録した行の名前を返す。
+        /// </summary>
+        public virtual string RegisterItem( object item , bool editTab ){
+            Formula p = ( Formula )item;
+            string sname = p.Name.Substring( p.Category.Length + 1 );
+            ListViewItem l;
+            ListView.BeginUpdate();
+            if( ListView.Items.ContainsKey( p.Name ) ){
+                l = ListView.Items[ p.Name ];
+                while( l.Index < ListView.Items.Count - 1 && ListView.Items[ l.Index + 1 ].Tag is ListViewItem )
+                    ListView.Items.RemoveAt( l.Index + 1 ); // 子アイテムの削除
+                ListViewSync.UntrackItem( l );
+            }else{
+                l = ListView.Items.Add( p.Name , "" , 0 );
+                if( ListView.ItemTable != null && ListView.ItemTable.ContainsKey( p.Name ) )
+                    l.Checked = ( ( string[] )ListView.ItemTable[ p.Name ] )[ 1 ].Equals( "1" );
+            }
+            l.Text = "+" + sname;
+            l.Font = new Font( ListView.Font , FontStyle.Bold );
+            l.Tag = item;
+            ListView.EndUpdate();
+            // 強調表示のグループ: ul は 4、ulc は 5、その他は 3（MainForm の登録順）
+            int group = p.Category.StartsWith( "u" ) ? ( p.Category.Length < 3 ? 4 : 5 ) : 3;
+            if( StyleRegistry.SyntaxHighlighter.Count > group && !StyleRegistry.SyntaxHighlighter.Rules[ group ].KeywordIndexes.ContainsKey( p.Name ) )
+                StyleRegistry.SyntaxHighlighter.Rules[ group ].KeywordIndexes.Add( p.Name , 1 );
+            string tip = p.Expression + System.Environment.NewLine + p.Description;
+            CompletionHost.Completion.Register( sname , p.Name , tip );
+            CompletionHost.Completion.Register( p.Name , p.Name , tip );
+            ListViewSync.TrackItem( l );
+            if( editTab ){
+                ListView.SelectedItems.Clear();
+                l.Selected = true;
+                l.EnsureVisible();
+            }
+            return p.Name;
+        }
+
         /// <summary>
         /// etdファイルへ登録
         /// </summary>
@@ -198,7 +237,7 @@ namespace App.Items
             if( IsLeftButtonDown && selectCount == 1 ){
                 // When this list's category is the active one, Page.Validate may prompt to save
                 // the pending edits first. When it returns false, the selection is not loaded.
-                if( !Category.Equals( SessionHolder.Session.GetSelectedName() ) || Page.Validate() ){
+                if( !Category.Equals( SessionHolder.Session.GetActiveTabKey() ) || Page.Validate() ){
                     ListViewItem l = ( ( DragListView )sender ).SelectedItems[ 0 ];
                     // A child row carries its parent row in Tag, so the parent's Formula is loaded
                     // instead.

@@ -92,7 +92,7 @@ namespace App.Items
                             regdata.Expression2 = regdata.Expression2.TrimEnd();
                         }
                     }
-                    base.AddOrUpdateItem(regdata, false);
+                    base.RegisterItem(regdata, false);
                     if (CheckedAdd)
                     {
                         complist.Add(regdata.Name);
@@ -106,7 +106,7 @@ namespace App.Items
                 ArrayList lostdata = FunctionLibrary.FindMissingItems(complist);
                 foreach (ItemData b in lostdata)
                 {
-                    base.AddOrUpdateItem(b, false);                    
+                    base.RegisterItem(b, false);                    
                 }
                 ListView.Sort();
             }
@@ -134,7 +134,7 @@ namespace App.Items
                     ((Formula)target).Name = forcedel;
                 }
             }
-            string registryfunc = base.AddOrUpdateItem(target, focus);
+            string registryfunc = base.RegisterItem(target, focus);
 
             //ファイルに保存
             if (!String.Equals(registryfunc, String.Empty))

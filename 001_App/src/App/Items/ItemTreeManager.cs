@@ -170,6 +170,20 @@ namespace App.Items
         }
 
 
+        /// <summary>
+        /// オシレータを所属クラスのノードの下に登録（クラスが無ければ "----" の下）。
+        /// </summary>
+        public virtual string RegisterItem(object _obj, bool _add)
+        {
+            ExtendedResultItem item = (ExtendedResultItem)_obj;
+            string group = trvExpressions.Nodes.ContainsKey(item.GroupName ?? "") ? item.GroupName : dir_delimiter;
+            TreeNode parent = trvExpressions.Nodes[group];
+            TreeNode tn = parent.Nodes.ContainsKey(item.Name) ? parent.Nodes[item.Name] : parent.Nodes.Add(item.Name, item.Name);
+            tn.Tag = item;
+            parent.BackColor = System.Drawing.Color.LightPink;
+            return item.Name;
+        }
+
         public virtual bool CanEdit(object _obj)
         {
             // The base manager never allows editing; derived managers may override this.

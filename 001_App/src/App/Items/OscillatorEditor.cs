@@ -140,7 +140,7 @@ namespace App.Items
         /// <param name="sender"></param>
         /// <param name="e"></param>
         public override void OnValueChanged( object sender , EventArgs e ){
-            if( FirstValue.Length == 0 || SecondValue.Length == 0 || ThirdValue.Length == 0 ){
+            if( FirstValue.Length == 0 || SecondValue.Length == 0 || Description.Length == 0 ){
                 MessageBox.Show( "必須入力項目が入力されていません。\n[名前,表示名,説明]のどれか" );
             }else{
                 ExtendedResultItem item = new ExtendedResultItem( this );
@@ -160,7 +160,7 @@ namespace App.Items
         /// <param name="sender"></param>
         /// <param name="e"></param>
         public override void OnCommitted( object sender , EventArgs e ){
-            if( FirstValue.Length == 0 || SecondValue.Length == 0 || ThirdValue.Length == 0 || ScriptText.Length == 0 ){
+            if( FirstValue.Length == 0 || SecondValue.Length == 0 || Description.Length == 0 || Expression2.Length == 0 ){
                 MessageBox.Show( "必須入力項目が入力されていません。\n[名前,表示名,説明]のどれか" );
             }else{
                 ExtendedResultItem item = new ExtendedResultItem( this );

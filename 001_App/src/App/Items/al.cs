@@ -405,6 +405,12 @@ namespace App.Items {
 		/// 表示フラグオン再に設定チェックボタンのイベントハンドラー
 		/// </summary>
 		/// <param name="c">イベントオブジェクト</param>
+		protected void HandleLevelOneChanged(object c, EventArgs d)
+		{
+			this.ExprBoxes[13].Enabled = LevelBitOne.Checked;
+			this.ExprBoxes[17].Enabled = LevelBitOne.Checked;
+		}
+
 		protected void HandleLevelTwoChanged(object c, EventArgs d)
 		{
 			if (LevelBitTwo.Checked) {

@@ -116,7 +116,7 @@ namespace App.Settings
       map["Indicator_Title"] = _title;
       // This writes "Common_Expression", but the constructor reads "CommonEle_Expression", so a
       // saved value is not picked up again.
-      map["Common_Expression"] = _expression;
+      map["CommonEle_Expression"] = _expression;
       map["Indicator_VisualStyle"] = _visualstyle;
       map["Indicator_VisualStyle_Color"] = _color;
       map["Indicator_VisualStyle_Type"] = _type;
@@ -130,7 +130,7 @@ namespace App.Settings
       map["OscillatorClass_Title"] = _otitle;
       map["UserFunction"] = _user_func;
       // This writes "Common_Name", but the constructor reads "CommonAttr_Name".
-      map["Common_Name"] = _name;
+      map["CommonAttr_Name"] = _name;
 
       cn.AddNode(map);
     }

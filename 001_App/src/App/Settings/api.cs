@@ -51,7 +51,7 @@ namespace App.Settings {
 				// truncated after a reload.
 				child[key] = entry.ToString();
 			}
-			parent.aqu(child);
+			parent.AddNode(child);
 		}
 		
 		internal class CatalogEntry {

@@ -1,0 +1,10 @@
+namespace App.Highlighting
+{
+	/// <summary>
+	/// 系列行の色ボタンが共有する色選択ダイアログ
+	/// </summary>
+	public static class DefaultSettings
+	{
+		public static c.ColorPickerDialog awz = new c.ColorPickerDialog();
+	}
+}
