@@ -164,7 +164,8 @@ namespace App.Controls {
 					if (comboBox.SelectedItem == null) {
 						// With nothing selected, the raw typed text is inserted as is, not a
 						// mapped insert text.
-						if (comboBox.Text != null) caller.InsertTextAt(comboBox.Text, insertPosition);
+						// A typed or auto-completed entry that is a key inserts its mapped text.
+						if (comboBox.Text != null) caller.InsertTextAt(insertTexts.ContainsKey(comboBox.Text) ? insertTexts[comboBox.Text] : comboBox.Text, insertPosition);
 					} else {
 						if (comboBox.SelectedItem != null && insertTexts.ContainsKey(comboBox.SelectedItem.ToString())) {
 							caller.InsertTextAt(insertTexts[comboBox.SelectedItem.ToString()], insertPosition);

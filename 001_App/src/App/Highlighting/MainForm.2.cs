@@ -417,44 +417,36 @@ namespace App.Highlighting {
 			openFileDialog2.Title = "xmlファイルからの取り込み";
 			openFileDialog2.Filter = "xmlファイル(*.xml)|*.xml|全てのファイル(*.*)|*.*";
 			if (openFileDialog2.ShowDialog() == DialogResult.OK) {
-				MarkupFileReader reader = new MarkupFileReader();
-				// Unrecognised result types are ignored. Imported entries get a "?" prefix on
-				// their display text but keep the plain Name.
-				ArrayList results = reader.ParseFile(openFileDialog2.FileName);
-				foreach (Object result in results) {
-					ListViewItem item1 = new System.Windows.Forms.ListViewItem();
-					if (result is OscillatorItem) {
-						OscillatorItem oscillator = (OscillatorItem)result;
-						TreeNode node2 = new System.Windows.Forms.TreeNode();
-						node2.Name = oscillator.Name;
-						node2.Text = "?" + oscillator.Name;
-						node2.Tag = oscillator;
-						(classEditor.ClassTree.Tree).Nodes.Add(node2);
+				ImportFile(openFileDialog2.FileName);
+			}
+		}
 
+		/// <summary>
+		/// Unrecognised result types are ignored. Each imported entry is saved through the list of
+		/// its category as "category_name", as a copy when the name is taken.
+		/// </summary>
+		public void ImportFile(string fileName) {
+				MarkupFileReader reader = new MarkupFileReader();
+				ArrayList results = reader.ParseFile(fileName);
+				foreach (Object result in results) {
+					Formula formula = (Formula)result;
+					if (!formula.Name.StartsWith(formula.Category + "_")) formula.Name = formula.Category + "_" + formula.Name;
+					if (result is OscillatorItem) {
+						classEditor.ClassTree.SaveItem(result, 2);
 					} else if (result is ExtendedResultItem) {
-						ExtendedResultItem extended = (ExtendedResultItem)result;
-						item1.Name = extended.Name;
-						item1.Text = "?" + extended.Name;
-						item1.Tag = extended;
-						dragListView1.Items.Add(item1);
+						oscillatorEditor.ListFor(formula.Category).SaveItem(result, 2, false);
 					} else if (result is ItemData) {
 						ItemData data = (ItemData)result;
-						item1.Name = data.Name;
-						item1.Text = "?" + data.Name;
-						item1.Tag = data;
-						// Any category other than these three goes to dragListView3.
+						// Any category other than these goes to the volume list.
 						if (data.Category == AppConstants.ConfigKeys.PriceKey) {
-							dragListView2.Items.Add(item1);	
-						} else if (data.Category == AppConstants.ConfigKeys.UpperLimitKey) {
-							dragListView5.Items.Add(item1);
-						} else if (data.Category == AppConstants.ConfigKeys.UpperLimitCustomKey) {
-							dragListView4.Items.Add(item1);
+							itemEditPanel1.ListFor(data.Category).SaveItem(data, 2, false);
+						} else if (data.Category == AppConstants.ConfigKeys.UpperLimitKey || data.Category == AppConstants.ConfigKeys.UpperLimitCustomKey) {
+							constantEditor.ListFor(data.Category).SaveItem(data, 2, false);
 						} else {
-							dragListView3.Items.Add(item1);
+							itemEditPanel2.ListFor(data.Category).SaveItem(data, 2, false);
 						}
 					}
 				}
-			}
 		}
 		
 

@@ -183,12 +183,12 @@ namespace App.Highlighting
 			MainMenuStrip = menuStrip;
 			Text = "EasyEditor";
 			ClientSize = new Size(1180, 740);
-			splitContainer1.SplitterDistance = 740;
-			splitContainer2.SplitterDistance = 320;
 			KeyPreview = true;
 			KeyDown += new KeyEventHandler(OnFormKeyDown);
 			ResumeLayout(false);
 			PerformLayout();
+			splitContainer1.SplitterDistance = 740;
+			splitContainer2.SplitterDistance = 320;
 		}
 
 		private TabPage BuildPage(string name, string text, GroupBox group)

@@ -29,6 +29,11 @@ namespace App.Items
 			this.flag1.CheckedChanged += new System.EventHandler(this.OnCheckedChanged);
 		}
 
+        public override ItemListController ListFor(string category)
+        {
+            return category == Rate ? cRate : cIndex;
+        }
+
         /// <summary>
         /// Constants have no flags, so both flag properties always read 0 and ignore writes.
         /// </summary>
@@ -76,7 +81,7 @@ namespace App.Items
 				
 				// If the text contains an expression, only primitive functions are allowed; if it
 				// does not, it must parse as a plain number.
-				if( Formulas.FunctionLibrary.GetExprStack( FirstBox.Text , ref basX , ref addAfterX).Length > 0)
+				if( Formulas.FunctionLibrary.GetExprStack( ((Control)sender).Text , ref basX , ref addAfterX).Length > 0)
 				{
 					if(!Formulas.FunctionLibrary.CalcWordRegexInner(((Control)sender).Text))
 					{

@@ -211,6 +211,14 @@ namespace App.Items
             }
         }
  
+        /// <summary>
+        /// このパネルで category のアイテムを保存するリスト
+        /// </summary>
+        public virtual ItemListController ListFor(string category)
+        {
+            return parameterCommon;
+        }
+
         public string Expression2
         {
             get { return textEditor.Text; }

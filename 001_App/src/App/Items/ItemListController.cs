@@ -80,29 +80,30 @@ namespace App.Items
                         if( p.Category.Length < 3 ){
                             if( StyleRegistry.SyntaxHighlighter.Rules[ 4 ].KeywordIndexes.ContainsKey( name ) )
                                 StyleRegistry.SyntaxHighlighter.Rules[ 4 ].KeywordIndexes.Remove( name );
-                            CompletionHost.Completion.Unregister( "u" + sname, name );
+                            CompletionHost.Completion.Unregister( sname, name );
                         } else {
                             if( StyleRegistry.SyntaxHighlighter.Rules[ 5 ].KeywordIndexes.ContainsKey( name ) )
                                 StyleRegistry.SyntaxHighlighter.Rules[ 5 ].KeywordIndexes.Remove( name );
-                            CompletionHost.Completion.Unregister( "c" + sname, name );
+                            CompletionHost.Completion.Unregister( sname, name );
                         }
                         
                     }else if( p.Category.Equals( AppConstants.ConfigKeys.PriceKey ) ){
                         // パラメータ削除
                         if( StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.ContainsKey( name ) )
                             StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.Remove( name );
-                        CompletionHost.Completion.Unregister( "p" + sname, name );
+                        CompletionHost.Completion.Unregister( sname, name );
                     }else if( p.Category.Equals( AppConstants.ConfigKeys.VolumeKey ) ){
                         // バリアブル削除
                         if( StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.ContainsKey( name ) )
                             StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.Remove( name );
-                        CompletionHost.Completion.Unregister( "v" + sname, name );
+                        CompletionHost.Completion.Unregister( sname, name );
                     }else if( p.Category.Equals( AppConstants.ConfigKeys.OscillatorKey ) ){
                         // オシレータ削除
                         if( StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.ContainsKey( name ) )
                             StyleRegistry.SyntaxHighlighter.Rules[ 3 ].KeywordIndexes.Remove( name );
-                        CompletionHost.Completion.Unregister( "o" + sname, name );
+                        CompletionHost.Completion.Unregister( sname, name );
                     }
+                    CompletionHost.Completion.Unregister( name, name );
                     // 表示削除
                     ListView.BeginUpdate();
                     // Child rows sit directly under their parent, and their Tag is the parent row,
@@ -158,9 +159,13 @@ namespace App.Items
             CompletionHost.Completion.Register( sname , p.Name , tip );
             CompletionHost.Completion.Register( p.Name , p.Name , tip );
             ListViewSync.TrackItem( l );
+            // 読込み時に展開されていた行は展開して戻す
+            if( ListView.ItemTable != null && ListView.ItemTable.ContainsKey( p.Name ) && ( ( string[] )ListView.ItemTable[ p.Name ] )[ 2 ].Equals( "1" ) ){
+                ListView.ItemTable.Remove( p.Name );
+                ToggleRow( l );
+            }
             if( editTab ){
-                ListView.SelectedItems.Clear();
-                l.Selected = true;
+                LoadItem( item );
                 l.EnsureVisible();
             }
             return p.Name;
@@ -366,7 +371,15 @@ namespace App.Items
         protected virtual void ToggleGroupExpansion(){
             if( ListView.SelectedItems.Count > 0 ){
                 ListView.BeginUpdate();
-                foreach( ListViewItem l in ListView.SelectedItems ){
+                foreach( ListViewItem l in ListView.SelectedItems ) ToggleRow( l );
+                ListView.EndUpdate();
+            }
+        }
+
+        /// <summary>
+        /// 1行の展開／折りたたみ
+        /// </summary>
+        protected void ToggleRow( ListViewItem l ){
                     if( l.Font.Bold ){
                         // The first character of the text is the expand marker and is replaced, so
                         // the text must be non-empty.
@@ -409,9 +422,6 @@ namespace App.Items
                             }
                         }
                     }
-                }
-                ListView.EndUpdate();
-            }
         }
 
         

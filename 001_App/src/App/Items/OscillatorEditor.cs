@@ -50,6 +50,10 @@ namespace App.Items
             Remark = new ExtendedResultItem( this ).Serialized;
         }
 
+        public override ItemListController ListFor( string category ){
+            return itemList_;
+        }
+
         /// <summary>
         /// 選択中のクラス名
         /// </summary>
@@ -73,6 +77,7 @@ namespace App.Items
         /// </summary>
         /// <param name="className"></param>
         public void AddClass( string className ){
+            if( classSelect_.Items.Contains( className ) ) return;
             classSelect_.Items.Add( className );
             classSelect_.Sorted = true;
         }
