@@ -53,9 +53,9 @@ namespace App.Tests
 		{
 			return group.Controls.OfType<T>().First(c => tag == null || tag.Equals(c.Tag));
 		}
-		static Button ButtonOf(MainForm form, string text)
+		static void Click(MainForm form, string text)
 		{
-			return form.Controls.Find("", true).Length > 0 ? null : All(form).OfType<Button>().First(b => b.Text == text);
+			All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
 		}
 		static System.Collections.Generic.IEnumerable<Control> All(Control c)
 		{
@@ -105,7 +105,7 @@ namespace App.Tests
 			Part<TextBox>(group, "2").Text = "テスト";
 			Part<TextBox>(group, "3").Text = "説明";
 			Part<HighlightRichTextBox>(group, null).Text = "volume() * 2";
-			All(form).OfType<Button>().First(b => b.Text == "新規").PerformClick();
+			Click(form, "新規");
 			Assert.True(File.Exists(Data + "/vol/vol_Test.etd"));
 			form.Hide();
 
@@ -114,9 +114,144 @@ namespace App.Tests
 			group = Group(form, 1);
 			Part<TextBox>(group, "1").Text = "vol_Test";
 			Answer("Yes");
-			All(form).OfType<Button>().First(b => b.Text == "削除").PerformClick();
+			Click(form, "削除");
 			Assert.False(Find<DragListView>(form, "dragListView3").Items.ContainsKey("vol_Test"));
 			Assert.True(File.Exists(Data + "/backup/vol_Test.etd"));
+			form.Hide();
+		}
+	
+		[Fact]
+		public void AltQDuplicatesTheSelectedItemAsCopy()
+		{
+			MainForm form = Open();
+			DragListView list = Find<DragListView>(form, "dragListView2");
+			list.Items["prc_Average"].Selected = true;
+			Raise(list, "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Alt | Keys.Q));
+			Assert.True(list.Items.ContainsKey("prc_Average_Copy"));
+			Assert.True(File.Exists(Data + "/prc/prc_Average_Copy.etd"));
+			form.Hide();
+		}
+
+		[Fact]
+		public void NameIsNormalisedAndParametersShowTheirValueBoxes()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 0);
+			TextBox name = Part<TextBox>(group, "1");
+			name.Text = "speed";
+			Raise(name, "OnLeave", EventArgs.Empty);
+			Assert.Equal("prc_Speed", name.Text);
+			HighlightRichTextBox editor = Part<HighlightRichTextBox>(group, null);
+			editor.Text = "@1@ + @3@";
+			Raise(editor, "OnLeave", EventArgs.Empty);
+			Panel row = Part<Panel>(group, "1");
+			Assert.True(Part<TextBox>(row, "1").Visible);
+			Assert.False(Part<TextBox>(row, "2").Visible);
+			Assert.True(Part<TextBox>(row, "3").Visible);
+			form.Hide();
+		}
+
+		[Fact]
+		public void DeletingAnItemRemovesItsCompletionEntries()
+		{
+			MainForm form = Open();
+			DragListView list = Find<DragListView>(form, "dragListView2");
+			Assert.True(CompletionHost.Completion.HasPrefix("Range (prc_Range)"));
+			list.Items["prc_Range"].Selected = true;
+			Answer("Yes");
+			Raise(list, "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Alt | Keys.D));
+			Assert.False(CompletionHost.Completion.HasPrefix("Range (prc_Range)"));
+			Assert.False(CompletionHost.Completion.HasPrefix("prc_Range (prc_Range)"));
+			form.Hide();
+		}
+
+		[Fact]
+		public void UserConstantSwitchMovesTheNameToUlc()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 3);
+			Part<TextBox>(group, "1").Text = "ul_Abc";
+			Part<CheckBox>(group, "1").Checked = true;
+			Assert.Equal("ulc_Abc", Part<TextBox>(group, "1").Text);
+			form.Hide();
+		}
+
+		[Fact]
+		public void SelectingAClassShowsItsOscillators()
+		{
+			MainForm form = Open();
+			DragTreeView tree = Find<DragTreeView>(form, "itemTreeView");
+			tree.SelectedNode = tree.Nodes["ocl_Trend"];
+			Assert.Equal("ocl_Trend", Part<TextBox>(Group(form, 4), "1").Text);
+			Assert.True(Find<HeaderListView>(form, "itemListView").Items.ContainsKey("osc_Momentum"));
+			form.Hide();
+		}
+
+		[Fact]
+		public void ChoosingAClassShowsItsExpressionAndDescription()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 2);
+			Part<ComboBox>(group, null).SelectedItem = "ocl_Range";
+			Assert.Equal("レンジ系", Part<TextBox>(group, "4").Text);
+			Assert.Equal("0から1の範囲", Part<TextBox>(group, "5").Text);
+			form.Hide();
+		}
+
+		[Fact]
+		public void ImportedItemsAreSavedInTheirLists()
+		{
+			MainForm form = Open();
+			string xml = Path.Combine(Data, "import.xml");
+			File.WriteAllText(xml, "<indicator name=\"Imp\" class=\"prc\"><title>取込</title><expression>close() * {1}</expression></indicator>\n"
+				+ "<user-func name=\"Twice\"><expression>2 * 2</expression></user-func>\n", System.Text.Encoding.GetEncoding(932));
+			form.ImportFile(xml);
+			Assert.Equal("+Imp", Find<DragListView>(form, "dragListView2").Items["prc_Imp"].Text);
+			Assert.True(Find<DragListView>(form, "dragListView4").Items.ContainsKey("ulc_Twice"));
+			Assert.True(File.Exists(Data + "/prc/prc_Imp.etd"));
+			Assert.Contains("close() * @1@", File.ReadAllText(Data + "/prc/prc_Imp.etd"));
+			form.Hide();
+		}
+
+		[Fact]
+		public void ActionButtonWritesTheFunctionsThatTheReaderReadsBack()
+		{
+			MainForm form = Open();
+			Click(form, "検証エンジンへ送信");
+			ArrayList read = new Conversion.MarkupFileReader().ParseFile(Base + "Functions/prc.xml");
+			App.Items.ItemData first = read.OfType<App.Items.ItemData>().First(i => i.Name == "prc_Average_1");
+			Assert.Equal("ld_Sum(5, close()) / 5", first.Expression2);
+			Assert.Equal(3, read.Count);
+			form.Hide();
+		}
+
+		[Fact]
+		public void F3AndF2StepThroughTheTabs()
+		{
+			MainForm form = Open();
+			TabControl tabs = Find<TabControl>(form, "mainTabControl");
+			tabs.SelectedIndex = 0;
+			Raise(form, "OnKeyDown", new KeyEventArgs(Keys.F3));
+			Assert.Equal(1, tabs.SelectedIndex);
+			Raise(form, "OnKeyDown", new KeyEventArgs(Keys.F2));
+			Raise(form, "OnKeyDown", new KeyEventArgs(Keys.F2));
+			Assert.Equal(4, tabs.SelectedIndex);
+			form.Hide();
+		}
+
+		[Fact]
+		public void SavedTagSettingsAreReadBack()
+		{
+			Open().Hide();
+			File.Delete(Data + "/editor.cfg");
+			new MainForm().Hide();   // writes the config with its defaults
+			string cfg = File.ReadAllText(Data + "/editor.cfg", System.Text.Encoding.GetEncoding(932));
+			File.WriteAllText(Data + "/editor.cfg", System.Text.RegularExpressions.Regex.Replace(cfg, @"CommonEle_Expression\s*= expression", "CommonEle_Expression = formula"), System.Text.Encoding.GetEncoding(932));
+			MainForm form = Open(false);
+			string xml = Path.Combine(Data, "import.xml");
+			File.WriteAllText(xml, "<indicator name=\"Imp\" class=\"vol\"><formula>volume()</formula></indicator>\n");
+			form.ImportFile(xml);
+			Assert.True(Find<DragListView>(form, "dragListView3").Items.ContainsKey("vol_Imp"));
 			form.Hide();
 		}
 	}
