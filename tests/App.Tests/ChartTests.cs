@@ -1,0 +1,168 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using App.Charting;
+using App.Charts;
+using App.Core;
+using App.Data;
+using TreeNode = Tree.TreeNode;
+using Xunit;
+
+namespace App.Tests
+{
+	public class ChartTests
+	{
+		// A Wednesday; the bars are written for the business day before it, which the chart shows
+		// as the last finished day.
+		static readonly DateTime Today = new DateTime(2026, 12, 9, 9, 0, 0);
+		static readonly DateTime BarDay = new DateTime(2026, 12, 8, 9, 0, 0);
+
+		/// <summary>An instrument whose bars are its day file, loaded as of Today.</summary>
+		class DayFileInstrument : Instrument
+		{
+			public DayFileInstrument(int code) : base("test", code, Group.Daily, null) { }
+
+			public override IndicatorBase CreateIndicator()
+			{
+				ScheduleBuilder bars = new ScheduleBuilder();
+				bars.Update(this, Today);
+				return bars;
+			}
+		}
+
+		class TestCanvas : ChartCanvas
+		{
+			public void Press(MouseButtons button, int x, int y) { OnMouseDown(new MouseEventArgs(button, 1, x, y, 0)); }
+			public void Drag(MouseButtons button, int x, int y) { OnMouseMove(new MouseEventArgs(button, 0, x, y, 0)); }
+			public void Release(MouseButtons button, int x, int y) { OnMouseUp(new MouseEventArgs(button, 1, x, y, 0)); }
+		}
+
+		/// <summary>
+		/// Writes BarDay's 300 minute bars in the 44-byte record layout of ScheduleBuilder.Save:
+		/// flat at 1000 with volume 10, except a bull bar at 14:57 and a bear bar at 14:58.
+		/// </summary>
+		static void WriteDayFile(int code)
+		{
+			using (BinaryWriter writer = new BinaryWriter(File.Create(AppSettings.AppPaths.DayFilePath(code))))
+			{
+				DateTime minute = BarDay;
+				for (int i = 0; i < 300; i++)
+				{
+					float open = 1000, close = 1000;
+					int volume = 10;
+					if (minute.Hour == 14 && minute.Minute == 57) { open = 1000; close = 1100; volume = 5000; }
+					if (minute.Hour == 14 && minute.Minute == 58) { open = 1100; close = 1000; volume = 5000; }
+					writer.Write(ClockHelper.ToInt(minute));
+					writer.Write(open);
+					writer.Write(Math.Max(open, close));
+					writer.Write(Math.Min(open, close));
+					writer.Write(close);
+					writer.Write(volume);
+					writer.Write(0);
+					writer.Write(0);
+					writer.Write(0);
+					writer.Write(0);
+					writer.Write(0f);
+					minute = minute.Hour == 11 && minute.Minute == 29 ? minute.Date.AddHours(12.5) : minute.AddMinutes(1);
+				}
+			}
+		}
+
+		static TestCanvas LoadedCanvas(int code)
+		{
+			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
+			WriteDayFile(code);
+			TestCanvas canvas = new TestCanvas();
+			canvas.Size = new Size(600, 400);
+			canvas.LoadBrand(new DayFileInstrument(code));
+			canvas.SetPeriod(Interval.B1);
+			return canvas;
+		}
+
+		static int[] RowsOf(Bitmap bitmap, int x, Color color)
+		{
+			return Enumerable(bitmap.Height, y => bitmap.GetPixel(x, y).ToArgb() == color.ToArgb());
+		}
+
+		static int[] Enumerable(int count, Func<int, bool> keep)
+		{
+			System.Collections.Generic.List<int> rows = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < count; i++)
+			{
+				if (keep(i)) rows.Add(i);
+			}
+			return rows.ToArray();
+		}
+
+		[Fact]
+		public void PanelPaintsTheBarsCandleBodiesAndVolumeInTheStyleColours()
+		{
+			TestCanvas canvas = LoadedCanvas(9101);
+			ChartStyle style = SettingsWriter.MainConfig;
+			Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height);
+			canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
+
+			// 14:57 and 14:58 are the day's minutes 297 and 298.
+			int bullX = canvas.BarToPixelCentered(297 - canvas.FirstVisibleIndex);
+			int bearX = canvas.BarToPixelCentered(298 - canvas.FirstVisibleIndex);
+			int priceBottom = canvas.MaxY - canvas.TopMargin;
+
+			int[] bull = RowsOf(bitmap, bullX + 2, style.BullColorSetting.Color);
+			int[] bear = RowsOf(bitmap, bearX + 2, style.BearColorSetting.Color);
+			Assert.True(bull.Length > 20, "bull body");
+			Assert.True(bear.Length > 20, "bear body");
+			Assert.True(bull[bull.Length - 1] < priceBottom);
+			Assert.Empty(RowsOf(bitmap, bearX + 2, style.BullColorSetting.Color));
+
+			int[] volume = RowsOf(bitmap, bullX + 2, style.VolumeColorSetting.Color);
+			Assert.True(volume.Length > 20, "volume bar");
+			Assert.True(volume[0] > bull[bull.Length - 1] && volume[volume.Length - 1] <= canvas.MaxY);
+		}
+
+		[Fact]
+		public void RightDragAddsAFreeLineThatOutlivesARedraw()
+		{
+			TestCanvas canvas = LoadedCanvas(9102);
+			canvas.Press(MouseButtons.Right, 100, 80);
+			canvas.Drag(MouseButtons.Right, 300, 150);
+			canvas.Release(MouseButtons.Right, 300, 150);
+
+			Assert.Equal(1, canvas.Renderer.AnnotationCount);
+			FreeLine[] saved = ChartSeriesRenderer.FreeLines.Find(new DayFileInstrument(9102), Layout.Daily);
+			Assert.Single(saved);
+
+			canvas.Renderer.ResetBounds();
+			Assert.Equal(1, canvas.Renderer.AnnotationCount);
+		}
+
+		[Fact]
+		public void FreeLinesSavedUnderACommaDecimalCultureLoadBack()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				FreeLineList lines = new FreeLineList();
+				FreeLine line = new FreeLine();
+				line.stepRate = 1234.5;
+				line.amount = 1250.25;
+				lines.Add(new DayFileInstrument(9103), Layout.Daily, line);
+				TreeNode node = new TreeNode();
+				lines.Save(node);
+
+				FreeLineList loaded = new FreeLineList();
+				loaded.Load(node);
+				FreeLine back = loaded.Find(new DayFileInstrument(9103), Layout.Daily)[0];
+				Assert.Equal(1234.5, back.stepRate);
+				Assert.Equal(1250.25, back.amount);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+	}
+}
