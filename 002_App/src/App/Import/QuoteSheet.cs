@@ -158,7 +158,7 @@ namespace App.Import
         /// </summary>
         public void SetPreviousClose(double p)
         {
-            before_st.Renderer.previous_close = p;
+            before_st.Renderer.Baseline = p;
             this.last_prev_price = p;
         }
 
@@ -251,7 +251,7 @@ namespace App.Import
                         update_cell(false);
                         // old_signal is assigned before the comparison, so the difference is
                         // always zero here and this path never redraws.
-                        int new_old_signal = before_st.Renderer.GetSignal(ego.Volume);
+                        int new_old_signal = before_st.Renderer.ToPixelY(ego.Volume);
                         old_signal = new_old_signal;
                         if (Math.Abs(old_signal - new_old_signal) > 1)
                         {
