@@ -928,7 +928,7 @@ namespace App.Charting
 
                 else
                 {
-                    // This brush is created each call and used for the dots.
+                    // This brush is created each call, used for the dots and deleted after them.
                     brush = (NativeDrawing.CreateSolidBrush((indicator.MarkerKind.eps).ens));
                 }
 
@@ -968,6 +968,7 @@ namespace App.Charting
                     index++;
                 }
 
+                NativeDrawing.DeleteObject(brush);
             }
 
             else
