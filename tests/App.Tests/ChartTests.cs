@@ -41,40 +41,46 @@ namespace App.Tests
 		}
 
 		/// <summary>
-		/// Writes BarDay's 300 minute bars in the 44-byte record layout of ScheduleBuilder.Save:
-		/// flat at 1000 with volume 10, except a bull bar at 14:57 and a bear bar at 14:58.
+		/// Writes BarDay's minute bars (every minute of the board's sessions) in the 44-byte record
+		/// layout of ScheduleBuilder.Save: flat at 1000 with volume 10, except a bull bar at 14:57 and
+		/// a bear bar at 14:58. Returns the day's minute index of the bull bar.
 		/// </summary>
-		static void WriteDayFile(int code)
+		static int WriteDayFile(int code)
 		{
+			TradingSchedule sessions = App.Charts.AppContext.BoardReader;
+			int bull = -1;
+			int index = 0;
 			using (BinaryWriter writer = new BinaryWriter(File.Create(AppSettings.AppPaths.DayFilePath(code))))
 			{
-				DateTime minute = BarDay;
-				for (int i = 0; i < 300; i++)
+				for (int s = 0; s < sessions.SessionCount; s++)
 				{
-					float open = 1000, close = 1000;
-					int volume = 10;
-					if (minute.Hour == 14 && minute.Minute == 57) { open = 1000; close = 1100; volume = 5000; }
-					if (minute.Hour == 14 && minute.Minute == 58) { open = 1100; close = 1000; volume = 5000; }
-					writer.Write(ClockHelper.ToInt(minute));
-					writer.Write(open);
-					writer.Write(Math.Max(open, close));
-					writer.Write(Math.Min(open, close));
-					writer.Write(close);
-					writer.Write(volume);
-					writer.Write(0);
-					writer.Write(0);
-					writer.Write(0);
-					writer.Write(0);
-					writer.Write(0f);
-					minute = minute.Hour == 11 && minute.Minute == 29 ? minute.Date.AddHours(12.5) : minute.AddMinutes(1);
+					for (DateTime minute = BarDay.Date + sessions.SessionOpens[s].TimeOfDay; minute < BarDay.Date + sessions.SessionCloses[s].TimeOfDay; minute = minute.AddMinutes(1), index++)
+					{
+						float open = 1000, close = 1000;
+						int volume = 10;
+						if (minute.Hour == 14 && minute.Minute == 57) { close = 1100; volume = 5000; bull = index; }
+						if (minute.Hour == 14 && minute.Minute == 58) { open = 1100; volume = 5000; }
+						writer.Write(ClockHelper.ToInt(minute));
+						writer.Write(open);
+						writer.Write(Math.Max(open, close));
+						writer.Write(Math.Min(open, close));
+						writer.Write(close);
+						writer.Write(volume);
+						writer.Write(0);
+						writer.Write(0);
+						writer.Write(0);
+						writer.Write(0);
+						writer.Write(0f);
+					}
 				}
 			}
+			return bull;
 		}
 
-		static TestCanvas LoadedCanvas(int code)
+		static TestCanvas LoadedCanvas(int code, out int bull)
 		{
 			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
-			WriteDayFile(code);
+			bull = WriteDayFile(code);
 			TestCanvas canvas = new TestCanvas();
 			canvas.Size = new Size(600, 400);
 			canvas.LoadBrand(new DayFileInstrument(code));
@@ -100,14 +106,14 @@ namespace App.Tests
 		[Fact]
 		public void PanelPaintsTheBarsCandleBodiesAndVolumeInTheStyleColours()
 		{
-			TestCanvas canvas = LoadedCanvas(9101);
+			int bullIndex;
+			TestCanvas canvas = LoadedCanvas(9101, out bullIndex);
 			ChartStyle style = SettingsWriter.MainConfig;
 			Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height);
 			canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
 
-			// 14:57 and 14:58 are the day's minutes 297 and 298.
-			int bullX = canvas.BarToPixelCentered(297 - canvas.FirstVisibleIndex);
-			int bearX = canvas.BarToPixelCentered(298 - canvas.FirstVisibleIndex);
+			int bullX = canvas.BarToPixelCentered(bullIndex - canvas.FirstVisibleIndex);
+			int bearX = canvas.BarToPixelCentered(bullIndex + 1 - canvas.FirstVisibleIndex);
 			int priceBottom = canvas.MaxY - canvas.TopMargin;
 
 			int[] bull = RowsOf(bitmap, bullX + 2, style.BullColorSetting.Color);
@@ -125,7 +131,8 @@ namespace App.Tests
 		[Fact]
 		public void RightDragAddsAFreeLineThatOutlivesARedraw()
 		{
-			TestCanvas canvas = LoadedCanvas(9102);
+			int bullIndex;
+			TestCanvas canvas = LoadedCanvas(9102, out bullIndex);
 			canvas.Press(MouseButtons.Right, 100, 80);
 			canvas.Drag(MouseButtons.Right, 300, 150);
 			canvas.Release(MouseButtons.Right, 300, 150);
