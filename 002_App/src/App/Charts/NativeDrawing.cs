@@ -161,10 +161,11 @@ namespace App.Charts
             object item;
             lock (sync)
             {
+                // A font handle is read again on every selection: the font behind it can be
+                // released and its handle reused for another font.
                 if (!objects.TryGetValue(handle, out item))
                 {
                     item = FontFromHandle(handle);
-                    objects[handle] = item;
                 }
             }
             IntPtr previous;
