@@ -145,11 +145,16 @@ namespace App.Import
         }
         /// <summary>
         /// The wheel scrolls this panel's bars (ChartCanvas.HandleMouseWheel); marking it handled
-        /// keeps it from also scrolling the board behind the panel.
+        /// keeps it from also scrolling the board behind the panel. (Mono passes a plain
+        /// MouseEventArgs, which has nothing to mark.)
         /// </summary>
         private void CellOverlay_MouseWheel(object sender, MouseEventArgs e)
         {
-            ((HandledMouseEventArgs)e).Handled = true;
+            HandledMouseEventArgs handled = e as HandledMouseEventArgs;
+            if (handled != null)
+            {
+                handled.Handled = true;
+            }
         }
         public Label IndexLabel
         {
