@@ -5,7 +5,7 @@ using App.Filters;
 namespace Codes {
     /// <summary>
     /// FormulaParser が読んだ順に木の節を作る。名前は組込み関数 (FormulaRegistry)、価格項目
-    /// (ColumnRegistry の組込み列)、それ以外は別の計算式の参照の順に解決する。関数のキャッシュ
+    /// (ColumnRegistry の組込み列。エディタの close() などは pclose)、それ以外は別の計算式の参照の順に解決する。関数のキャッシュ
     /// 位置は計算式の番号と同じ AppContext.NextId から取る。
     /// </summary>
     internal class FormulaAnalyzer {
@@ -53,6 +53,10 @@ namespace Codes {
                 return new AssignNode(name, AssignNode.AssignKind.Builtin, order, this.AllocateSlots(registry.GetLength(name)), arguments);
             }
             Indicator column = App.Charts.AppContext.IndicatorSet.FindColumnByName(name);
+            if (column == null) {
+                // エディタの書く価格名 (close(), volume(), …) は列名の p を除いたもの
+                column = App.Charts.AppContext.IndicatorSet.FindColumnByName("p" + (name == "volume" ? "vol" : name));
+            }
             if (column is ExpressionRule) {
                 if (count > 2) {
                     throw new FormulaSyntaxException(string.Format("{0}の引数は足のずれ 2 個までです", name));

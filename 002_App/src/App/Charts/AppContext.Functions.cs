@@ -16,6 +16,11 @@ namespace App.Charts
 			{
 				return;
 			}
+			// タグ名はエディタの設定 (EsData/editor.cfg、無ければ既定) から
+			if (global::App.Settings.AppContext.Host == null)
+			{
+				global::App.Settings.AppContext.akb();
+			}
 			Conversion.MarkupFileReader reader = new Conversion.MarkupFileReader();
 			foreach (string path in System.IO.Directory.GetFiles(folder))
 			{
@@ -42,12 +47,18 @@ namespace App.Charts
 					System.Drawing.Color color = part == null ? System.Drawing.Color.Black : System.Drawing.Color.FromName(part.ColorName);
 					string style = part == null ? "" : part.StyleName;
 					formula.MarkerKind = new MarkerKind(1, style == "Point" ? Priority.Dots : default(Priority), new App.Charting.LineStyle(color, style == "Dotted" ? App.Charting.LineStyle.LineMode.Line5 : App.Charting.LineStyle.LineMode.Line3), color);
-					// 価格・出来高・オシレーターのどの軸に描くか (class 属性)
+					// 価格・出来高・オシレーターのどの軸に描くか (class 属性)。ユーザ関数 (ul, ulc) は
+					// 他の式から呼ばれるだけで、表にもチャートにも出さない
 					formula.AxisSide = item.Category == global::App.Settings.AppContext.Host.VolumeTag ? Severity.Volume : Severity.Price;
+					if (item.Category != global::App.Settings.AppContext.Host.PriceTag && item.Category != global::App.Settings.AppContext.Host.VolumeTag)
+					{
+						formula.DrawShape = Permissions.NONE;
+					}
 					App.Items.ExtendedResultItem oscillator = item as App.Items.ExtendedResultItem;
 					if (oscillator != null)
 					{
 						formula.AxisSide = Severity.Oscillator;
+						formula.DrawShape = Permissions.All;
 						IndicatorList list = IndicatorSet.FindFormulaByName(oscillator.GroupName);
 						if (list == null)
 						{

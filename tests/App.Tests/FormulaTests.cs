@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using App.Charts;
+using App.Core;
+using App.Data;
+using App.Filters;
+using Xunit;
+using AppContext = App.Charts.AppContext;
+
+namespace App.Tests
+{
+	public class FormulaTests
+	{
+		static readonly DateTime Day = new DateTime(2008, 3, 10, 16, 0, 0);
+		static readonly DateTime NextDay = new DateTime(2008, 3, 11, 16, 0, 0);
+		static readonly double[] Closes = { 100, 102, 101, 105, 107, 104, 110, 108 };
+
+		static FormulaTests()
+		{
+			AppContext.Initialize();
+		}
+
+		// Writes one day of bars (open = close - 1, high = close + 2, low = close - 2) with Save,
+		// and loads them back as the previous day of NextDay.
+		internal static ScheduleBuilder Bars(int code)
+		{
+			File.Delete(AppSettings.AppPaths.DayFilePath(code));
+			Refresher.dvh();
+			InstrumentInfo instrument = new InstrumentInfo("test", code, Group.Daily, AppContext.StockBook);
+			ScheduleBuilder day = new ScheduleBuilder();
+			day.Update(instrument, Day);
+			for (int i = 0; i < Closes.Length; i++)
+			{
+				BarRecord bar = day.GetOrCreateLevel(i);
+				bar.SetBarData(bar.Time, Closes[i] - 1, Closes[i] + 2, Closes[i] - 2, Closes[i], 100 + i, 0, 0, 0, 0);
+			}
+			day.IsReady = true;
+			day.Save();
+			ScheduleBuilder next = new ScheduleBuilder();
+			next.Update(instrument, NextDay);
+			return next;
+		}
+
+		static CachedFormula Column(string name, string text)
+		{
+			return AppContext.IndicatorSet.AddParsedColumn(text, new q.FormulaSource(name));
+		}
+
+		[Fact]
+		public void FormulasGiveTheValuesComputedByHand()
+		{
+			CachedFormula price = Column("f_price", "pclose(2)");
+			CachedFormula arithmetic = Column("f_arith", "(phigh - plow) * 2 + -popen / 4");
+			CachedFormula average = Column("f_sma", "ld_Sma(3, pclose)");
+			CachedFormula ema = Column("f_ema", "ld_Ema(3, pclose)");
+			CachedFormula comparison = Column("f_cmp", "lr_If(pclose >= 105 and popen < 106, 1, 0)");
+			CachedFormula condition = Column("f_if", "if(pclose > pclose(2), pclose, 0 - 1)");
+			CachedFormula reference = Column("f_ref", "f_sma * 3 + 1");
+			ScheduleBuilder bars = Bars(9001);
+
+			Assert.Equal(101, bars.GetOrCreateLevel(3).GetIndicatorValue(price));
+			Assert.True(double.IsNaN(bars.GetOrCreateLevel(0).GetIndicatorValue(price)));
+			Assert.Equal(4 * 2 - 104 / 4.0, bars.GetOrCreateLevel(3).GetIndicatorValue(arithmetic));
+			Assert.Equal((101 + 105 + 107) / 3.0, bars.GetOrCreateLevel(4).GetIndicatorValue(average), 9);
+			// The first bar with the whole look-back holds the seed, the next one steps from it.
+			double seed = (102 + 101 + 105) / 3.0;
+			Assert.Equal(seed, bars.GetOrCreateLevel(3).GetIndicatorValue(ema), 9);
+			Assert.Equal((2 * 107 + 2 * seed) / 4, bars.GetOrCreateLevel(4).GetIndicatorValue(ema), 9);
+			Assert.Equal(1, bars.GetOrCreateLevel(3).GetIndicatorValue(comparison));
+			Assert.Equal(0, bars.GetOrCreateLevel(6).GetIndicatorValue(comparison));
+			Assert.Equal(0, bars.GetOrCreateLevel(2).GetIndicatorValue(comparison));
+			Assert.Equal(105, bars.GetOrCreateLevel(3).GetIndicatorValue(condition));
+			Assert.Equal(-1, bars.GetOrCreateLevel(5).GetIndicatorValue(condition));
+			Assert.Equal(101 + 105 + 107 + 1, bars.GetOrCreateLevel(4).GetIndicatorValue(reference), 9);
+		}
+
+		[Fact]
+		public void AFormulaWithASyntaxErrorIsRefused()
+		{
+			Exception missing = Assert.ThrowsAny<Exception>(() => Column("bad1", "pclose +"));
+			Assert.Contains("途中で終わって", missing.Message);
+			Exception arity = Assert.ThrowsAny<Exception>(() => Column("bad2", "ld_Sma(pclose)"));
+			Assert.Contains("引数の数", arity.Message);
+			Assert.ThrowsAny<Exception>(() => Column("bad3", "(pclose * 2"));
+		}
+
+		[Fact]
+		public void ADayFileWrittenBySaveIsReadBackByLoad()
+		{
+			ScheduleBuilder bars = Bars(9002);
+			BarRecord bar = bars.GetOrCreateLevel(3);
+			Assert.Equal(new double[] { 104, 107, 103, 105, 103 }, new double[] { bar.Open, bar.High, bar.Low, bar.Close, bar.Volume });
+			Assert.Equal(new DateTime(2008, 3, 10, 9, 3, 0), ClockHelper.FromInt(bar.Time));
+			// 5-minute bars built from them: the first holds minutes 0-4.
+			BarRecord five = bars.Bucket5.GetBar(2);
+			Assert.Equal(new double[] { 99, 109, 98, 107, 510 }, new double[] { five.Open, five.High, five.Low, five.Close, five.Volume });
+		}
+
+		[Fact]
+		public void ACsvFolderMergesIntoTheDayFile()
+		{
+			int code = 9003;
+			File.Delete(AppSettings.AppPaths.DayFilePath(code));
+			string folder = Path.Combine(Path.GetTempPath(), "csvmerge" + code);
+			string day = Path.Combine(folder, "20080310");
+			Directory.CreateDirectory(day);
+			if (SettingsWriter.SettingsSection == null)
+			{
+				SettingsWriter.SettingsSection = new SettingsSectionStore(null, "SettingsSection");
+			}
+			// The market's default wildcard is "*.csv".
+			File.WriteAllLines(Path.Combine(day, "9003.csv"),
+				new[] { "時刻,始値,高値,安値,終値,出来高", "09:00,100,103,99,102,500", "09:01,102,104,101,103,300" }, System.Text.Encoding.GetEncoding(932));
+			QuoteFileHelper.MergeCsv(folder, code, Group.Weekly);
+			QuoteFileHelper.MergeCsv(folder, code, Group.Weekly);
+
+			Assert.Equal(2 * 44, new FileInfo(AppSettings.AppPaths.DayFilePath(code)).Length);
+			InstrumentInfo instrument = new InstrumentInfo("csv", code, Group.Weekly, AppContext.StockBook);
+			ScheduleBuilder bars = new ScheduleBuilder();
+			bars.Update(instrument, NextDay);
+			Assert.Equal(new double[] { 102, 104, 101, 103, 300 }, new double[] { bars.GetOrCreateLevel(1).Open, bars.GetOrCreateLevel(1).High, bars.GetOrCreateLevel(1).Low, bars.GetOrCreateLevel(1).Close, bars.GetOrCreateLevel(1).Volume });
+			Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>
+	/// Shares the editor's collection: both use the sample EsData folder beside the tests.
+	/// </summary>
+	[Collection("Editor")]
+	public class FormulaFunctionsTests
+	{
+		[Fact]
+		public void ADefinitionWrittenByTheEditorIsLoadedByInitializeAndComputes()
+		{
+			string data = AppDomain.CurrentDomain.BaseDirectory + "EsData";
+			string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
+			if (Directory.Exists(data)) Directory.Delete(data, true);
+			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(data, file.Substring(sample.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm())
+			{
+				editor.Show();
+				System.Windows.Forms.Application.DoEvents();
+				editor.WriteFunctionFiles();
+			}
+
+			AppContext.Initialize();
+			// prc_Average's first line is "ld_Sum(@1@, close()) / @1@" with @1@ = 5
+			CachedFormula average = (CachedFormula)AppContext.IndicatorSet.FindColumnByName("prc_Average_1");
+			ScheduleBuilder bars = FormulaTests.Bars(9004);
+			Assert.Equal((102 + 101 + 105 + 107 + 104) / 5.0, bars.GetOrCreateLevel(5).GetIndicatorValue(average), 9);
+		}
+	}
+}
