@@ -6,6 +6,7 @@ using Xunit;
 
 namespace App.Tests
 {
+	[Collection("Settings files")]
 	public class CoreStyleTests
 	{
 		[Fact]

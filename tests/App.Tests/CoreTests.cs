@@ -7,6 +7,7 @@ using Xunit;
 
 namespace App.Tests
 {
+	[Collection("Settings files")]
 	public class CoreTests
 	{
 		[Fact]
