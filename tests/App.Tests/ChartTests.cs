@@ -13,6 +13,7 @@ using Xunit;
 
 namespace App.Tests
 {
+	[Collection("Settings files")]
 	public class ChartTests
 	{
 		// A Wednesday; the bars are written for the business day before it, which the chart shows
