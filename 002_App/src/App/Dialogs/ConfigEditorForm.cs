@@ -1578,8 +1578,8 @@ namespace App.Dialogs {
 
 				// 一時情報格納変数
 				string[] values = new string[3];
-				values[1] = bcTmp.order.ToString("D4") + "(" + bcTmp.name + ")";    // column2に表示する文字列
-				values[2] = bcTmp.market;    // column3に表示する文字列
+				values[1] = bcTmp.order.ToString("D4") + "(" + bcTmp.market + ")";    // column2に表示する文字列
+				values[2] = bcTmp.name;    // column3に表示する文字列
 
 				// アイテム作成
 				ListViewItem lvItem = new ListViewItem(values);

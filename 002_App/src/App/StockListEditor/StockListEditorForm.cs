@@ -336,7 +336,7 @@ namespace App.StockListEditor
 
                 //アイテムを作成し、データの内容に従ってアイテムの内容をセット
 
-                string[] ary = new string[] { mei.code, mei.market, mei.kind };
+                string[] ary = new string[] { mei.code, mei.name, mei.market };
                 ListViewItem item = new ListViewItem (ary);
                 item.Name = strCode;
                 item.Tag = mei;
@@ -561,12 +561,11 @@ namespace App.StockListEditor
                 foreach (WatchItem mei in WatchList.Items)
                 {
                     dim[0] = mei.code;
-                    dim[1] = mei.market;
-                    dim[2] = mei.kind;
+                    dim[1] = mei.name;
+                    dim[2] = mei.market;
                     item = new ListViewItem (dim);
-                    // Loaded items are keyed by name, unlike items added by hand, which are keyed
-                    // by code.
-                    item.Name = mei.name;
+                    // Keyed by code, as items added by hand are.
+                    item.Name = mei.code;
                     item.Tag = mei;
                     this.stockListView.Items.Add (item);
                 }
@@ -592,10 +591,10 @@ namespace App.StockListEditor
                 foreach (WatchItem mei in WatchList.Items)
                 {
                     dim[0] = mei.code;
-                    dim[1] = mei.market;
-                    dim[2] = mei.kind;
+                    dim[1] = mei.name;
+                    dim[2] = mei.market;
                     item = new ListViewItem (dim);
-                    item.Name = mei.name;
+                    item.Name = mei.code;
                     item.Tag = mei;
                     this.stockListView.Items.Add (item);
                 }
