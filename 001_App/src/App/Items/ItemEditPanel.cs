@@ -211,6 +211,20 @@ namespace App.Items
             }
         }
  
+        /// <summary>
+        /// このパネルで category のアイテムを保存するリスト
+        /// </summary>
+        public virtual ItemListController ListFor(string category)
+        {
+            return parameterCommon;
+        }
+
+        public string Expression2
+        {
+            get { return textEditor.Text; }
+            set { textEditor.Text = value; textEditor.ApplyHighlighting(App.Highlighting.StyleRegistry.SyntaxHighlighter); }
+        }
+
         #region イベントハンドラ
         //保存処理
         public override bool Validate()
