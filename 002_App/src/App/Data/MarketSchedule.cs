@@ -12,6 +12,9 @@ namespace App.Data {
             this.SessionCloses = new DateTime[] { new DateTime(2000, 1, 1, 11, 0, 0), new DateTime(2000, 1, 1, 15, 0, 0) };
             this.PhaseNames = new string[] { " 前場寄り前", " 前場寄付き", " 前場", " 後場寄り前", " 後場寄付き", " 後場" };
             this.ScheduleName = "東証";
+            for (int i = 0; i < this.SessionCount; i++) {
+                this.totalMinutes += (int)(this.SessionCloses[i] - this.SessionOpens[i]).TotalMinutes;
+            }
         }
     }
 }

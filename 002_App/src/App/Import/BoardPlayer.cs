@@ -550,7 +550,7 @@ namespace App.Import {
                     mainTimer.Interval = interval;
                     if (phaseChange) {
                         System.DateTime now = System.DateTime.Now;
-                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.PreviousPhaseName() + " (練習モード中)";
+                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.PreviousPhaseName();
                         phaseTimer = new System.Windows.Forms.Timer();
                         phaseTimer.Interval = 60000;
                         phaseHandler = new System.EventHandler(OnPhaseTimer);
@@ -558,7 +558,7 @@ namespace App.Import {
                         phaseTimer.Start();
                     } else {
                         System.DateTime now = System.DateTime.Now;
-                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.CurrentPhaseName() + " (練習モード中)";
+                        StatusProgress.StatusText = now.ToString() + AppContext.BoardReader.CurrentPhaseName();
                     }
                 } else {
                     System.DateTime now = System.DateTime.Now;
