@@ -702,6 +702,7 @@ namespace App.Import
                     if (before_st.Config.is_split_session)
                     {
                         contact.key = "前場始値";
+                        contact.sourceId = App.Core.SettingsWriter.RssDefinition.GetId(contact.key);
                     }
                     #endregion
                 }
@@ -713,6 +714,7 @@ namespace App.Import
                     if (before_st.Config.is_split_session)
                     {
                         contact.key = "前場高値";
+                        contact.sourceId = App.Core.SettingsWriter.RssDefinition.GetId(contact.key);
                         // The afternoon high shares the morning cell, so whichever session updates
                         // last is what is shown.
                         CellBinding ajn = new CellBinding("後場高値", row, col, this);
@@ -729,6 +731,7 @@ namespace App.Import
                     if (before_st.Config.is_split_session)
                     {
                         contact.key = "前場安値";
+                        contact.sourceId = App.Core.SettingsWriter.RssDefinition.GetId(contact.key);
                         CellBinding ajn = new CellBinding("後場安値", row, col, this);
                         ajn.kind = Region.LowPrice;
                         cell_dicitnary.Add("後場安値", ajn);
@@ -853,10 +856,10 @@ namespace App.Import
             { cell_dicitnary.Add("出来高加重平均", new CellBinding("出来高加重平均", this, Region.VolWap)); }
             if (!kk[6])
                 cell_dicitnary.Add("前日終値", new CellBinding("前日終値", this, Region.PreviousClose));
-            // The map key has an extra character compared with the binding's own key; lookups go
-            // by the map key.
+            // The map key is the item name registered with the quote server, so it is the binding's
+            // own key (as the best bid's below).
             if (!kk[7])
-            { cell_dicitnary.Add("最良売り気配値１", new CellBinding("最良売気配値１", this, Region.Quote)); }
+            { cell_dicitnary.Add("最良売気配値１", new CellBinding("最良売気配値１", this, Region.Quote)); }
             if (!kk[8])
             {
                 CellBinding ajn = new CellBinding("最良買気配値１", this, Region.Quote);
