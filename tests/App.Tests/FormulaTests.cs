@@ -9,6 +9,8 @@ using AppContext = App.Charts.AppContext;
 
 namespace App.Tests
 {
+	// One collection with FormulaFunctionsTests, which shares AppContext and needs the editor's EsData
+	[Collection("Editor")]
 	public class FormulaTests
 	{
 		static readonly DateTime Day = new DateTime(2008, 3, 10, 16, 0, 0);
