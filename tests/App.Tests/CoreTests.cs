@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using App.Charts;
@@ -25,11 +26,18 @@ namespace App.Tests
 				SettingsWriter.OptionsSection.SetWidth("cName", 123, true);
 				SettingsWriter.Options.SplitRatio = 0.65;
 				SettingsWriter.SettingsSection.Tse1Wildcard = "*_T1.csv";
+				Color[] colors = new Color[13];
+				for (int i = 0; i < colors.Length; i++) {
+					colors[i] = Color.FromArgb(10 * i, 20, 30);
+				}
+				SettingsWriter.MainConfig.ApplyValues("Arial", 10f, colors, 80, 3);
 				SettingsWriter.SaveConfigFiles();
 
 				SettingsWriter.LoadConfigFiles();
 				Assert.Equal(0.65, SettingsWriter.Options.SplitRatio, 5);
 				Assert.Equal("*_T1.csv", SettingsWriter.SettingsSection.Tse1Wildcard);
+				Assert.Equal(colors[1].ToArgb(), SettingsWriter.MainConfig.BackColorSetting.Color.ToArgb());
+				Assert.Equal(3, SettingsWriter.MainConfig.CandleSpan);
 				DataGridView fresh = new DataGridView();
 				fresh.Columns.Add("cName", "名称");
 				SettingsWriter.OptionsSection.ApplyOrStoreColumn(fresh.Columns["cName"]);
