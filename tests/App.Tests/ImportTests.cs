@@ -138,6 +138,8 @@ namespace App.Tests
 			Assert.Equal(2500d, panel.PreviousItem.Close);
 			Assert.Equal(1500d, sheet.Volume);
 			BoardPlayer.FlushAndStop();
+			// saved, so closing the board asks nothing (in trading hours it would ask to save the bars)
+			BoardPlayer.SaveAllData();
 		}
 
 		/// <summary>
