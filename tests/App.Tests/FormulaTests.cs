@@ -43,9 +43,13 @@ namespace App.Tests
 			return next;
 		}
 
+		// The columns stay in the shared IndicatorSet; they have no MarkerKind (the loader gives every
+		// column one), so they are kept off the charts that later tests paint.
 		static CachedFormula Column(string name, string text)
 		{
-			return AppContext.IndicatorSet.AddParsedColumn(text, new q.FormulaSource(name));
+			CachedFormula column = AppContext.IndicatorSet.AddParsedColumn(text, new q.FormulaSource(name));
+			column.DrawShape = Permissions.NONE;
+			return column;
 		}
 
 		[Fact]
@@ -155,6 +159,8 @@ namespace App.Tests
 			CachedFormula average = (CachedFormula)AppContext.IndicatorSet.FindColumnByName("prc_Average_1");
 			ScheduleBuilder bars = FormulaTests.Bars(9004);
 			Assert.Equal((102 + 101 + 105 + 107 + 104) / 5.0, bars.GetOrCreateLevel(5).GetIndicatorValue(average), 9);
+			// an oscillator is drawn in its own pane only, not among the price chart's columns
+			Assert.DoesNotContain(AppContext.IndicatorSet.FindColumnByName("osc_Momentum_1"), AppContext.IndicatorSet.GetSelectableColumns());
 		}
 	}
 }

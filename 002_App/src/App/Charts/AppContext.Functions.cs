@@ -57,8 +57,10 @@ namespace App.Charts
 					App.Items.ExtendedResultItem oscillator = item as App.Items.ExtendedResultItem;
 					if (oscillator != null)
 					{
+						// オシレーターは表には出し、チャートではオシレーター欄 (OscillatorSetting) にだけ描く。
+						// GRAPH を付けると価格チャートの列として欄 0 の目盛りで描かれてしまう
 						formula.AxisSide = Severity.Oscillator;
-						formula.DrawShape = Permissions.All;
+						formula.DrawShape = Permissions.REAL;
 						IndicatorList list = IndicatorSet.FindFormulaByName(oscillator.GroupName);
 						if (list == null)
 						{
