@@ -77,6 +77,18 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void TicksAreCountedInTheBandThePriceMovesInto()
+		{
+			CachedFormula add = Column("f_tickadd", "ld_TickAdd(2000, 1)");
+			CachedFormula count = Column("f_tickcount", "ld_TickCount(2990, 20)");
+			ScheduleBuilder bars = Bars(9005);
+
+			Assert.Equal(2005, bars.GetOrCreateLevel(3).GetIndicatorValue(add));
+			// 2990 -> 2995 -> 3000 in 5s, then 3000 -> 3010 in 10s
+			Assert.Equal(3, bars.GetOrCreateLevel(3).GetIndicatorValue(count));
+		}
+
+		[Fact]
 		public void AFormulaWithASyntaxErrorIsRefused()
 		{
 			Exception missing = Assert.ThrowsAny<Exception>(() => Column("bad1", "pclose +"));

@@ -40,8 +40,8 @@ namespace App.Charts
 			int direction = to >= from ? 1 : -1;
 			while ( true )
 			{
-				// 下げるときは一つ下の値段の刻みで数える
-				double tick = GetTickSize( direction > 0 ? price : price - 1e-9 );
+				// 境目の値段からは、動く先の値段帯の刻みで数える (2,000 円から上は 5 円刻み)
+				double tick = GetTickSize( price + direction * 1e-9 );
 				if ( Math.Abs( to - price ) < tick - 1e-9 )
 				{
 					break;
@@ -62,7 +62,7 @@ namespace App.Charts
 			{
 				if ( ticks > 0 )
 				{
-					result += GetTickSize( result );
+					result += GetTickSize( result + 1e-9 );
 				}
 				else if ( result > 1 )
 				{
