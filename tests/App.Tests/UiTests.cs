@@ -1,0 +1,422 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Core;
+using App.Dialogs;
+using App.Grid;
+using App.Import;
+using App.StockListEditor;
+using Modes;
+using Xunit;
+
+namespace App.Tests
+{
+	/// <summary>
+	/// The board's main window and dialogs, started as Program.Main starts them (Mono, Xvfb).
+	/// Modal dialogs are answered from a WinForms timer, which their modal loop runs.
+	/// </summary>
+	[Collection("Settings files")]
+	public class UiTests : IDisposable
+	{
+		static readonly string Data = Path.Combine(FindRoot(), "002_App", "data");
+		readonly string configDir = Path.Combine(Path.GetTempPath(), "ui-config-" + Guid.NewGuid().ToString("N"));
+		readonly List<string> messages = new List<string>();
+		readonly List<Timer> timers = new List<Timer>();
+		MainForm form;
+
+		public UiTests()
+		{
+			AppSettings.AppPaths.ConfigDirectory = configDir;
+			SettingsWriter.LoadConfigFiles();
+			SettingsWriter.Options.ShowNavigatorAtStartup = false;
+			SettingsWriter.SaveConfigFiles();
+			WatchList.Items.Clear();
+		}
+
+		public void Dispose()
+		{
+			Ui(() => {
+				foreach (Timer t in timers) {
+					t.Dispose();
+				}
+				if (form != null && !form.IsDisposed) {
+					form.Close();
+					form.Dispose();
+				}
+				Pump(100);
+			});
+			if (Directory.Exists(configDir)) {
+				Directory.Delete(configDir, true);
+			}
+		}
+
+		/// <summary>
+		/// The board has one UI thread (MainDialogHost keeps one editor form for the whole run),
+		/// so every test's UI work runs on one thread of its own, as in the program.
+		/// </summary>
+		static readonly System.Collections.Concurrent.BlockingCollection<Action> uiQueue = StartUiThread();
+
+		static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+		{
+			var queue = new System.Collections.Concurrent.BlockingCollection<Action>();
+			System.Threading.Thread thread = new System.Threading.Thread(() => {
+				foreach (Action a in queue.GetConsumingEnumerable()) {
+					a();
+				}
+			});
+			thread.IsBackground = true;
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			return queue;
+		}
+
+		static void Ui(Action body)
+		{
+			Exception failure = null;
+			using (var done = new System.Threading.ManualResetEventSlim()) {
+				uiQueue.Add(() => {
+					try { body(); } catch (Exception e) { failure = e; } finally { done.Set(); }
+				});
+				done.Wait();
+			}
+			if (failure != null) {
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+			}
+		}
+
+		[Fact]
+		public void StartBringsUpTheBoardWindow()
+		{
+			Ui(() => {
+				form = new MainForm();
+				Assert.Same(form, SplitterHelper.MainForm);
+				Assert.NotNull(SplitterHelper.WebBrowser);
+				DataGridView grid = Field<DataGridView>("rankingGrid");
+				Assert.True(grid.Columns.Contains("cNo") && grid.Columns.Contains("cTurnover"));
+			});
+		}
+
+		[Fact]
+		public void NavigatorOpensTheBoardAndCtrlWClosesIt()
+		{
+			Ui(() => {
+				SettingsWriter.Options.ShowNavigatorAtStartup = true;
+				SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
+				SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
+				SettingsWriter.SaveConfigFiles();
+				WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
+
+				form = new MainForm();
+				Assert.True(Pump(5000, () => BoardPlayer.Items != null));
+				Assert.Equal(4, WatchList.Items.Count);
+				Assert.Equal(4, BoardPlayer.Items.Length);
+				bool infoPanel = Field<ToolStripMenuItem>("showInfoPanelMenuItem").Checked;
+
+				Key(Keys.Control | Keys.W);
+				Assert.Null(BoardPlayer.Items);
+				Assert.Equal(infoPanel, Field<ToolStripMenuItem>("showInfoPanelMenuItem").Checked);
+			});
+		}
+
+		[Fact]
+		public void CtrlDDoesNothingWhileStartIsDisabled()
+		{
+			Ui(() => {
+				form = new MainForm();
+				Assert.False(Field<ToolStripMenuItem>("startCommMenuItem").Enabled);
+				Call("OnMainKeyDown", form, new KeyEventArgs(Keys.Control | Keys.D));
+				Pump(100);
+				Assert.Empty(messages);
+				Assert.True(Field<ToolStripMenuItem>("zoom1x2MenuItem").Enabled);
+			});
+		}
+
+		[Fact]
+		public void ListEditorRefusesAnUnknownCodeAndAddsAnIndexedOne()
+		{
+			Ui(() => {
+				SettingsWriter.BrandIndex.eom[7203] = new App.Data.MarketInfo("トヨタ自動車", 7203, "東証1部", "株式");
+				SettingsWriter.SaveConfigFiles();
+				form = new MainForm();
+				WhenShown<StockListEditorForm>(f => {
+					Field<TextBox>(f, "codeTextBox").Text = "9999";
+					Field<Button>(f, "addButton").PerformClick();
+					Field<TextBox>(f, "codeTextBox").Text = "7203";
+					Field<Button>(f, "addButton").PerformClick();
+					Field<Button>(f, "okButton").PerformClick();
+				});
+				Field<ToolStripMenuItem>("editListMenuItem").PerformClick();
+
+				Assert.Contains("9999", messages[0]);
+				Assert.Contains("7203 トヨタ自動車", messages[0]);
+				Assert.Equal("7203", Assert.Single(WatchList.Items).code);
+				Assert.Equal("7203", Field<DataGridView>("rankingGrid")[1, 0].Value);
+			});
+		}
+
+		[Fact]
+		public void ElfListLoadsWithItsFieldsAndSavesBack()
+		{
+			Ui(() => {
+				Assert.True(WatchList.LoadFromFile(Path.Combine(Data, "Sample.elf")));
+				WatchItem first = WatchList.Items[0];
+				Assert.Equal(new[] { "7203", "トヨタ自動車", "東証1部", "株式" }, new[] { first.code, first.name, first.market, first.kind });
+				Assert.Equal(7203, first.order);
+
+				string copy = Path.Combine(configDir, "copy.elf");
+				Assert.True(WatchList.SaveToFile(copy));
+				Assert.True(WatchList.LoadFromFile(copy));
+				Assert.Equal(4, WatchList.Items.Count);
+				Assert.Equal("トヨタ自動車", WatchList.Items[0].name);
+			});
+		}
+
+		[Fact]
+		public void ImportListLoadsTheChosenFile()
+		{
+			Ui(() => {
+				form = new MainForm();
+				WhenShownTitled("銘柄リストファイルを開く", f => ChooseFile(f, Path.Combine(Data, "Sample.elf")));
+				Field<ToolStripMenuItem>("importListMenuItem").PerformClick();
+				Assert.Equal(4, WatchList.Items.Count);
+				Assert.Equal(Path.Combine(Data, "Sample.elf"), SettingsWriter.Options.PathBrList);
+			});
+		}
+
+		[Fact]
+		public void PracticeLogChoiceIsKept()
+		{
+			Ui(() => {
+				string log = Path.Combine(configDir, "session.esb");
+				Directory.CreateDirectory(configDir);
+				File.WriteAllBytes(log, new byte[0]);
+				form = new MainForm();
+				WhenShownTitled("ザラバ記録ファイルを指定する", f => ChooseFile(f, log));
+				Field<ToolStripMenuItem>("practiceLogMenuItem").PerformClick();
+				form.Dispose();
+				SettingsWriter.LoadConfigFiles();
+				Assert.Equal(log, SettingsWriter.Options.PracticeLogFile);
+			});
+		}
+
+		[Fact]
+		public void OptionsOkKeepsAnUnlistedInterval()
+		{
+			Ui(() => {
+				SettingsWriter.MainConfig.CandleSpan = 2;
+				SettingsWriter.SaveConfigFiles();
+				form = new MainForm();
+				WhenShown<ConfigEditorForm>(f => Field<Button>(f, "buttonOK").PerformClick());
+				Field<ToolStripMenuItem>("optionsMenuItem").PerformClick();
+				Assert.Equal(2, SettingsWriter.MainConfig.CandleSpan);
+			});
+		}
+
+		[Fact]
+		public void TextColourButtonSetsTheChartTextColour()
+		{
+			Ui(() => {
+				form = new MainForm();
+				WhenShown<c.ColorPickerDialog>(d => { d.SelectedColor = System.Drawing.Color.Yellow; d.DialogResult = DialogResult.OK; });
+				WhenShown<ConfigEditorForm>(f => {
+					Field<Button>(f, "button1").PerformClick();
+					Pump(300);
+					Field<Button>(f, "buttonOK").PerformClick();
+				});
+				Field<ToolStripMenuItem>("optionsMenuItem").PerformClick();
+				Assert.Equal(System.Drawing.Color.Yellow.ToArgb(), SettingsWriter.MainConfig.FontColorSetting.Color.ToArgb());
+			});
+		}
+
+		[Fact]
+		public void ColumnWidthDialogRefusesAWidthOutOfRange()
+		{
+			Ui(() => {
+				form = new MainForm();
+				DataGridView grid = Field<DataGridView>("rankingGrid");
+				WhenShown<ColumnWidthDialog>(d => {
+					ComboBox box = Find<ComboBox>(d);
+					box.Text = "500";
+					Find<Button>(d, "OK").PerformClick();
+					box.Text = "150";
+					Find<Button>(d, "OK").PerformClick();
+				});
+				Field<ToolStripMenuItem>("columnWidthMenuItem").PerformClick();
+				Assert.Contains("1以上200以下", Assert.Single(messages));
+				Assert.Contains(grid.Columns.Cast(), c => c.Width == 150);
+			});
+		}
+
+		[Fact]
+		public void ColumnStateAndLayoutComeBackAtTheNextStart()
+		{
+			Ui(() => {
+				form = new MainForm();
+				Field<ToolStripMenuItem>("showInfoPanelMenuItem").PerformClick();
+				Field<ToolStripMenuItem>("stackedMenuItem").PerformClick();
+				ToolStripMenuItem perCh = (ToolStripMenuItem)Field<DataGridView>("rankingGrid").Columns["cPerCh"].HeaderCell.Tag;
+				perCh.PerformClick();
+				form.Close();
+				form.Dispose();
+
+				form = new MainForm();
+				Assert.True(Field<ToolStripMenuItem>("showInfoPanelMenuItem").Checked);
+				Assert.True(Field<ToolStripMenuItem>("stackedMenuItem").Checked);
+				Assert.False(Field<DataGridView>("rankingGrid").Columns["cPerCh"].Visible);
+			});
+		}
+
+		// ---- helpers ----
+
+		T Field<T>(string name) { return Field<T>(form, name); }
+
+		static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+		}
+
+		static void Call(string name, MainForm owner, params object[] args)
+		{
+			typeof(MainForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { owner }.Concat(args));
+		}
+
+		/// <summary>A key as the form's menus and KeyDown handler receive it.</summary>
+		void Key(Keys keys)
+		{
+			Message msg = Message.Create(form.Handle, 0x100, (IntPtr)(int)(keys & Keys.KeyCode), IntPtr.Zero);
+			MethodInfo process = typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic);
+			object[] args = new object[] { msg, keys };
+			if (!(bool)process.Invoke(form, args)) {
+				Call("OnMainKeyDown", form, new KeyEventArgs(keys));
+			}
+			Pump(100);
+		}
+
+		static T Find<T>(Control parent, string text = null) where T : Control
+		{
+			foreach (Control c in parent.Controls) {
+				if (c is T && (text == null || c.Text == text)) {
+					return (T)c;
+				}
+				T inner = Find<T>(c, text);
+				if (inner != null) {
+					return inner;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Runs act on the first T form that opens on this test's thread; its message boxes are
+		/// recorded and closed (other test classes' forms are left alone).
+		/// </summary>
+		void WhenShown<T>(Action<T> act) where T : Form
+		{
+			WhenShownWhere(f => f is T, f => act((T)f));
+		}
+
+		void WhenShownTitled(string title, Action<Form> act)
+		{
+			WhenShownWhere(f => f.Text == title, act);
+		}
+
+		void WhenShownWhere(Func<Form, bool> match, Action<Form> act)
+		{
+			Timer timer = new Timer();
+			timers.Add(timer);
+			timer.Interval = 50;
+			timer.Tick += delegate {
+				foreach (Form f in Application.OpenForms) {
+					if (f.Visible && !f.InvokeRequired && match(f)) {
+						timer.Stop();
+						act(f);
+						return;
+					}
+				}
+			};
+			timer.Start();
+			CloseMessageBoxes();
+		}
+
+		bool closerOn;
+		void CloseMessageBoxes()
+		{
+			if (closerOn) {
+				return;
+			}
+			closerOn = true;
+			Timer timer = new Timer();
+			timers.Add(timer);
+			timer.Interval = 50;
+			timer.Tick += delegate {
+				foreach (Form f in Application.OpenForms) {
+					if (f.Visible && !f.InvokeRequired && f.GetType().Name == "MessageBoxForm") {
+						messages.Add(Field<string>(f, "msgbox_text"));
+						f.Close();
+						return;
+					}
+				}
+			};
+			timer.Start();
+		}
+
+		/// <summary>Types the path into Mono's file dialog and presses its open button.</summary>
+		static void ChooseFile(Form dialog, string path)
+		{
+			foreach (Control c in dialog.Controls) {
+				ComboBox box = c as ComboBox;
+				if (box != null && box.DropDownStyle != ComboBoxStyle.DropDownList) {
+					box.Text = path;
+				}
+			}
+			foreach (Button b in new[] { Find<Button>(dialog, "Open"), Find<Button>(dialog, "&Open") }) {
+				if (b != null) {
+					b.PerformClick();
+					return;
+				}
+			}
+		}
+
+		static bool Pump(int ms, Func<bool> until = null)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (DateTime.Now < end) {
+				Application.DoEvents();
+				if (until != null && until()) {
+					return true;
+				}
+				System.Threading.Thread.Sleep(10);
+			}
+			return until == null || until();
+		}
+
+		static string FindRoot()
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "App.sln"))) {
+				dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+			}
+			return dir;
+		}
+	}
+
+	static class UiTestExtensions
+	{
+		public static object[] Concat(this object[] a, object[] b)
+		{
+			object[] all = new object[a.Length + b.Length];
+			a.CopyTo(all, 0);
+			b.CopyTo(all, a.Length);
+			return all;
+		}
+
+		public static IEnumerable<DataGridViewColumn> Cast(this DataGridViewColumnCollection columns)
+		{
+			foreach (DataGridViewColumn c in columns) {
+				yield return c;
+			}
+		}
+	}
+}
