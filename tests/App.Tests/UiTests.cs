@@ -121,10 +121,33 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void ScrollPadArrowsScrollTheBoard()
+		{
+			Ui(() => {
+				SettingsWriter.Options.ShowNavigatorAtStartup = true;
+				SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
+				SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
+				SettingsWriter.SaveConfigFiles();
+				WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
+				form = new MainForm();
+				Assert.True(Pump(5000, () => BoardPlayer.Items != null));
+				ScrollPadForm pad = SplitterHelper.BrowserController;
+				pad.Show();
+				FieldInfo rows = typeof(BoardPlayer).GetField("rowScrollCount", BindingFlags.Static | BindingFlags.NonPublic);
+
+				Field<Button>(pad, "buttonDown").PerformClick();
+				Assert.Equal(1, rows.GetValue(null));
+				Field<Button>(pad, "buttonUp").PerformClick();
+				Assert.Equal(0, rows.GetValue(null));
+			});
+		}
+
+		[Fact]
 		public void CtrlDDoesNothingWhileStartIsDisabled()
 		{
 			Ui(() => {
 				form = new MainForm();
+				CloseMessageBoxes();
 				Assert.False(Field<ToolStripMenuItem>("startCommMenuItem").Enabled);
 				Call("OnMainKeyDown", form, new KeyEventArgs(Keys.Control | Keys.D));
 				Pump(100);
