@@ -145,6 +145,8 @@ namespace App.Import
             // Symbols must be selected before the number table is built, because the table is read
             // from the watch list those symbols fill.
             MainDialogHost.SelectSymbols(symbols);
+            // The ranking grid gets one row per stock of the log's list, as after loading a list.
+            App.Grid.SheetOutput.FillRows();
 
             this.numbertomarket = new Dictionary<int, string>();
             foreach (WatchItem table in WatchList.Items)
