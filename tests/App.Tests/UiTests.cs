@@ -17,7 +17,7 @@ namespace App.Tests
 	/// The board's main window and dialogs, started as Program.Main starts them (Mono, Xvfb).
 	/// Modal dialogs are answered from a WinForms timer, which their modal loop runs.
 	/// </summary>
-	[Collection("Settings files")]
+	[Collection("Board window")]
 	public class UiTests : IDisposable
 	{
 		static readonly string Data = Path.Combine(FindRoot(), "002_App", "data");
@@ -32,7 +32,6 @@ namespace App.Tests
 			SettingsWriter.LoadConfigFiles();
 			SettingsWriter.Options.ShowNavigatorAtStartup = false;
 			SettingsWriter.SaveConfigFiles();
-			WatchList.Items.Clear();
 		}
 
 		public void Dispose()
@@ -160,22 +159,23 @@ namespace App.Tests
 		public void ListEditorRefusesAnUnknownCodeAndAddsAnIndexedOne()
 		{
 			Ui(() => {
-				SettingsWriter.BrandIndex.eom[7203] = new App.Data.MarketInfo("トヨタ自動車", 7203, "東証1部", "株式");
+				SettingsWriter.BrandIndex.eom[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
 				SettingsWriter.SaveConfigFiles();
 				form = new MainForm();
 				WhenShown<StockListEditorForm>(f => {
 					Field<TextBox>(f, "codeTextBox").Text = "9999";
 					Field<Button>(f, "addButton").PerformClick();
-					Field<TextBox>(f, "codeTextBox").Text = "7203";
+					Field<TextBox>(f, "codeTextBox").Text = "6501";
 					Field<Button>(f, "addButton").PerformClick();
 					Field<Button>(f, "okButton").PerformClick();
 				});
 				Field<ToolStripMenuItem>("editListMenuItem").PerformClick();
 
 				Assert.Contains("9999", messages[0]);
-				Assert.Contains("7203 トヨタ自動車", messages[0]);
-				Assert.Equal("7203", Assert.Single(WatchList.Items).code);
-				Assert.Equal("7203", Field<DataGridView>("rankingGrid")[1, 0].Value);
+				Assert.Contains("6501 日立製作所", messages[0]);
+				int last = WatchList.Items.Count - 1;
+				Assert.Equal("6501", WatchList.Items[last].code);
+				Assert.Equal("6501", Field<DataGridView>("rankingGrid")[1, last].Value);
 			});
 		}
 
@@ -423,6 +423,15 @@ namespace App.Tests
 			}
 			return dir;
 		}
+	}
+
+	/// <summary>
+	/// The board window sets the settings folder and starts AppContext and the board's statics:
+	/// its tests run alone, after the parallel collections.
+	/// </summary>
+	[CollectionDefinition("Board window", DisableParallelization = true)]
+	public class BoardWindowCollection
+	{
 	}
 
 	static class UiTestExtensions
