@@ -123,13 +123,7 @@ namespace App.Tests
 		public void ScrollPadArrowsScrollTheBoard()
 		{
 			Ui(() => {
-				SettingsWriter.Options.ShowNavigatorAtStartup = true;
-				SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
-				SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
-				SettingsWriter.SaveConfigFiles();
-				WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
-				form = new MainForm();
-				Assert.True(Pump(5000, () => BoardPlayer.Items != null));
+				OpenSampleBoard();
 				ScrollPadForm pad = SplitterHelper.BrowserController;
 				pad.Show();
 				FieldInfo rows = typeof(BoardPlayer).GetField("rowScrollCount", BindingFlags.Static | BindingFlags.NonPublic);
@@ -139,6 +133,57 @@ namespace App.Tests
 				Field<Button>(pad, "buttonUp").PerformClick();
 				Assert.Equal(0, rows.GetValue(null));
 			});
+		}
+
+		[Fact]
+		public void PracticeBarPlayPausePausesAndResumesTheReplay()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				string log = Path.Combine(configDir, "marketlog_ui.esb");
+				DateTime day = new DateTime(2026, 12, 11);
+				using (BinaryWriter writer = new BinaryWriter(File.Create(log))) {
+					// the layout of MarketDataClient.Shutdown
+					writer.Write(App.Charts.ClockHelper.bmv(day));
+					writer.Write(1);
+					writer.Write(7203);
+					foreach (int second in new[] { 0, 30 }) {
+						TimedColor record = new TimedColor(day.AddHours(9).AddSeconds(second), 7203, SettingsWriter.RssDefinition.GetId("現在値"), System.Text.Encoding.GetEncoding(932).GetBytes("2500"));
+						writer.Write(record.PackedTime);
+						writer.Write(record.Index);
+						writer.Write(record.ToRgbBytes());
+						writer.Write((byte)record.Raw.Length);
+						writer.Write(record.Raw);
+					}
+				}
+				SettingsWriter.Options.PracticeLogFile = log;
+				form.Show();
+				CloseMessageBoxes();
+				Field<ToolStripMenuItem>("startPracticeMenuItem").PerformClick();
+				Assert.Empty(messages);
+				PracticeBar bar = Field<PracticeBar>("practiceBar");
+				Assert.True(bar.Visible);
+				FieldInfo paused = typeof(BoardPlayer).GetField("paused", BindingFlags.Static | BindingFlags.NonPublic);
+				PictureBox play = Field<PictureBox>(bar, "picPraying");
+				MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+
+				click.Invoke(play, new object[] { EventArgs.Empty });
+				Assert.True((bool)paused.GetValue(null));
+				click.Invoke(play, new object[] { EventArgs.Empty });
+				Assert.False((bool)paused.GetValue(null));
+				Field<ToolStripMenuItem>("stopPracticeMenuItem").PerformClick();
+			});
+		}
+
+		void OpenSampleBoard()
+		{
+			SettingsWriter.Options.ShowNavigatorAtStartup = true;
+			SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
+			SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
+			SettingsWriter.SaveConfigFiles();
+			WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
+			form = new MainForm();
+			Assert.True(Pump(5000, () => BoardPlayer.Items != null));
 		}
 
 		[Fact]

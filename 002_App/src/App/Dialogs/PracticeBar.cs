@@ -121,7 +121,11 @@ namespace App.Dialogs
 		}
 		public void StopClock()
 		{
-			秒通知.Dispose();
+			// Pausing before the replay's clock has started finds no timer yet (as StartClock does).
+			if(秒通知 != null)
+			{
+				秒通知.Dispose();
+			}
 		}
 		public void SetPlayEnabled(bool d)
 		{
