@@ -175,6 +175,20 @@ namespace App.Tests
 			});
 		}
 
+		[Fact]
+		public void VolumeItemStartsFromTheSavedSettingAndTogglesIt()
+		{
+			Ui(() => {
+				SettingsWriter.MainConfig.ShowVolume = false;
+				OpenSampleBoard();
+				ToolStripMenuItem volume = Field<ToolStripMenuItem>("volumeMenuItem");
+				Assert.False(volume.Checked);
+				volume.PerformClick();
+				Assert.True(volume.Checked);
+				Assert.True(SettingsWriter.MainConfig.ShowVolume);
+			});
+		}
+
 		void OpenSampleBoard()
 		{
 			SettingsWriter.Options.ShowNavigatorAtStartup = true;

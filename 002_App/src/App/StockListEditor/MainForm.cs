@@ -954,7 +954,7 @@ namespace App.StockListEditor
 			SplitterHelper.RegisterMenuItem( zoom1xCMenuItem, true, true, false, true );
 			SplitterHelper.RegisterMenuItem( zoom2x1MenuItem, true, true, false, true );
 			SplitterHelper.RegisterMenuItem( zoomCx1MenuItem, true, true, false, true );
-			SplitterHelper.RegisterMenuItem( volumeMenuItem, true, true, true, false );
+			SplitterHelper.RegisterMenuItem( volumeMenuItem, true, true, SettingsWriter.MainConfig.ShowVolume, false );
 			SplitterHelper.RegisterMenuItem( oscillator1MenuItem, true, true, SettingsWriter.MainConfig.Oscillators[0].Enabled, false );
 			SplitterHelper.RegisterMenuItem( oscillator2MenuItem, true, true, SettingsWriter.MainConfig.Oscillators[1].Enabled, false );
 
