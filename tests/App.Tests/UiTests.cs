@@ -189,6 +189,20 @@ namespace App.Tests
 			});
 		}
 
+		[Fact]
+		public void IntervalItemsSetEveryPanelsPeriodAndTheButtonCyclesThem()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				Field<ToolStripMenuItem>("interval3MenuItem").PerformClick();
+				Assert.All(BoardPlayer.Items, item => Assert.Equal(3, Field<int>(item.CurrentLayout, "minutes")));
+				Call("CycleInterval", form, EventArgs.Empty);
+				Assert.True(Field<ToolStripMenuItem>("interval5MenuItem").Checked);
+				Assert.False(Field<ToolStripMenuItem>("interval3MenuItem").Checked);
+				Assert.All(BoardPlayer.Items, item => Assert.Equal(5, Field<int>(item.CurrentLayout, "minutes")));
+			});
+		}
+
 		void OpenSampleBoard()
 		{
 			SettingsWriter.Options.ShowNavigatorAtStartup = true;
