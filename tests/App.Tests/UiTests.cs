@@ -203,6 +203,20 @@ namespace App.Tests
 			});
 		}
 
+		[Fact]
+		public void OpacityItemsSetTheWindowsOpacity()
+		{
+			Ui(() => {
+				form = new MainForm();
+				Field<ToolStripMenuItem>("opacity50MenuItem").PerformClick();
+				Assert.Equal(0.5, form.Opacity, 2);
+				Assert.False(Field<ToolStripMenuItem>("opacity100MenuItem").Checked);
+				Field<ToolStripMenuItem>("opacity100MenuItem").PerformClick();
+				Assert.Equal(1.0, form.Opacity, 2);
+				Assert.False(Field<ToolStripMenuItem>("opacity50MenuItem").Checked);
+			});
+		}
+
 		void OpenSampleBoard()
 		{
 			SettingsWriter.Options.ShowNavigatorAtStartup = true;
