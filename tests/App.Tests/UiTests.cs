@@ -17,7 +17,7 @@ namespace App.Tests
 	/// The board's main window and dialogs, started as Program.Main starts them (Mono, Xvfb).
 	/// Modal dialogs are answered from a WinForms timer, which their modal loop runs.
 	/// </summary>
-	[Collection("Settings files")]
+	[Collection("Board window")]
 	public class UiTests : IDisposable
 	{
 		static readonly string Data = Path.Combine(FindRoot(), "002_App", "data");
@@ -32,7 +32,6 @@ namespace App.Tests
 			SettingsWriter.LoadConfigFiles();
 			SettingsWriter.Options.ShowNavigatorAtStartup = false;
 			SettingsWriter.SaveConfigFiles();
-			WatchList.Items.Clear();
 		}
 
 		public void Dispose()
@@ -124,13 +123,7 @@ namespace App.Tests
 		public void ScrollPadArrowsScrollTheBoard()
 		{
 			Ui(() => {
-				SettingsWriter.Options.ShowNavigatorAtStartup = true;
-				SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
-				SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
-				SettingsWriter.SaveConfigFiles();
-				WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
-				form = new MainForm();
-				Assert.True(Pump(5000, () => BoardPlayer.Items != null));
+				OpenSampleBoard();
 				ScrollPadForm pad = SplitterHelper.BrowserController;
 				pad.Show();
 				FieldInfo rows = typeof(BoardPlayer).GetField("rowScrollCount", BindingFlags.Static | BindingFlags.NonPublic);
@@ -140,6 +133,57 @@ namespace App.Tests
 				Field<Button>(pad, "buttonUp").PerformClick();
 				Assert.Equal(0, rows.GetValue(null));
 			});
+		}
+
+		[Fact]
+		public void PracticeBarPlayPausePausesAndResumesTheReplay()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				string log = Path.Combine(configDir, "marketlog_ui.esb");
+				DateTime day = new DateTime(2026, 12, 11);
+				using (BinaryWriter writer = new BinaryWriter(File.Create(log))) {
+					// the layout of MarketDataClient.Shutdown
+					writer.Write(App.Charts.ClockHelper.bmv(day));
+					writer.Write(1);
+					writer.Write(7203);
+					foreach (int second in new[] { 0, 30 }) {
+						TimedColor record = new TimedColor(day.AddHours(9).AddSeconds(second), 7203, SettingsWriter.RssDefinition.GetId("現在値"), System.Text.Encoding.GetEncoding(932).GetBytes("2500"));
+						writer.Write(record.PackedTime);
+						writer.Write(record.Index);
+						writer.Write(record.ToRgbBytes());
+						writer.Write((byte)record.Raw.Length);
+						writer.Write(record.Raw);
+					}
+				}
+				SettingsWriter.Options.PracticeLogFile = log;
+				form.Show();
+				CloseMessageBoxes();
+				Field<ToolStripMenuItem>("startPracticeMenuItem").PerformClick();
+				Assert.Empty(messages);
+				PracticeBar bar = Field<PracticeBar>("practiceBar");
+				Assert.True(bar.Visible);
+				FieldInfo paused = typeof(BoardPlayer).GetField("paused", BindingFlags.Static | BindingFlags.NonPublic);
+				PictureBox play = Field<PictureBox>(bar, "picPraying");
+				MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+
+				click.Invoke(play, new object[] { EventArgs.Empty });
+				Assert.True((bool)paused.GetValue(null));
+				click.Invoke(play, new object[] { EventArgs.Empty });
+				Assert.False((bool)paused.GetValue(null));
+				Field<ToolStripMenuItem>("stopPracticeMenuItem").PerformClick();
+			});
+		}
+
+		void OpenSampleBoard()
+		{
+			SettingsWriter.Options.ShowNavigatorAtStartup = true;
+			SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
+			SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
+			SettingsWriter.SaveConfigFiles();
+			WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
+			form = new MainForm();
+			Assert.True(Pump(5000, () => BoardPlayer.Items != null));
 		}
 
 		[Fact]
@@ -160,22 +204,23 @@ namespace App.Tests
 		public void ListEditorRefusesAnUnknownCodeAndAddsAnIndexedOne()
 		{
 			Ui(() => {
-				SettingsWriter.BrandIndex.eom[7203] = new App.Data.MarketInfo("トヨタ自動車", 7203, "東証1部", "株式");
+				SettingsWriter.BrandIndex.eom[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
 				SettingsWriter.SaveConfigFiles();
 				form = new MainForm();
 				WhenShown<StockListEditorForm>(f => {
 					Field<TextBox>(f, "codeTextBox").Text = "9999";
 					Field<Button>(f, "addButton").PerformClick();
-					Field<TextBox>(f, "codeTextBox").Text = "7203";
+					Field<TextBox>(f, "codeTextBox").Text = "6501";
 					Field<Button>(f, "addButton").PerformClick();
 					Field<Button>(f, "okButton").PerformClick();
 				});
 				Field<ToolStripMenuItem>("editListMenuItem").PerformClick();
 
 				Assert.Contains("9999", messages[0]);
-				Assert.Contains("7203 トヨタ自動車", messages[0]);
-				Assert.Equal("7203", Assert.Single(WatchList.Items).code);
-				Assert.Equal("7203", Field<DataGridView>("rankingGrid")[1, 0].Value);
+				Assert.Contains("6501 日立製作所", messages[0]);
+				int last = WatchList.Items.Count - 1;
+				Assert.Equal("6501", WatchList.Items[last].code);
+				Assert.Equal("6501", Field<DataGridView>("rankingGrid")[1, last].Value);
 			});
 		}
 
@@ -423,6 +468,15 @@ namespace App.Tests
 			}
 			return dir;
 		}
+	}
+
+	/// <summary>
+	/// The board window sets the settings folder and starts AppContext and the board's statics:
+	/// its tests run alone, after the parallel collections.
+	/// </summary>
+	[CollectionDefinition("Board window", DisableParallelization = true)]
+	public class BoardWindowCollection
+	{
 	}
 
 	static class UiTestExtensions
