@@ -147,6 +147,26 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void FreeLinesGoToAndComeFromTheSettingsFiles()
+		{
+			AppSettings.AppPaths.ConfigDirectory = Path.Combine(Path.GetTempPath(), "chart-settings-" + Guid.NewGuid().ToString("N"));
+			SettingsWriter.LoadConfigFiles();
+			ChartSeriesRenderer.FreeLines.Clear();
+			SettingsWriter.SaveConfigFiles();
+			SettingsWriter.LoadConfigFiles();
+			Assert.Equal(0, ChartSeriesRenderer.FreeLines.Count);
+
+			FreeLine line = new FreeLine();
+			line.amount = 1250.25;
+			ChartSeriesRenderer.FreeLines.Add(new DayFileInstrument(9104), Layout.Daily, line);
+			SettingsWriter.SaveConfigFiles();
+			SettingsWriter.LoadConfigFiles();
+			FreeLine back = Assert.Single(ChartSeriesRenderer.FreeLines.Find(new DayFileInstrument(9104), Layout.Daily));
+			Assert.Equal(1250.25, back.amount);
+			Directory.Delete(AppSettings.AppPaths.ConfigDirectory, true);
+		}
+
+		[Fact]
 		public void FreeLinesSavedUnderACommaDecimalCultureLoadBack()
 		{
 			CultureInfo culture = Thread.CurrentThread.CurrentCulture;

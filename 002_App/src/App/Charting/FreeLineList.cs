@@ -94,7 +94,7 @@ namespace App.Charting {
         public void Load(TreeNode node) {
             // 設定から、フリー罫線設定を読み出し
             string value = node["free-lines"];
-            if (value == null) {
+            if (String.IsNullOrEmpty(value)) {
                 // 入ってなければなにもしない
                 return;
             }

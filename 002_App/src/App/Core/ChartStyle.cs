@@ -281,6 +281,11 @@ namespace App.Core {
 			for (int i = 0; i < oscillators.Length; ++i) {
 				oscillators[i] = new OscillatorSetting(cpw(e, "Oscillator_" + i, "None"));
 			}
+			//フリー罫線（読み直しは置き換え）
+			if (e != null) {
+				ChartSeriesRenderer.FreeLines.Clear();
+				ChartSeriesRenderer.FreeLines.Load(e);
+			}
 		}
 		Priority ReadPriority(TreeNode e, string v, Priority @as) {
 			if (e == null) {
@@ -326,6 +331,7 @@ namespace App.Core {
 				for (int i = 0; i < oscillators.Length; ++i) {
 					v["Oscillator_" + i] = oscillators[i].ToSettingString();
 				}
+				ChartSeriesRenderer.FreeLines.Save(v);
 			}
 
 			e.bxl(v);
