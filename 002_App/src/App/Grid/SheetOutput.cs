@@ -306,9 +306,12 @@ namespace App.Grid {
 			grid.Rows.Clear();
 			if (WatchList.Items.Count > 0) {
 				grid.Rows.Add(WatchList.Items.Count);
-				// Row height is the height of "XX" in the grid font plus 3 pixels.
-				Size size = TextRenderer.MeasureText("XX", grid.DefaultCellStyle.Font);
-	            size.Height += 3;
+				// Row height is the height of "XX銘柄" in the grid font plus 5 pixels: a cell draws its
+				// text in the row less the selected row's divider, its border and 3 pixels, and Mono
+				// draws no line taller than that box; the names' kana/kanji may come from a taller
+				// fallback font.
+				Size size = TextRenderer.MeasureText("XX銘柄", grid.DefaultCellStyle.Font);
+	            size.Height += 5;
 
                 int curPos = 0;
 				foreach (WatchItem v in WatchList.Items) {
