@@ -31,7 +31,7 @@ namespace App.Tests
 			return Path.Combine(dir.FullName, "002_App/data/Sample_ES.xls");
 		}
 
-		static void Pump(Func<bool> done)
+		internal static void Pump(Func<bool> done)
 		{
 			DateTime end = DateTime.Now.AddSeconds(20);
 			while (!done() && DateTime.Now < end) {
@@ -46,7 +46,7 @@ namespace App.Tests
 		}
 
 		/// <summary>Three stocks in the list, then File > open board with the sample board.</summary>
-		static void OpenBoard()
+		internal static void OpenBoard()
 		{
 			if (form == null) {
 				SettingsWriter.LoadConfigFiles();

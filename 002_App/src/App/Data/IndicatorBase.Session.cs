@@ -8,9 +8,6 @@ namespace App.Data
 		/// <summary>最初に値が入った足の時刻（-1: まだない）</summary>
 		public int latest_time = -1;
 
-		/// <summary>値を受けて足が更新されたか</summary>
-		public bool is_update;
-
 		private SeriesInput inputInfo;
 
 		/// <summary>銘柄から受けた入力の設定</summary>

@@ -188,7 +188,7 @@ namespace App.Import
                     {
                         ego.Series.latest_time = ego.Series.current_time;
                     }
-                    ego.Series.is_update = true;
+                    ego.Series.IsReady = true;
                     // Ticks are cut to whole 0.1-second units (1,000,000 ticks of 100 ns).
                     // Example: 12,345,678 ticks become 12,000,000.
                     ego.Append(this.CurrentPrice, this.CurrentPrice, 0, 0, (t.Ticks / 1000000) * (1000000));
@@ -229,7 +229,7 @@ namespace App.Import
                     {
                         ego.Series.latest_time = ego.Series.current_time;
                     }
-                    ego.Series.is_update = true;
+                    ego.Series.IsReady = true;
                     // The change passed is measured against the last cumulative volume seen. This only
                     // works because Volume is set at the end of each call.
                     ego.Append(this.CurrentPrice, this.CurrentPrice, price - this.Volume, v, (t.Ticks / 1000000) * (1000000));
@@ -349,7 +349,7 @@ namespace App.Import
                     {
                         ego.Series.latest_time = ego.Series.current_time;
                     }
-                    ego.Series.is_update = true;
+                    ego.Series.IsReady = true;
                     ego.Append(this.CurrentPrice, this.CurrentPrice, 0, 0, (t.Ticks / 1000000) * (1000000));
                 }
                 else
@@ -376,7 +376,7 @@ namespace App.Import
                     {
                         ego.Series.latest_time = ego.Series.current_time;
                     }
-                    ego.Series.is_update = true;
+                    ego.Series.IsReady = true;
                     ego.Append(this.CurrentPrice, this.CurrentPrice, price - this.Volume, v, (t.Ticks / 1000000) * (1000000));
                 }
                 else
