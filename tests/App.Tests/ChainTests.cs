@@ -18,8 +18,13 @@ namespace App.Tests
 	/// under the stock-count limit, which stays in force: the tests begin at the step after it.
 	/// </summary>
 	[Collection("Settings files")]
-	public class ChainTests
+	public class ChainTests : IDisposable
 	{
+		public void Dispose()
+		{
+			ImportTests.CloseBoard();
+		}
+
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
 
 		static string LogFile()

@@ -18,9 +18,23 @@ namespace App.Tests
 	/// by WriteQueue into the board's cells, the ranking grid and the bars, and a market log read back.
 	/// </summary>
 	[Collection("Settings files")]
-	public class ImportTests
+	public class ImportTests : IDisposable
 	{
 		static MainForm form;
+
+		// The board's bars are sized for the formulas loaded so far; later tests load more (each
+		// main window and AppContext.Initialize), and a stale board painted then throws on this thread.
+		public void Dispose()
+		{
+			CloseBoard();
+		}
+
+		internal static void CloseBoard()
+		{
+			if (BoardPlayer.Items != null) {
+				Call("OnCloseBoardClick");
+			}
+		}
 
 		static string SampleBoard()
 		{
