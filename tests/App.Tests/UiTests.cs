@@ -217,6 +217,75 @@ namespace App.Tests
 			});
 		}
 
+		[Fact]
+		public void OscillatorItemsListTheUsersOscillatorsAndTheChosenOneShows()
+		{
+			Ui(() => {
+				// the editor's action button writes the sample EsData's definitions to Functions
+				string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
+				foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories)) {
+					string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
+					Directory.CreateDirectory(Path.GetDirectoryName(target));
+					File.Copy(file, target, true);
+				}
+				using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm()) {
+					editor.Show();
+					Application.DoEvents();
+					editor.WriteFunctionFiles();
+				}
+				OpenSampleBoard();
+				ToolStripMenuItem osc2 = Field<ToolStripMenuItem>("oscillator2MenuItem");
+				ToolStripMenuItem trend = (ToolStripMenuItem)osc2.DropDownItems["ocl_Trend"];
+				trend.PerformClick();
+				Assert.True(trend.Checked);
+				osc2.PerformClick();
+				Assert.True(osc2.Checked);
+				Assert.True(SettingsWriter.MainConfig.Oscillators[1].Enabled);
+				Assert.Equal("True,ocl_Trend", SettingsWriter.MainConfig.Oscillators[1].ToSettingString());
+			});
+		}
+
+		[Fact]
+		public void AltFSelectsTheFileMenuAndPageDownScrollsTheBoard()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				form.Show();
+				Key(Keys.Alt | Keys.F);
+				Assert.True(Field<ToolStripMenuItem>("fileMenuItem").Selected);
+				FieldInfo rows = typeof(BoardPlayer).GetField("rowScrollCount", BindingFlags.Static | BindingFlags.NonPublic);
+				Key(Keys.Next);
+				Assert.Equal(1, rows.GetValue(null));
+				Key(Keys.Prior);
+				Assert.Equal(0, rows.GetValue(null));
+			});
+		}
+
+		[Fact]
+		public void SaveMinuteDataWritesTheDayFileOnceAfterStop()
+		{
+			Ui(() => {
+				string feed = Path.Combine(configDir, "feed.txt");
+				Directory.CreateDirectory(configDir);
+				File.WriteAllText(feed, "09:00:00,7203,現在値,2500\n");
+				Environment.SetEnvironmentVariable("DDE_FEED", feed);
+				OpenSampleBoard();
+				CloseMessageBoxes();
+				Field<ToolStripMenuItem>("startCommMenuItem").PerformClick();
+				Field<ToolStripMenuItem>("stopCommMenuItem").PerformClick();
+				App.Data.ScheduleBuilder day = (App.Data.ScheduleBuilder)(object)BoardPlayer.Items[0].ActiveSeries;
+				App.Data.BarRecord bar = day.GetOrCreateLevel(Field<int>(day, "nodeLimit") - 1);
+				bar.SetBarData(bar.Time, 2499, 2502, 2498, 2500, 100, 0, 0, 0, 0);
+				day.IsReady = true;
+				File.Delete(AppSettings.AppPaths.DayFilePath(7203));
+
+				Field<ToolStripMenuItem>("saveDataMenuItem").PerformClick();
+				byte[] bars = File.ReadAllBytes(AppSettings.AppPaths.DayFilePath(7203));
+				Assert.Equal(2500f, BitConverter.ToSingle(bars, bars.Length - 44 + 16));
+				Assert.False(Field<ToolStripMenuItem>("saveDataMenuItem").Enabled);
+			});
+		}
+
 		void OpenSampleBoard()
 		{
 			SettingsWriter.Options.ShowNavigatorAtStartup = true;
