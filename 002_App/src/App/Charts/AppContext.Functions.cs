@@ -16,11 +16,7 @@ namespace App.Charts
 			{
 				return;
 			}
-			// タグ名はエディタの設定 (EsData/editor.cfg、無ければ既定) から
-			if (global::App.Settings.AppContext.Host == null)
-			{
-				global::App.Settings.AppContext.akb();
-			}
+			// タグ名はエディタの設定 (EsData/editor.cfg、無ければ既定) から: MarkupFileReader が読み込む
 			Conversion.MarkupFileReader reader = new Conversion.MarkupFileReader();
 			foreach (string path in System.IO.Directory.GetFiles(folder))
 			{
