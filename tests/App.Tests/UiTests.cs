@@ -447,6 +447,37 @@ namespace App.Tests
 			});
 		}
 
+		/// <summary>
+		/// Mono reads a minimised window from the _NET_WM_STATE that a window manager keeps, so the
+		/// test runs one (openbox) on its display for its time.
+		/// </summary>
+		[Fact]
+		public void MinimisedWindowGoesToTheTrayAndComesBack()
+		{
+			using (System.Diagnostics.Process wm = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("openbox") { UseShellExecute = false })) {
+				try {
+					Ui(() => {
+						form = new MainForm();
+						form.Show();
+						NotifyIcon icon = Field<NotifyIcon>("notifyIcon");
+						Assert.False(icon.Visible);
+						for (int i = 0; i < 20 && !icon.Visible; i++) {
+							form.WindowState = FormWindowState.Minimized;
+							Pump(500, () => icon.Visible);
+						}
+						Assert.True(icon.Visible);
+
+						Field<ToolStripMenuItem>("trayRestoreMenuItem").PerformClick();
+						Assert.True(Pump(3000, () => form.WindowState == FormWindowState.Normal));
+						Assert.False(icon.Visible);
+					});
+				} finally {
+					wm.Kill();
+					wm.WaitForExit();
+				}
+			}
+		}
+
 		// ---- helpers ----
 
 		T Field<T>(string name) { return Field<T>(form, name); }

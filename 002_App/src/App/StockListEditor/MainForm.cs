@@ -1313,12 +1313,12 @@ namespace App.StockListEditor
 		}
 
 		/// <summary>
-		/// A minimised window leaves the taskbar for the tray icon (OnNotifyIconDoubleClick brings
-		/// it back).
+		/// A minimised window shows the tray icon (OnNotifyIconDoubleClick brings it back). It keeps
+		/// its taskbar entry: Mono makes the window anew when ShowInTaskbar changes and then reads
+		/// the minimised window as Normal, so the icon could no longer restore it.
 		/// </summary>
 		private void OnFormSizeChanged( object sender, EventArgs e ) {
 			if( WindowState == FormWindowState.Minimized ) {
-				ShowInTaskbar = false;
 				notifyIcon.Visible = true;
 			}
 		}
