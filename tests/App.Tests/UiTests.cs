@@ -218,6 +218,23 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void ExitClosesTheBoardAndTheNextStartHasItsSettings()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				form.Show();
+				Field<Button>("infoPanelButton").PerformClick();
+				Field<ToolStripMenuItem>("exitMenuItem").PerformClick();
+				Assert.True(Pump(3000, () => form.IsDisposed));
+				Assert.Null(BoardPlayer.Items);
+
+				WhenShown<NavigatorForm>(n => n.Close());
+				form = new MainForm();
+				Assert.True(Field<ToolStripMenuItem>("showInfoPanelMenuItem").Checked);
+			});
+		}
+
+		[Fact]
 		public void OscillatorItemsListTheUsersOscillatorsAndTheChosenOneShows()
 		{
 			Ui(() => {
@@ -258,6 +275,54 @@ namespace App.Tests
 				Assert.Equal(1, rows.GetValue(null));
 				Key(Keys.Prior);
 				Assert.Equal(0, rows.GetValue(null));
+			});
+		}
+
+		[Fact]
+		public void ShowAllAndZoomArrangeThePanelsAndStandardPutsThemBack()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				form.Show();
+				CellOverlay[] items = BoardPlayer.Items;
+				Field<ToolStripMenuItem>("showAllWideMenuItem").PerformClick();
+				Assert.True(items[3].Left > items[2].Left && items[3].Top > items[1].Top);
+				Assert.All(items, i => Assert.True(i.Visible));
+
+				Field<ToolStripMenuItem>("zoom1x2MenuItem").PerformClick();
+				Assert.True(items[0].Visible && items[1].Visible && !items[2].Visible);
+				Assert.Equal(items[0].Top, items[1].Top);
+				Field<ToolStripMenuItem>("zoom2x1MenuItem").PerformClick();
+				Assert.Equal(items[0].Left, items[1].Left);
+				Assert.True(items[1].Top > items[0].Top);
+
+				Field<ToolStripMenuItem>("standardViewMenuItem").PerformClick();
+				Assert.All(items, i => Assert.Equal(i.AnchorPoint, i.Location));
+				Assert.False(Field<ToolStripMenuItem>("zoom2x1MenuItem").Checked);
+			});
+		}
+
+		[Fact]
+		public void IpButtonShowsTheInfoPanelAndTheSideItemsMoveIt()
+		{
+			Ui(() => {
+				form = new MainForm();
+				form.Show();
+				SplitContainer split = Field<SplitContainer>("splitContainer");
+				DataGridView grid = Field<DataGridView>("rankingGrid");
+				Assert.True(split.Panel2Collapsed);
+				Field<Button>("infoPanelButton").PerformClick();
+				Assert.False(split.Panel2Collapsed);
+
+				Field<ToolStripMenuItem>("infoPanelFirstMenuItem").PerformClick();
+				Assert.Same(split.Panel1, grid.Parent);
+				Assert.Same(split.Panel2, Field<WebBrowser>("webBrowser").Parent);
+				Field<Button>("infoPanelButton").PerformClick();
+				Assert.True(split.Panel1Collapsed && !split.Panel2Collapsed);
+
+				Field<Button>("infoPanelButton").PerformClick();
+				Field<ToolStripMenuItem>("infoPanelSecondMenuItem").PerformClick();
+				Assert.Same(split.Panel2, grid.Parent);
 			});
 		}
 
@@ -336,6 +401,38 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void ListEditorMovesDragsAndDeletesStocksAndOkFillsTheGrid()
+		{
+			Ui(() => {
+				form = new MainForm();
+				MainDialogHost.LoadList(Path.Combine(Data, "Sample.elf"));
+				string[] codes = { WatchList.Items[0].code, WatchList.Items[1].code, WatchList.Items[2].code };
+				WhenShown<StockListEditorForm>(f => {
+					ListView list = Field<ListView>(f, "stockListView");
+					list.Items[2].Selected = true;
+					Field<Button>(f, "upButton").PerformClick();
+					list.SelectedItems.Clear();
+					list.Items[3].Selected = true;
+					Field<Button>(f, "deleteButton").PerformClick();
+
+					System.Drawing.Point over = list.PointToScreen(list.Items[0].Bounds.Location + new System.Drawing.Size(5, 2));
+					DragEventArgs drop = new DragEventArgs(new DataObject(list.Items[2]), 0, over.X, over.Y, DragDropEffects.Move, DragDropEffects.Move);
+					typeof(StockListEditorForm).GetMethod("StockListView_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { list, drop });
+					Field<Button>(f, "okButton").PerformClick();
+				});
+				Field<ToolStripMenuItem>("editListMenuItem").PerformClick();
+
+				string[] expected = { codes[1], codes[0], codes[2] };
+				Assert.Equal(3, WatchList.Items.Count);
+				DataGridView grid = Field<DataGridView>("rankingGrid");
+				for (int i = 0; i < 3; i++) {
+					Assert.Equal(expected[i], WatchList.Items[i].code);
+					Assert.Equal(expected[i], grid[1, i].Value);
+				}
+			});
+		}
+
+		[Fact]
 		public void ElfListLoadsWithItsFieldsAndSavesBack()
 		{
 			Ui(() => {
@@ -394,6 +491,71 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void OptionsCheckTheirBoxesOnLeaveAndOkKeepsCandlesPreOpenAndCsvChoices()
+		{
+			Ui(() => {
+				SettingsWriter.BrandIndex.eom[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
+				SettingsWriter.SaveConfigFiles();
+				form = new MainForm();
+				CloseMessageBoxes();
+				string tse1Before = null, tse1After = null;
+				WhenShown<ConfigEditorForm>(f => {
+					TextBox count = Field<TextBox>(f, "textBoxCandleCount");
+					count.Text = "0";
+					Leave(count);
+					count.Text = "120";
+					Field<ComboBox>(f, "comboBox1").SelectedIndex = 1;
+					TextBox tse1 = Field<TextBox>(f, "textBox1");
+					tse1Before = tse1.Text;
+					tse1.Text = "a|b";
+					Leave(tse1);
+					tse1After = tse1.Text;
+
+					Button add = Field<Button>(f, "buttonCSVAdd");
+					Control page = add;
+					while (!(page is TabPage)) {
+						page = page.Parent;
+					}
+					((TabControl)page.Parent).SelectedTab = (TabPage)page;
+					Field<CheckBox>(f, "checkBoxCSV").Checked = true;
+					Field<TextBox>(f, "textBox8").Text = "6501";
+					add.PerformClick();
+					Field<Button>(f, "buttonOK").PerformClick();
+				});
+				Field<ToolStripMenuItem>("optionsMenuItem").PerformClick();
+
+				Assert.Equal(new[] { "正の整数値を入力してください", "使用できない文字です /:,;?<>|" }, messages.ToArray());
+				Assert.Equal(tse1Before, tse1After);
+				Assert.Equal(120, SettingsWriter.MainConfig.CandleCount);
+				Assert.False(SettingsWriter.MainConfig.WithPreStart);
+				Assert.True(SettingsWriter.SettingsSection.UseCustomSearchPath);
+				Assert.Equal("日立製作所", SettingsWriter.SettingsSection.StockEntries[6501].Name);
+			});
+		}
+
+		[Fact]
+		public void FontButtonSetsTheChartFontSize()
+		{
+			Ui(() => {
+				form = new MainForm();
+				string chosen = null;
+				WhenShownWhere(d => d.GetType().Name == "DialogForm", d => {
+					ListBox sizes = Find<ListBox>(d);
+					sizes.SelectedIndex = sizes.Items.Count - 1;
+					chosen = sizes.SelectedItem.ToString();
+					Find<Button>(d, "OK").PerformClick();
+				});
+				WhenShown<ConfigEditorForm>(f => {
+					Field<Button>(f, "buttonText").PerformClick();
+					Pump(300);
+					Field<Button>(f, "buttonOK").PerformClick();
+				});
+				Field<ToolStripMenuItem>("optionsMenuItem").PerformClick();
+				Assert.Equal(chosen, SettingsWriter.MainConfig.Font.SizeInPoints.ToString());
+			});
+		}
+
+		[Fact]
 		public void TextColourButtonSetsTheChartTextColour()
 		{
 			Ui(() => {
@@ -406,6 +568,28 @@ namespace App.Tests
 				});
 				Field<ToolStripMenuItem>("optionsMenuItem").PerformClick();
 				Assert.Equal(System.Drawing.Color.Yellow.ToArgb(), SettingsWriter.MainConfig.FontColorSetting.Color.ToArgb());
+			});
+		}
+
+		[Fact]
+		public void HideThisColumnHidesTheColumnUnderTheMenuAndResetBringsItBack()
+		{
+			Ui(() => {
+				form = new MainForm();
+				form.Show();
+				Field<Button>("infoPanelButton").PerformClick();
+				DataGridView grid = Field<DataGridView>("rankingGrid");
+				DataGridViewColumn column = grid.Columns["cPerCh"];
+				System.Drawing.Rectangle cell = grid.GetColumnDisplayRectangle(column.Index, false);
+				ContextMenuStrip menu = Field<ContextMenuStrip>("rankingContextMenu");
+				menu.Show(grid, new System.Drawing.Point(cell.Left + 1, 5));
+				Field<ToolStripMenuItem>("hideColumnMenuItem").PerformClick();
+				menu.Close();
+				Assert.False(column.Visible);
+				Assert.False(((ToolStripMenuItem)column.HeaderCell.Tag).Checked);
+
+				Field<ToolStripMenuItem>("resetColumnsMenuItem").PerformClick();
+				Assert.True(column.Visible && ((ToolStripMenuItem)column.HeaderCell.Tag).Checked);
 			});
 		}
 
@@ -481,6 +665,12 @@ namespace App.Tests
 		// ---- helpers ----
 
 		T Field<T>(string name) { return Field<T>(form, name); }
+
+		/// <summary>Raises the control's Leave event, as moving the focus away does.</summary>
+		static void Leave(Control c)
+		{
+			typeof(Control).GetMethod("OnLeave", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
+		}
 
 		static T Field<T>(object owner, string name)
 		{
