@@ -204,6 +204,26 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void F6SetsTheHalfDayF1OneMinuteAndCtrlEOpensTheListEditor()
+		{
+			Ui(() => {
+				OpenSampleBoard();
+				Key(Keys.F6);
+				Assert.True(Field<ToolStripMenuItem>("halfDayMenuItem").Checked);
+				// A layout's minutes stop at 10 (the wheel step), so the half day reads 10.
+				Assert.All(BoardPlayer.Items, item => Assert.Equal(10, Field<int>(item.CurrentLayout, "minutes")));
+				Key(Keys.F1);
+				Assert.False(Field<ToolStripMenuItem>("halfDayMenuItem").Checked);
+				Assert.All(BoardPlayer.Items, item => Assert.Equal(1, Field<int>(item.CurrentLayout, "minutes")));
+
+				bool shown = false;
+				WhenShown<StockListEditorForm>(f => { shown = true; f.Close(); });
+				Key(Keys.Control | Keys.E);
+				Assert.True(shown);
+			});
+		}
+
+		[Fact]
 		public void OpacityItemsSetTheWindowsOpacity()
 		{
 			Ui(() => {
