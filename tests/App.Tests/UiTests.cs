@@ -101,14 +101,7 @@ namespace App.Tests
 		public void NavigatorOpensTheBoardAndCtrlWClosesIt()
 		{
 			Ui(() => {
-				SettingsWriter.Options.ShowNavigatorAtStartup = true;
-				SettingsWriter.Options.LastBoardFile = Path.Combine(Data, "Sample_ES.xls");
-				SettingsWriter.Options.PathBrList = Path.Combine(Data, "Sample.elf");
-				SettingsWriter.SaveConfigFiles();
-				WhenShown<NavigatorForm>(n => n.OnOkClick(n, EventArgs.Empty));
-
-				form = new MainForm();
-				Assert.True(Pump(5000, () => BoardPlayer.Items != null));
+				OpenSampleBoard();
 				Assert.Equal(4, WatchList.Items.Count);
 				Assert.Equal(4, BoardPlayer.Items.Length);
 				bool infoPanel = Field<ToolStripMenuItem>("showInfoPanelMenuItem").Checked;

@@ -127,13 +127,5 @@ namespace Tree
 
             return null;
         }
-
-        /// <summary>
-        /// Adds a child node at the end.
-        /// </summary>
-        public void bxl(TreeNode child)
-        {
-            this.children.Add(child);
-        }
     }
 }
