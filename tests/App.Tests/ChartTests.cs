@@ -8,7 +8,7 @@ using App.Charting;
 using App.Charts;
 using App.Core;
 using App.Data;
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 using Xunit;
 
 namespace App.Tests

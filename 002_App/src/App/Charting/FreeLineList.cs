@@ -5,7 +5,7 @@ namespace App.Charting {
     using System.Text;
     using App.Charts;
     using App.Data;
-    using Tree;
+    using TreeNode = Xml.DataNode;
 
     /// <summary>フリー罫線管理クラス</summary>
     internal class FreeLineList {

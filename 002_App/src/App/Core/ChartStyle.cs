@@ -7,7 +7,7 @@ using System.Drawing.Drawing2D;
 using App.Charting;
 using App.Charts;
 using App.Filters;
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
 	/// <summary>
@@ -292,7 +292,7 @@ namespace App.Core {
 				return @as;
 			}
 
-			return ParamParser.cqy(e.GetAttribute(v, ""), @as);
+			return ParamParser.cqy(e.GetValue(v, ""), @as);
 		}
 		public override void SaveConfig(TreeNode e) {
 			//ここでは保存のみを行い
@@ -334,7 +334,7 @@ namespace App.Core {
 				ChartSeriesRenderer.FreeLines.Save(v);
 			}
 
-			e.bxl(v);
+			e.AddNode(v);
 		}
 
 		/// <summary>
@@ -438,7 +438,7 @@ namespace App.Core {
 				return @as;
 			}
 
-			string val = e.GetAttribute(v);
+			string val = e.GetValue(v);
 			if (val == null || val.Length == 0) {
 				return @as;
 			}

@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 
 using App.Charts;
 using System.Collections;
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
     /// <summary>
@@ -45,7 +45,7 @@ namespace App.Core {
                 //! Hashから順次格納
                 XML[key] = ((ColumnState)columnStates[key]).ToString();
             }
-            e.bxl(XML);
+            e.AddNode(XML);
         }
 
         #region プーリック属性　値の書き換え

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
 	/// <summary>
@@ -45,7 +45,7 @@ namespace App.Core {
 			v["PathPractice"] = PracticeLogFile;
 			v["DirCsv"] = DirCsv;
 			v["OutputLog"] = WritePracticeLog.ToString();
-			e.bxl(v);
+			e.AddNode(v);
 			// v was created above and so is never null here; the node just saved is kept in
 			// pendingConfig.
 			if (v != null) {
@@ -68,7 +68,7 @@ namespace App.Core {
 				return @as;
 			}
 
-			string val = e.GetAttribute(v);
+			string val = e.GetValue(v);
 			if (val == null || val.Length == 0) {
 				return @as;
 			}
@@ -102,7 +102,7 @@ namespace App.Core {
 				return @as;
 			}
 
-			string val = e.GetAttribute(v);
+			string val = e.GetValue(v);
 			if (val == null || val.Length == 0) {
 				return @as;
 			}

@@ -1,7 +1,7 @@
 using System.Drawing;
 
 using App.Charts;
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
 	/// <summary>
@@ -23,7 +23,7 @@ namespace App.Core {
 			if (e == null) {
 				return @as;
 			}
-			return e.GetAttribute(v, @as);
+			return e.GetValue(v, @as);
 		}
 
 		protected float cqb(TreeNode e, string v, float @as) {

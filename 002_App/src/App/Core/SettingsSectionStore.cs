@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
 	/// <summary>
@@ -75,9 +75,9 @@ namespace App.Core {
 				n["Name"] = entry.Name;
 				n["Market"] = entry.Market;
 				n["FileWildcard"] = entry.FileWildcard;
-				v.bxl(n);
+				v.AddNode(n);
 			}
-			e.bxl(v);
+			e.AddNode(v);
 		}
 	}
 }

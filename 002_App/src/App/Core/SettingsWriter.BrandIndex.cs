@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using App.Data;
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
 	static partial class SettingsWriter {
@@ -45,9 +45,9 @@ namespace App.Core {
 				n["Name"] = info.ckg;
 				n["Market"] = info.cki;
 				n["Kind"] = info.ckj;
-				v.bxl(n);
+				v.AddNode(n);
 			}
-			e.bxl(v);
+			e.AddNode(v);
 		}
 	}
 }

@@ -1,9 +1,8 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Text;
 
-using TreeNode = Tree.TreeNode;
+using TreeNode = Xml.DataNode;
 
 namespace App.Core {
 	/// <summary>
@@ -54,12 +53,8 @@ namespace App.Core {
 			}
 			try {
 				using (StreamReader reader = new StreamReader(path, Encoding.GetEncoding(932))) {
-					Xml.DataNode root = new Xml.NodeReader(reader).Read().FindChild(RootName);
-					if (root == null) {
-						return null;
-					}
-					Xml.DataNode section = root.FindChild(name);
-					return section == null ? null : ToTree(section);
+					TreeNode root = new Xml.NodeReader(reader).Read().FindChild(RootName);
+					return root == null ? null : root.FindChild(name);
 				}
 			} catch (Exception e) {
 				Log2.LogException(path, e);
@@ -76,36 +71,8 @@ namespace App.Core {
 			root.Name = RootName;
 			section.SaveConfig(root);
 			using (StreamWriter writer = new StreamWriter(FilePath(name), false, Encoding.GetEncoding(932))) {
-				new Xml.NodeWriter(writer).Write(ToData(root));
+				new Xml.NodeWriter(writer).Write(root);
 			}
-		}
-
-		// Tree.TreeNode and the editor's Xml.DataNode are the same tree; the editor's reader and
-		// writer work on the latter.
-		static TreeNode ToTree(Xml.DataNode d) {
-			TreeNode t = new TreeNode();
-			t.Name = d.Name;
-			t.Value = d.Text;
-			foreach (DictionaryEntry a in d.Attributes) {
-				t[(string)a.Key] = (string)a.Value;
-			}
-			foreach (Xml.DataNode c in d.Children) {
-				t.bxl(ToTree(c));
-			}
-			return t;
-		}
-
-		static Xml.DataNode ToData(TreeNode t) {
-			Xml.DataNode d = new Xml.DataNode();
-			d.Name = t.Name;
-			d.Text = t.Value;
-			foreach (DictionaryEntry a in t.Attributes) {
-				d[(string)a.Key] = (string)a.Value;
-			}
-			foreach (TreeNode c in t.Children) {
-				d.AddNode(ToData(c));
-			}
-			return d;
 		}
 	}
 }
