@@ -97,6 +97,17 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void SelectingALibraryItemMarksTheItemsThatCallItRightAfterAParenthesis()
+		{
+			MainForm form = Open();
+			DragListView library = Find<DragListView>(form, "dragListView6");
+			Raise(library, "OnKeyUp", new KeyEventArgs(Keys.Down));   // a new selection, as after a key
+			library.Items["ld_Max"].Selected = true;
+			Assert.Equal(System.Drawing.Color.GreenYellow, Find<DragListView>(form, "dragListView1").Items["osc_Position"].BackColor);
+			form.Hide();
+		}
+
+		[Fact]
 		public void NewItemIsWrittenReadBackAndDeletedToBackup()
 		{
 			MainForm form = Open();

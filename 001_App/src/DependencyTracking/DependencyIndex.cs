@@ -100,14 +100,13 @@ namespace DependencyTracking {
 		{
 			// ファンクション呼び出し
 			System.Collections.ArrayList al = new System.Collections.ArrayList();
-			// Matches a non-word character, a name and "("; the suffixes _1 to _12 are removed and
-			// names starting with "$" are skipped. A call at the very start of the string has no
-			// leading character and is not matched.
-			Regex regex = new Regex("(\\W\\w+\\()");
+			// Matches a non-word character and a name followed by "(", which is left for the next
+			// match; the suffixes _1 to _12 are removed and names starting with "$" are skipped.
+			// A call at the very start of the string has no leading character and is not matched.
+			Regex regex = new Regex("(\\W\\w+(?=\\())");
 			MatchCollection matches = regex.Matches(s);
 			foreach (Match m in matches) {
-				string wk = Regex.Replace(m.Value, "_[1-9]\\(|_1[0-2]\\(", "");
-				wk = Regex.Replace(wk, "\\(", "");
+				string wk = Regex.Replace(m.Value, "_[1-9]$|_1[0-2]$", "");
 				if (wk != null && wk.StartsWith("$")) {
 				} else {
 					if (wk != null && wk.Length > 1) wk = wk.Substring(1);
@@ -115,11 +114,10 @@ namespace DependencyTracking {
 				}
 			}
 			// 変数参照
-			regex = new Regex("(\\W[a-zA-Z]+\\w+;)");
+			regex = new Regex("(\\W[a-zA-Z]+\\w+(?=;))");
 			matches = regex.Matches(s);
 			foreach (Match m in matches) {
-				string wk = Regex.Replace(m.Value, "_[1-9];|_1[0-2];", "");
-				wk = Regex.Replace(wk, ";", "");
+				string wk = Regex.Replace(m.Value, "_[1-9]$|_1[0-2]$", "");
 				if (wk != null && wk.StartsWith("$")) {
 				} else {
 					if (wk != null && wk.Length > 1) wk = wk.Substring(1);

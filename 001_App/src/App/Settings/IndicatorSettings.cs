@@ -114,8 +114,8 @@ namespace App.Settings
       map["Indicator_On_Value"] = _value;
       map["Indicator_OscillatorClass"] = _osc_c;
       map["Indicator_Title"] = _title;
-      // This writes "Common_Expression", but the constructor reads "CommonEle_Expression", so a
-      // saved value is not picked up again.
+      // Written under "CommonEle_Expression", the key the constructor reads, so a saved value is
+      // picked up again.
       map["CommonEle_Expression"] = _expression;
       map["Indicator_VisualStyle"] = _visualstyle;
       map["Indicator_VisualStyle_Color"] = _color;
@@ -129,7 +129,7 @@ namespace App.Settings
       map["OscillatorClass_Range_V-V"] = _vdvd;
       map["OscillatorClass_Title"] = _otitle;
       map["UserFunction"] = _user_func;
-      // This writes "Common_Name", but the constructor reads "CommonAttr_Name".
+      // Written under "CommonAttr_Name", the key the constructor reads.
       map["CommonAttr_Name"] = _name;
 
       cn.AddNode(map);
