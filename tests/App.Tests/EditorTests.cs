@@ -163,6 +163,31 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void ARejectedNameShowsItsMessageOnceAndKeepsTheCursor()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 0);
+			TextBox name = Part<TextBox>(group, "1");
+			name.Focus();
+			name.Text = "a";
+			int shown = 0;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += delegate {
+				foreach (Form f in Application.OpenForms)
+					foreach (Button b in All(f).OfType<Button>())
+						if (!(f is MainForm) && b.Text == "OK") { shown++; b.PerformClick(); return; }
+			};
+			timer.Start();
+			Part<TextBox>(group, "2").Focus();   // the display name box, empty
+			for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; ) Application.DoEvents();
+			Assert.Equal(1, shown);
+			Assert.True(name.Focused);
+			form.Hide();
+			timer.Stop();
+		}
+
+		[Fact]
 		public void DeletingAnItemRemovesItsCompletionEntries()
 		{
 			MainForm form = Open();

@@ -23,6 +23,24 @@ namespace App.Items
 		public abstract bool Validate();
 		protected string Remark = string.Empty;
 
+		/// <summary>
+		/// Under Mono, closing a rejection's message box activates the form again, and a box in a
+		/// SplitContainer then raises Leave once more, as does the box that the focus is taken
+		/// from; those Leaves are not the user's, so the checks skip them while the rejected box
+		/// takes the focus back.
+		/// </summary>
+		internal static bool Refocusing;
+
+		internal static void Refocus (object sender)
+		{
+			Refocusing = true;
+			((System.Windows.Forms.Control)sender).BeginInvoke (new System.Windows.Forms.MethodInvoker (delegate {
+				System.Windows.Forms.Application.DoEvents ();
+				((System.Windows.Forms.Control)sender).Focus ();
+				Refocusing = false;
+			}));
+		}
+
 		public ParameterPanelBase (System.Windows.Forms.GroupBox group, string prefix)
 		{
 			PanelGroup = group;
@@ -207,18 +225,20 @@ namespace App.Items
 
 		protected virtual void NormalizeKey (object sender, System.EventArgs e)
 		{
+			if (ParameterPanelBase.Refocusing)
+				return;
 			string text = ((System.Windows.Forms.TextBox)sender).Text;
 			// An empty key is accepted without a message; a one-character key is rejected and
 			// keeps the focus.
 			if (text.Length == 0) {
 			} else if (text.Length == 1) {
 				System.Windows.Forms.MessageBox.Show("２文字以上で表記してください。");
-				((System.Windows.Forms.TextBox)sender).Focus();
+				ParameterPanelBase.Refocus(sender);
 			} else if (!IsHalfWidth (text)) {
-				((System.Windows.Forms.TextBox)sender).Focus ();
+				ParameterPanelBase.Refocus (sender);
 			} else if (System.Text.RegularExpressions.Regex.IsMatch(text, @"[^\w]")) {
 				System.Windows.Forms.MessageBox.Show("使用できない文字が含まれています。");
-				((System.Windows.Forms.TextBox)sender).Focus();
+				ParameterPanelBase.Refocus(sender);
 				((System.Windows.Forms.TextBox)sender).SelectAll();
 			} else {
 				string first;
@@ -245,16 +265,20 @@ namespace App.Items
 
 		protected void CheckEntryText (object sender, System.EventArgs e)
 		{
+			if (ParameterPanelBase.Refocusing)
+				return;
 			string text = ((System.Windows.Forms.TextBox)sender).Text;
 			// Value text is required only once a key has been entered in the first box.
 			if ((this.FirstBox.Text.Length > 0) && (text.Length < 1)) {
 				System.Windows.Forms.MessageBox.Show("入力してください。");
-				((System.Windows.Forms.TextBox)sender).Focus();
+				ParameterPanelBase.Refocus(sender);
 			} else ((System.Windows.Forms.TextBox)sender).Text = ((System.Windows.Forms.TextBox)sender).Text.Trim();
 		}
 
 		protected virtual void ParseFlagTokens (object sender, System.EventArgs e)
 		{
+			if (ParameterPanelBase.Refocusing)
+				return;
 			// While the completion popup is active the box is suppressed, and its text is not
 			// parsed.
 			if (((App.Controls.HighlightRichTextBox)sender).IsSuppressed)
@@ -268,10 +292,10 @@ namespace App.Items
 					this.RefreshVisibility ();
 				}
 			} else if (!IsHalfWidth (text)) {
-				((App.Controls.HighlightRichTextBox)sender).Focus ();
+				ParameterPanelBase.Refocus (sender);
 			} else if (System.Text.RegularExpressions.Regex.IsMatch (text, @"[^\w\s\(\)\{\}\[\]\&\|\=\!\>\-\+\*\/\@\.\,\$\#\;]")) {
 				System.Windows.Forms.MessageBox.Show ("使用できない文字が含まれています。");
-				((App.Controls.HighlightRichTextBox)sender).Focus ();
+				ParameterPanelBase.Refocus (sender);
 			} else {
 				int flags = 0;
 				// A doubled "@" anywhere skips token detection, so flags stay 0 and the leftover
@@ -298,7 +322,7 @@ namespace App.Items
 				this.Flags = flags;
 				if (System.Text.RegularExpressions.Regex.IsMatch(text, @"\@")) {
 					System.Windows.Forms.MessageBox.Show ("無効なパラメータ");
-					((App.Controls.HighlightRichTextBox)sender).Focus ();
+					ParameterPanelBase.Refocus (sender);
 				} else if (((App.Controls.HighlightRichTextBox)sender).Tag == null) {
 					this.RefreshVisibility ();
 				}
@@ -673,6 +697,8 @@ namespace App.Items
 		}
 		protected void NormalizeInput(object sender, System.EventArgs e)
 		{
+			if (ParameterPanelBase.Refocusing)
+				return;
 			string text = ((System.Windows.Forms.TextBox)sender).Text;
 			text = text.Trim();
 			// An empty result means the text was not accepted, and the user is kept in the box.
@@ -680,7 +706,7 @@ namespace App.Items
 			if(text.Length < 1)
 			{
 				System.Windows.Forms.MessageBox.Show("次のうちのどれかを入力してください。\n(数値か文字[ o, h, l, c, v, cl, cs,\n SS1, SS2, SM1, SM2, SL1, SL2, V1, V2])  ");
-				((System.Windows.Forms.TextBox)sender).Focus();
+				ParameterPanelBase.Refocus(sender);
 				((System.Windows.Forms.TextBox)sender).SelectAll();
 			}
 			else ((System.Windows.Forms.TextBox)sender).Text = text;

@@ -74,6 +74,8 @@ namespace App.Items
 
 		protected override void ParseFlagTokens( object sender, EventArgs e )
 		{
+			if( ParameterPanelBase.Refocusing )
+				return;
 			if( flag1.Checked )
 			{
 				string basX = "";
@@ -86,7 +88,7 @@ namespace App.Items
 					if(!Formulas.FunctionLibrary.CalcWordRegexInner(((Control)sender).Text))
 					{
 						MessageBox.Show("予約定数は、数値とopen等のプリミティブ関数\n及びその組合せ以外は使用できません。");
-						((HighlightRichTextBox)sender).Focus();
+						ParameterPanelBase.Refocus(sender);
 						((HighlightRichTextBox)sender).SelectAll();
 						return;
 					}
@@ -97,7 +99,7 @@ namespace App.Items
 					if( !double.TryParse( ((Control)sender).Text , out val ) )
 					{
 						MessageBox.Show( "ユーザ定数は、数値以外は使用できません。" );
-						((HighlightRichTextBox)sender).Focus();
+						ParameterPanelBase.Refocus(sender);
 						((HighlightRichTextBox)sender).SelectAll();
 						return;
 					}
