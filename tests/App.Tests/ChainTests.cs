@@ -65,7 +65,7 @@ namespace App.Tests
 		static void RunLiveFeed()
 		{
 			string feed = Path.Combine(Path.GetTempPath(), "chain_test_feed.txt");
-			File.WriteAllText(feed, "09:00:00,7203,現在値,2500\n09:00:00,7203,出来高,1000\n09:00:01,7203,出来高,1500\n");
+			File.WriteAllText(feed, "09:00:00,7203,単位株数,100\n09:00:00,7203,現在値,2500\n09:00:00,7203,出来高,1000\n09:00:01,7203,出来高,1500\n09:00:02,7203,高値,2500\n");
 			Environment.SetEnvironmentVariable("DDE_FEED", feed);
 			ImportTests.OpenBoard();
 			SettingsWriter.Options.WritePracticeLog = true;
@@ -73,9 +73,33 @@ namespace App.Tests
 			Assert.True(BoardPlayer.StartSession());
 			OpenBarIfTrading("OnLiveTick");
 			QuoteSheet sheet = RegisterStocks(Client());
-			ImportTests.Pump(() => sheet.Volume == 1500d);
+			ImportTests.Pump(() => sheet.HighPrice == 2500d);
 			System.Threading.Thread.Sleep(300);
 			BoardPlayer.FlushAndStop();
+		}
+
+		/// <summary>The live feed's log, moved into the morning session (10 o'clock) where the bars are open, in practice mode.</summary>
+		static QuoteSheet StartPracticeInTradingHours()
+		{
+			RunLiveFeed();
+			byte[] log = File.ReadAllBytes(LogFile());
+			// after the session id and the codes, records of packed time (hour << 22 | ...), board number, item, length, quote
+			for (int at = 8 + 4 * BitConverter.ToInt32(log, 4); at < log.Length; at += 10 + log[at + 9]) {
+				BitConverter.GetBytes(BitConverter.ToInt32(log, at) & 0x3fffff | 10 << 22).CopyTo(log, at);
+			}
+			File.WriteAllBytes(LogFile(), log);
+			ImportTests.OpenBoard();
+			Assert.True(BoardPlayer.StartFromSource(LogFile()));
+			OpenBarIfTrading("OnReplayTick");
+			return RegisterStocks(Client());
+		}
+
+		/// <summary>Pumps until the replay thread has played the log's last record.</summary>
+		static void PumpToTheEnd()
+		{
+			System.Threading.Thread replay = (System.Threading.Thread)typeof(ReplaySession).GetField("replay_thread", Private).GetValue(Client());
+			ImportTests.Pump(() => !replay.IsAlive);
+			System.Threading.Thread.Sleep(300);
 		}
 
 		[Fact]
@@ -115,6 +139,38 @@ namespace App.Tests
 
 			Assert.Equal("2500", ((Excel.Range)BoardPlayer.CellRange[2, 2]).Text);
 			Assert.Equal(2500d, BoardPlayer.Items[0].PreviousItem.Close);
+		}
+
+		[Fact]
+		public void SeekingToTheEndPlaysTheLastRecordWithoutAnException()
+		{
+			QuoteSheet sheet = StartPracticeInTradingHours();
+			Exception thrown = null;
+			UnhandledExceptionEventHandler handler = (o, e) => thrown = (Exception)e.ExceptionObject;
+			AppDomain.CurrentDomain.UnhandledException += handler;
+			// the slider's maximum, during the countdown
+			BoardPlayer.SeekTo(1d);
+			PumpToTheEnd();
+			AppDomain.CurrentDomain.UnhandledException -= handler;
+
+			Assert.Null(thrown);
+			Assert.Equal("15", sheet.Cells["出来高"].CellRange.Text);
+			Assert.Equal(2500d, sheet.HighPrice);
+		}
+
+		[Fact]
+		public void AfterSeekingBackCellAndBarFollowTheLogAndTheStatusKeepsItsDate()
+		{
+			QuoteSheet sheet = StartPracticeInTradingHours();
+			ImportTests.Pump(() => sheet.Volume == 1500d);
+			// back to the start while the last record (高値) is still to come
+			BoardPlayer.RestartAt(0d);
+			PumpToTheEnd();
+
+			// the volumes up to the maximum before the seek are taken again, in units of 100
+			Assert.Equal("15", sheet.Cells["出来高"].CellRange.Text);
+			Assert.Equal(2500d, BoardPlayer.Items[0].PreviousItem.Close);
+			Assert.StartsWith(DateTime.Today.ToString("d"), StatusProgress.StatusText);
 		}
 	}
 }

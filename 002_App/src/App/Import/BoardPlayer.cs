@@ -701,7 +701,7 @@ namespace App.Import {
         public static void PauseSession() {
             paused = true;
             (client as ReplaySession).SetPaused(true);
-            SplitterHelper.NavigatorForm.SetPracticeAutoAdvance(false);
+            SplitterHelper.NavigatorForm.SetPracticePaused(false);
             mainTimer.Stop();
             if (phaseTimer != null) {
                 phaseTimer.Stop();
@@ -729,7 +729,7 @@ namespace App.Import {
             paused = false;
             mainTimer.Start();
             (client as ReplaySession).ResumeClock(pausedTicks, currentTicks);
-            SplitterHelper.NavigatorForm.SetPracticeAutoAdvance(true);
+            SplitterHelper.NavigatorForm.SetPracticePaused(true);
             SplitterHelper.NavigatorForm.SetPracticeDate(current);
         }
         public static void SeekTo(double position) {

@@ -250,6 +250,20 @@ namespace App.Import
             {
                 index = 0;
             }
+            // The stocks start afresh: running values left from later in the log would make every
+            // volume below the old maximum be dropped. Open price, share unit and previous close
+            // are taken once by their cells and are kept.
+            foreach (QuoteSheet exchange_set in groups.Values)
+            {
+                exchange_set.Volume = 0;
+                exchange_set.CurrentPrice = 0;
+                exchange_set.HighPrice = 0;
+                exchange_set.LowPrice = 0;
+                exchange_set.BidPrice = 0;
+                exchange_set.AskPrice = 0;
+                exchange_set.VwapPrice = 0;
+                exchange_set.IsReady = true;
+            }
             // Only the position is reset here; the clock bases stay as they were until they are
             // set again.
             return this.start_time;
@@ -393,8 +407,9 @@ namespace App.Import
         private void set_board()
         {
             // Seeking backwards does nothing here because the loop only moves forward from the
-            // current index.
-            int limit = (int)(seek_position * records);
+            // current index. The fraction maps onto the records as in GetTimeAtFraction, so the
+            // slider's end stops at the last record, which run then plays.
+            int limit = (int)(seek_position * (records - 1));
 
             // text and flag for detail selection
             string text = "";
@@ -411,6 +426,13 @@ namespace App.Import
             QuoteSheet exchange_set;
 
             DateTime time = orders[index].Time;
+            time = new DateTime(start_time.Year,
+                                start_time.Month,
+                                start_time.Day,
+                                time.Hour,
+                                time.Minute,
+                                time.Second,
+                                time.Millisecond);
 
             StatusProgress.SetMaximum(11 + groups.Count);
 
