@@ -226,6 +226,18 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void TheBoardDrawsTheFunctionsInTheColoursTheEditorGaveThem()
+		{
+			MainForm form = Open();
+			Click(form, "検証エンジンへ送信");
+			form.Hide();
+			App.Charts.AppContext.Initialize();
+			// prc_Average's lines are Line/Red and Dotted/Blue in the sample EsData
+			Assert.Equal(System.Drawing.Color.Red.ToArgb(), App.Charts.AppContext.IndicatorSet.FindColumnByName("prc_Average_1").MarkerKind.epr.ToArgb());
+			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), App.Charts.AppContext.IndicatorSet.FindColumnByName("prc_Average_2").MarkerKind.epr.ToArgb());
+		}
+
+		[Fact]
 		public void F3AndF2StepThroughTheTabs()
 		{
 			MainForm form = Open();

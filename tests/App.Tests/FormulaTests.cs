@@ -23,7 +23,7 @@ namespace App.Tests
 		}
 
 		// Writes one day of bars (open = close - 1, high = close + 2, low = close - 2) with Save,
-		// and loads them back as the previous day of NextDay.
+		// sell volume i and buy volume 100, and loads them back as the previous day of NextDay.
 		internal static ScheduleBuilder Bars(int code)
 		{
 			File.Delete(AppSettings.AppPaths.DayFilePath(code));
@@ -34,7 +34,7 @@ namespace App.Tests
 			for (int i = 0; i < Closes.Length; i++)
 			{
 				BarRecord bar = day.GetOrCreateLevel(i);
-				bar.SetBarData(bar.Time, Closes[i] - 1, Closes[i] + 2, Closes[i] - 2, Closes[i], 100 + i, 0, 0, 0, 0);
+				bar.SetBarData(bar.Time, Closes[i] - 1, Closes[i] + 2, Closes[i] - 2, Closes[i], 100 + i, i, 100, 0, 0);
 			}
 			day.IsReady = true;
 			day.Save();
@@ -112,6 +112,15 @@ namespace App.Tests
 			// 5-minute bars built from them: the first holds minutes 0-4.
 			BarRecord five = bars.Bucket5.GetBar(2);
 			Assert.Equal(new double[] { 99, 109, 98, 107, 510 }, new double[] { five.Open, five.High, five.Low, five.Close, five.Volume });
+		}
+
+		[Fact]
+		public void ATenMinuteBarsBuyRatioIsTheRatioOfItsSummedBands()
+		{
+			CachedFormula ratio = Column("f_buyratio", "pvoll / pvol * 100");
+			// the first 10-minute bar holds all eight minutes: buy 8 * 100 of volume 100 + ... + 107
+			BarRecord ten = Bars(9006).Bucket10.GetBar(2);
+			Assert.Equal(800 * 100 / 828.0, ten.GetIndicatorValue(ratio), 9);
 		}
 
 		[Fact]

@@ -101,6 +101,11 @@ namespace Conversion
           ItemData obj;
           ParameterRecord val;
           ExtendedResultItem ext;
+          // 表示スタイルの type と color (要素か属性が無ければ None, Black)
+          MarkupElement style = node[AppContext.Host.VisualStyleTag] as MarkupElement;
+          MarkupAttribute type = style == null ? null : style[AppContext.Host.StyleTypeTag];
+          MarkupAttribute color = style == null ? null : style[AppContext.Host.ColorTag];
+          string look = (type == null ? "None" : type.Value) + "," + (color == null ? "Black" : color.Value);
           if (((string)node[AppContext.Host.ClassTag]).ToLower().Equals(AppContext.Host.PriceTag))
           {
             obj = new ItemData();
@@ -122,10 +127,10 @@ namespace Conversion
               obj.Precision = 1;
             }
             int j = 0;
-            // Exactly one part, keyed 1, with record "1,0,0,0,None,Black".
+            // Exactly one part, keyed 1, with record "1,0,0,0,<type>,<color>" from the visualstyle element.
             for (; j < 1; j++)
             {
-              val = new ParameterRecord((j + 1).ToString() + ",0,0,0,None,Black");
+              val = new ParameterRecord((j + 1).ToString() + ",0,0,0," + look);
               obj.Parts.Add((j + 1), val);
             }
 
@@ -151,7 +156,7 @@ namespace Conversion
             int j = 0;
             for (; j < 1; j++)
             {
-              val = new ParameterRecord((j + 1).ToString() + ",0,0,0,None,Black");
+              val = new ParameterRecord((j + 1).ToString() + ",0,0,0," + look);
               obj.Parts.Add((j + 1), val);
             }
 
@@ -179,7 +184,7 @@ namespace Conversion
             int j = 0;
             for (; j < 1; j++)
             {
-              val = new ParameterRecord((j + 1).ToString() + ",0,0,0,None,Black");
+              val = new ParameterRecord((j + 1).ToString() + ",0,0,0," + look);
               ext.Parts.Add((j + 1), val);
             }
 

@@ -131,6 +131,8 @@ namespace App.Core {
                 dce.Visible = ex.Visible;
                 dce.DisplayIndex = ex.DisplayIndex;
                 dce.Width = ex.Width;
+                //終了時に保存される状態も戻す
+                columnStates[dce.Name] = new ColumnState(ex.Visible, ex.DisplayIndex, ex.Width);
             }
         }
 

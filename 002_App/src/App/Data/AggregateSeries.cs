@@ -59,6 +59,7 @@ namespace App.Data
 			Buffer.BlockCopy( Refresher.ValueSeed, 0, valueBuffer, 0, Refresher.ValueSeedBytes );
 
 			double[] open = new double[count], high = new double[count], low = new double[count], close = new double[count], volume = new double[count];
+			int[] band1 = new int[count], band2 = new int[count], band3 = new int[count], band4 = new int[count];
 			offsetAdjustment = -1;
 			for ( int b = 0; b < count; b++ )
 			{
@@ -95,7 +96,12 @@ namespace App.Data
 					}
 				}
 				close[b] = bar.Close;
-				levels[b].SetBarData( levels[b].Time, open[b], high[b], low[b], close[b], (int)volume[b], (int)bar.Band1, (int)bar.Band2, (int)bar.Band3, (int)bar.Band4 );
+				// 売買の出来高と件数も出来高と同じく足の中で合計する
+				band1[b] += (int)bar.Band1;
+				band2[b] += (int)bar.Band2;
+				band3[b] += (int)bar.Band3;
+				band4[b] += (int)bar.Band4;
+				levels[b].SetBarData( levels[b].Time, open[b], high[b], low[b], close[b], (int)volume[b], band1[b], band2[b], band3[b], band4[b] );
 				levels[b].SetExtraValue( bar.Extra );
 				if ( offsetAdjustment == -1 && schedule.OffsetAdjustment > -1 && i >= schedule.OffsetAdjustment )
 				{
