@@ -61,7 +61,8 @@ namespace App.Tests
 			}
 		}
 
-		/// <summary>"Start communication" with the stand-in serving a short feed for 7203, then "stop".</summary>
+		/// <summary>"Start communication" with the stand-in serving a short feed for 7203, then "stop" and
+		/// "save minute data", so that no later close of the board asks to save (in trading hours the bar opens).</summary>
 		static void RunLiveFeed()
 		{
 			string feed = Path.Combine(Path.GetTempPath(), "chain_test_feed.txt");
@@ -76,35 +77,46 @@ namespace App.Tests
 			ImportTests.Pump(() => sheet.HighPrice == 2500d);
 			System.Threading.Thread.Sleep(300);
 			BoardPlayer.FlushAndStop();
+			BoardPlayer.SaveAllData();
 		}
 
-		/// <summary>The live feed's log, moved into the morning session (10 o'clock) where the bars are open, in practice mode.</summary>
+		/// <summary>The live feed's log, moved to 10:00:30 in the morning session where the bars are open, in practice mode
+		/// after the board's first tick.</summary>
 		static QuoteSheet StartPracticeInTradingHours()
 		{
 			RunLiveFeed();
 			byte[] log = File.ReadAllBytes(LogFile());
-			// after the session id and the codes, records of packed time (hour << 22 | ...), board number, item, length, quote
+			// after the session id and the codes, records of packed time (hour << 22 | minute << 16 | second << 10 | ms),
+			// board number, item, length, quote; each record keeps its distance from the first
+			int first = -1;
 			for (int at = 8 + 4 * BitConverter.ToInt32(log, 4); at < log.Length; at += 10 + log[at + 9]) {
-				BitConverter.GetBytes(BitConverter.ToInt32(log, at) & 0x3fffff | 10 << 22).CopyTo(log, at);
+				int packed = BitConverter.ToInt32(log, at);
+				int ms = ((packed >> 16 & 0x3f) * 60 + (packed >> 10 & 0x3f)) * 1000 + (packed & 0x3ff);
+				first = first < 0 ? ms : first;
+				ms = (ms - first + 3600000) % 3600000;
+				BitConverter.GetBytes(10 << 22 | (30000 + ms) / 1000 << 10 | ms % 1000).CopyTo(log, at);
 			}
 			File.WriteAllBytes(LogFile(), log);
 			ImportTests.OpenBoard();
 			Assert.True(BoardPlayer.StartFromSource(LogFile()));
-			OpenBarIfTrading("OnReplayTick");
+			int offset = BoardPlayer.Items[0].ActiveSeries.Offset;
+			ImportTests.Pump(() => BoardPlayer.Items[0].ActiveSeries.Offset > offset);
 			return RegisterStocks(Client());
 		}
 
 		/// <summary>Pumps until the replay thread has played the log's last record.</summary>
 		static void PumpToTheEnd()
 		{
-			System.Threading.Thread replay = (System.Threading.Thread)typeof(ReplaySession).GetField("replay_thread", Private).GetValue(Client());
-			ImportTests.Pump(() => !replay.IsAlive);
+			ReplaySession session = (ReplaySession)Client();
+			ImportTests.Pump(() => session.GetProgress() >= 1d);
 			System.Threading.Thread.Sleep(300);
 		}
 
 		[Fact]
 		public void TheFeedFillsCellGridAndBarAndStopWritesTheLogAndSaveTheDayFile()
 		{
+			string dayFile = AppSettings.AppPaths.DayFilePath(7203);
+			File.Delete(dayFile);
 			RunLiveFeed();
 
 			// cell map C9:F38: 現在値 at row 1, column 1 of the block
@@ -114,9 +126,6 @@ namespace App.Tests
 			Assert.Equal(2500d, BoardPlayer.Items[0].PreviousItem.Close);
 			Assert.True(new FileInfo(LogFile()).Length > 0);
 
-			string dayFile = AppSettings.AppPaths.DayFilePath(7203);
-			File.Delete(dayFile);
-			BoardPlayer.SaveAllData();
 			byte[] bars = File.ReadAllBytes(dayFile);
 			// 44-byte records: time, open, high, low, close, ...
 			Assert.Equal(2500f, BitConverter.ToSingle(bars, bars.Length - 44 + 16));
@@ -126,7 +135,6 @@ namespace App.Tests
 		public void PracticeReplaysTheLogTheLiveFeedWrote()
 		{
 			RunLiveFeed();
-			BoardPlayer.SaveAllData();
 			ImportTests.OpenBoard();
 			Assert.Null(((Excel.Range)BoardPlayer.CellRange[2, 2]).Value);
 
@@ -142,7 +150,7 @@ namespace App.Tests
 		}
 
 		[Fact]
-		public void SeekingToTheEndPlaysTheLastRecordWithoutAnException()
+		public void SeekingToTheEndPlaysTheLastRecordWithoutAnExceptionAndEachRecordInTheBarOfItsMinute()
 		{
 			QuoteSheet sheet = StartPracticeInTradingHours();
 			Exception thrown = null;
@@ -156,6 +164,45 @@ namespace App.Tests
 			Assert.Null(thrown);
 			Assert.Equal("15", sheet.Cells["出来高"].CellRange.Text);
 			Assert.Equal(2500d, sheet.HighPrice);
+			// the log's records lie in 10:00:30-10:00:32: as in an unbroken replay, all in the 10:00 bar
+			Assert.Equal(App.Charts.ClockHelper.ToInt(DateTime.Today.AddHours(10)), BoardPlayer.Items[0].PreviousItem.Time);
+			Assert.Equal(500d, BoardPlayer.Items[0].PreviousItem.Volume);
+		}
+
+		[Fact]
+		public void ResumeGoesOnFromThePausedMomentOfTheLog()
+		{
+			StartPracticeInTradingHours();
+			BoardPlayer.PauseSession();
+			// a pause of 20 s: the pause and the board's clock base 20 s earlier
+			foreach (string name in new[] { "pauseTime", "realStartTicks" }) {
+				FieldInfo field = typeof(BoardPlayer).GetField(name, Private);
+				object value = field.GetValue(null);
+				field.SetValue(null, value is DateTime ? (object)((DateTime)value).AddSeconds(-20) : (long)value - TimeSpan.TicksPerSecond * 20);
+			}
+			BoardPlayer.ResumeSession();
+
+			long board = (long)typeof(BoardPlayer).GetField("virtualStartTicks", Private).GetValue(null);
+			DateTime replay = (DateTime)typeof(ReplaySession).GetMethod("time_calc", Private).Invoke(Client(), null);
+			Assert.InRange(replay.Ticks - board, 0, TimeSpan.TicksPerSecond);
+		}
+
+		[Fact]
+		public void AfterTheEndASeekBackReplaysAndPracticeCanBeEndedAndStartedAgain()
+		{
+			QuoteSheet sheet = StartPracticeInTradingHours();
+			PumpToTheEnd();
+			BoardPlayer.RestartAt(0d);
+			PumpToTheEnd();
+
+			Assert.Equal("15", sheet.Cells["出来高"].CellRange.Text);
+			Assert.True(SplitterHelper.SplitContainer.Visible);
+			Assert.DoesNotContain("(シーク中)", StatusProgress.StatusText);
+			Timer ended = (Timer)typeof(BoardPlayer).GetField("mainTimer", Private).GetValue(null);
+			BoardPlayer.FlushAndStop();
+			Assert.True(BoardPlayer.StartFromSource(LogFile()));
+			// only the new session's timer moves the bars
+			Assert.False(ended.Enabled);
 		}
 
 		[Fact]

@@ -27,6 +27,8 @@ namespace App.Tests
 		internal static ScheduleBuilder Bars(int code)
 		{
 			File.Delete(AppSettings.AppPaths.DayFilePath(code));
+			// Save writes the bars from the offset of the board's last session on: as before any session
+			typeof(App.Import.BoardPlayer).GetField("currentOffset", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, -1);
 			Refresher.dvh();
 			InstrumentInfo instrument = new InstrumentInfo("test", code, Group.Daily, AppContext.StockBook);
 			ScheduleBuilder day = new ScheduleBuilder();

@@ -460,6 +460,9 @@ namespace App.Import {
                 excelApp.Application.ScreenUpdating = false;
                 AppContext.StockBook.Refresh();
                 BuildItems();
+                if (mainTimer != null) {
+                    mainTimer.Stop();
+                }
                 mainTimer = new System.Windows.Forms.Timer();
                 phaseTimer = null;
                 int offset = 0;
@@ -728,7 +731,7 @@ namespace App.Import {
             virtualStartTicks = currentTicks;
             paused = false;
             mainTimer.Start();
-            (client as ReplaySession).ResumeClock(pausedTicks, currentTicks);
+            (client as ReplaySession).ResumeClock(realStartTicks, currentTicks);
             SplitterHelper.NavigatorForm.SetPracticePaused(true);
             SplitterHelper.NavigatorForm.SetPracticeDate(current);
         }
@@ -877,6 +880,10 @@ namespace App.Import {
             realStartTicks = now.Ticks;
             sessionStartTicks = virtualStartTicks = start.Ticks;
             sessionEndTicks = session.GetSessionEnd().Ticks;
+            // the timer of an earlier session would tick into this one once paused is lowered
+            if (mainTimer != null) {
+                mainTimer.Stop();
+            }
             mainTimer = new System.Windows.Forms.Timer();
             phaseTimer = null;
             int offset = 0;

@@ -94,6 +94,7 @@ namespace App.Import
                     }
 
                     StatusProgress.ProgressBar.Maximum = 10;
+                    StatusProgress.ProgressBar.Value = 0;
                     StatusProgress.StatusText
                         = "ザラバ記録ファイルからザラバ情報を再現します";
                     SplitterHelper.MainForm.Refresh();
@@ -264,8 +265,8 @@ namespace App.Import
                 exchange_set.VwapPrice = 0;
                 exchange_set.IsReady = true;
             }
-            // Only the position is reset here; the clock bases stay as they were until they are
-            // set again.
+            // The position and the stocks' running values are reset here; the clock bases stay as
+            // they were until ResumeClock sets them again.
             return this.start_time;
         }
 
@@ -465,10 +466,10 @@ namespace App.Import
                                                              time.Minute,
                                                              time.Second,
                                                              time.Millisecond);
-                int sec = ClockHelper.ToSeconds(time);
+                int sec = ClockHelper.ToInt(time);
                 foreach (CellOverlay tra in BoardPlayer.Items)
                 {
-                    // Advances each chart's bar until it reaches the record's second, so charts
+                    // Advances each chart's bar until it reaches the record's minute, so charts
                     // line up with the jump target.
                     while (tra.PreviousItem.Time < sec)
                     {
@@ -912,7 +913,16 @@ namespace App.Import
 
                 if (last_slice())
                 {
-                    return;
+                    // After the last record the thread waits for a seek: a seek back (RestartAt)
+                    // has moved the position to the start, and one forward takes the last record.
+                    while (!cancel && !is_seek_requested())
+                    {
+                        Thread.Sleep(500);
+                    }
+                    lock (index_sync)
+                    {
+                        index = Math.Min(index, records - 1);
+                    }
                 }
             }
             // メインループここまで
