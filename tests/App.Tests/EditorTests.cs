@@ -188,6 +188,34 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void ARejectedConstantShowsItsMessageAfterTheLeaveAndKeepsTheCursor()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 3);
+			Part<CheckBox>(group, "1").Checked = true;   // user constant
+			HighlightRichTextBox formula = Part<HighlightRichTextBox>(group, null);
+			formula.Focus();
+			formula.Text = "abc";
+			int shown = 0;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += delegate {
+				foreach (Form f in Application.OpenForms)
+					foreach (Button b in All(f).OfType<Button>())
+						if (!(f is MainForm) && b.Text == "OK") { shown++; b.PerformClick(); return; }
+			};
+			timer.Start();
+			Part<TextBox>(group, "3").Focus();   // the description box
+			// not shown inside the Leave: under Mono a box shown there keeps the user's mouse press
+			Assert.Equal(0, shown);
+			for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; ) Application.DoEvents();
+			Assert.Equal(1, shown);
+			Assert.True(formula.Focused);
+			form.Hide();
+			timer.Stop();
+		}
+
+		[Fact]
 		public void DeletingAnItemRemovesItsCompletionEntries()
 		{
 			MainForm form = Open();

@@ -31,10 +31,15 @@ namespace App.Items
 		/// </summary>
 		internal static bool Refocusing;
 
-		internal static void Refocus (object sender)
+		internal static void Refocus (object sender, string message = null)
 		{
 			Refocusing = true;
+			// The message is shown here, after the Leave: shown in a Leave raised by a mouse
+			// press, it takes the release under Mono, and the next press goes to the box
+			// pressed then.
 			((System.Windows.Forms.Control)sender).BeginInvoke (new System.Windows.Forms.MethodInvoker (delegate {
+				if (message != null)
+					System.Windows.Forms.MessageBox.Show (message);
 				System.Windows.Forms.Application.DoEvents ();
 				((System.Windows.Forms.Control)sender).Focus ();
 				Refocusing = false;
@@ -232,13 +237,11 @@ namespace App.Items
 			// keeps the focus.
 			if (text.Length == 0) {
 			} else if (text.Length == 1) {
-				System.Windows.Forms.MessageBox.Show("２文字以上で表記してください。");
-				ParameterPanelBase.Refocus(sender);
+				ParameterPanelBase.Refocus(sender, "２文字以上で表記してください。");
 			} else if (!IsHalfWidth (text)) {
-				ParameterPanelBase.Refocus (sender);
+				ParameterPanelBase.Refocus (sender, "全角文字が含まれています。");
 			} else if (System.Text.RegularExpressions.Regex.IsMatch(text, @"[^\w]")) {
-				System.Windows.Forms.MessageBox.Show("使用できない文字が含まれています。");
-				ParameterPanelBase.Refocus(sender);
+				ParameterPanelBase.Refocus(sender, "使用できない文字が含まれています。");
 				((System.Windows.Forms.TextBox)sender).SelectAll();
 			} else {
 				string first;
@@ -270,8 +273,7 @@ namespace App.Items
 			string text = ((System.Windows.Forms.TextBox)sender).Text;
 			// Value text is required only once a key has been entered in the first box.
 			if ((this.FirstBox.Text.Length > 0) && (text.Length < 1)) {
-				System.Windows.Forms.MessageBox.Show("入力してください。");
-				ParameterPanelBase.Refocus(sender);
+				ParameterPanelBase.Refocus(sender, "入力してください。");
 			} else ((System.Windows.Forms.TextBox)sender).Text = ((System.Windows.Forms.TextBox)sender).Text.Trim();
 		}
 
@@ -292,10 +294,9 @@ namespace App.Items
 					this.RefreshVisibility ();
 				}
 			} else if (!IsHalfWidth (text)) {
-				ParameterPanelBase.Refocus (sender);
+				ParameterPanelBase.Refocus (sender, "全角文字が含まれています。");
 			} else if (System.Text.RegularExpressions.Regex.IsMatch (text, @"[^\w\s\(\)\{\}\[\]\&\|\=\!\>\-\+\*\/\@\.\,\$\#\;]")) {
-				System.Windows.Forms.MessageBox.Show ("使用できない文字が含まれています。");
-				ParameterPanelBase.Refocus (sender);
+				ParameterPanelBase.Refocus (sender, "使用できない文字が含まれています。");
 			} else {
 				int flags = 0;
 				// A doubled "@" anywhere skips token detection, so flags stay 0 and the leftover
@@ -321,8 +322,7 @@ namespace App.Items
 				// value boxes the next refresh shows.
 				this.Flags = flags;
 				if (System.Text.RegularExpressions.Regex.IsMatch(text, @"\@")) {
-					System.Windows.Forms.MessageBox.Show ("無効なパラメータ");
-					ParameterPanelBase.Refocus (sender);
+					ParameterPanelBase.Refocus (sender, "無効なパラメータ");
 				} else if (((App.Controls.HighlightRichTextBox)sender).Tag == null) {
 					this.RefreshVisibility ();
 				}
@@ -369,12 +369,10 @@ namespace App.Items
 		protected bool IsHalfWidth (string text)
 		{
 			// In Shift_JIS a full-width character takes two bytes, so the byte count exceeds the
-			// string length whenever such a character is present. This method also shows the
-			// message itself, so callers only move the focus.
+			// string length whenever such a character is present. The callers show the message.
 			System.Text.Encoding encoding = System.Text.Encoding.GetEncoding ("Shift_JIS");
 			int byteCount = encoding.GetByteCount (text);
 			if (!(text.Length == byteCount)) {
-				System.Windows.Forms.MessageBox.Show ("全角文字が含まれています。");
 				return false;
 			} else
 				return true;
@@ -705,8 +703,7 @@ namespace App.Items
 			text = Formulas.FunctionLibrary.lv(text);
 			if(text.Length < 1)
 			{
-				System.Windows.Forms.MessageBox.Show("次のうちのどれかを入力してください。\n(数値か文字[ o, h, l, c, v, cl, cs,\n SS1, SS2, SM1, SM2, SL1, SL2, V1, V2])  ");
-				ParameterPanelBase.Refocus(sender);
+				ParameterPanelBase.Refocus(sender, "次のうちのどれかを入力してください。\n(数値か文字[ o, h, l, c, v, cl, cs,\n SS1, SS2, SM1, SM2, SL1, SL2, V1, V2])  ");
 				((System.Windows.Forms.TextBox)sender).SelectAll();
 			}
 			else ((System.Windows.Forms.TextBox)sender).Text = text;

@@ -87,8 +87,7 @@ namespace App.Items
 				{
 					if(!Formulas.FunctionLibrary.CalcWordRegexInner(((Control)sender).Text))
 					{
-						MessageBox.Show("予約定数は、数値とopen等のプリミティブ関数\n及びその組合せ以外は使用できません。");
-						ParameterPanelBase.Refocus(sender);
+						ParameterPanelBase.Refocus(sender, "予約定数は、数値とopen等のプリミティブ関数\n及びその組合せ以外は使用できません。");
 						((HighlightRichTextBox)sender).SelectAll();
 						return;
 					}
@@ -98,8 +97,7 @@ namespace App.Items
 					double val = 0;
 					if( !double.TryParse( ((Control)sender).Text , out val ) )
 					{
-						MessageBox.Show( "ユーザ定数は、数値以外は使用できません。" );
-						ParameterPanelBase.Refocus(sender);
+						ParameterPanelBase.Refocus(sender, "ユーザ定数は、数値以外は使用できません。");
 						((HighlightRichTextBox)sender).SelectAll();
 						return;
 					}
