@@ -180,6 +180,7 @@ namespace App.Tests
 			};
 			timer.Start();
 			Part<TextBox>(group, "2").Focus();   // the display name box, empty
+			Assert.Equal(0, shown);   // not inside the Leave
 			for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; ) Application.DoEvents();
 			Assert.Equal(1, shown);
 			Assert.True(name.Focused);
