@@ -115,8 +115,6 @@ namespace App.Tests
 		[Fact]
 		public void TheFeedFillsCellGridAndBarAndStopWritesTheLogAndSaveTheDayFile()
 		{
-			string dayFile = AppSettings.AppPaths.DayFilePath(7203);
-			File.Delete(dayFile);
 			RunLiveFeed();
 
 			// cell map C9:F38: 現在値 at row 1, column 1 of the block
@@ -126,7 +124,7 @@ namespace App.Tests
 			Assert.Equal(2500d, BoardPlayer.Items[0].PreviousItem.Close);
 			Assert.True(new FileInfo(LogFile()).Length > 0);
 
-			byte[] bars = File.ReadAllBytes(dayFile);
+			byte[] bars = File.ReadAllBytes(AppSettings.AppPaths.DayFilePath(7203));
 			// 44-byte records: time, open, high, low, close, ...
 			Assert.Equal(2500f, BitConverter.ToSingle(bars, bars.Length - 44 + 16));
 		}

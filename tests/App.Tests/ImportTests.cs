@@ -76,6 +76,8 @@ namespace App.Tests
 			string msg;
 			foreach (string code in new[] { "7203", "6758", "9984" }) {
 				WatchList.AddItem(WatchItemFactory.get_iss_data(code, "N" + code, "東証1部", "株式", out msg));
+				// no minute data that earlier tests saved today: after the close the board stands on the day's last bar
+				File.Delete(AppSettings.AppPaths.DayFilePath(int.Parse(code)));
 			}
 			SheetOutput.FillRows();
 			form.OnOpenExcelClick(new NavigatorForm(), new MessageEventArgs(SampleBoard()));
