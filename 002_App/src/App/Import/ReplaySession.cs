@@ -854,7 +854,8 @@ namespace App.Import
                 }
 
                 // 再生を１回ずつ行う
-                now = orders[this.readsome()];
+                int position = this.readsome();
+                now = orders[position];
                 DateTime replaying_time = now.Time;
                 // Milliseconds from the replay clock to the next record, ignoring the date;
                 // negative when the record is already due.
@@ -885,6 +886,13 @@ namespace App.Import
                         // time.
                         Thread.Sleep(0);
                     }
+                }
+
+                // A seek back (RestartAt) during the wait has moved the position to the start: the
+                // record of the old position is not sent, and the first one is not skipped.
+                if (this.readsome() != position)
+                {
+                    continue;
                 }
 
                 int board_no = now.Index;
