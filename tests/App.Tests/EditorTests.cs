@@ -162,14 +162,13 @@ namespace App.Tests
 			form.Hide();
 		}
 
-		[Fact]
-		public void ARejectedNameShowsItsMessageOnceAndKeepsTheCursor()
+		/// <summary>
+		/// Moves the focus from the rejected box to the next one: the rejection's message is not shown
+		/// inside the Leave (under Mono a box shown there keeps the user's mouse press), but once after
+		/// it, and the rejected box keeps the cursor.
+		/// </summary>
+		static void RejectionShowsItsMessageOnceAfterTheLeave(MainForm form, Control rejected, Control next)
 		{
-			MainForm form = Open();
-			GroupBox group = Group(form, 0);
-			TextBox name = Part<TextBox>(group, "1");
-			name.Focus();
-			name.Text = "a";
 			int shown = 0;
 			Timer timer = new Timer();
 			timer.Interval = 200;
@@ -179,13 +178,24 @@ namespace App.Tests
 						if (!(f is MainForm) && b.Text == "OK") { shown++; b.PerformClick(); return; }
 			};
 			timer.Start();
-			Part<TextBox>(group, "2").Focus();   // the display name box, empty
-			Assert.Equal(0, shown);   // not inside the Leave
+			next.Focus();
+			Assert.Equal(0, shown);
 			for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; ) Application.DoEvents();
 			Assert.Equal(1, shown);
-			Assert.True(name.Focused);
+			Assert.True(rejected.Focused);
 			form.Hide();
 			timer.Stop();
+		}
+
+		[Fact]
+		public void ARejectedNameShowsItsMessageOnceAndKeepsTheCursor()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 0);
+			TextBox name = Part<TextBox>(group, "1");
+			name.Focus();
+			name.Text = "a";
+			RejectionShowsItsMessageOnceAfterTheLeave(form, name, Part<TextBox>(group, "2"));   // the display name box, empty
 		}
 
 		[Fact]
@@ -197,23 +207,7 @@ namespace App.Tests
 			HighlightRichTextBox formula = Part<HighlightRichTextBox>(group, null);
 			formula.Focus();
 			formula.Text = "abc";
-			int shown = 0;
-			Timer timer = new Timer();
-			timer.Interval = 200;
-			timer.Tick += delegate {
-				foreach (Form f in Application.OpenForms)
-					foreach (Button b in All(f).OfType<Button>())
-						if (!(f is MainForm) && b.Text == "OK") { shown++; b.PerformClick(); return; }
-			};
-			timer.Start();
-			Part<TextBox>(group, "3").Focus();   // the description box
-			// not shown inside the Leave: under Mono a box shown there keeps the user's mouse press
-			Assert.Equal(0, shown);
-			for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; ) Application.DoEvents();
-			Assert.Equal(1, shown);
-			Assert.True(formula.Focused);
-			form.Hide();
-			timer.Stop();
+			RejectionShowsItsMessageOnceAfterTheLeave(form, formula, Part<TextBox>(group, "3"));   // the description box
 		}
 
 		[Fact]
