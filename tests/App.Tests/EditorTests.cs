@@ -167,7 +167,7 @@ namespace App.Tests
 		/// inside the Leave (under Mono a box shown there keeps the user's mouse press), but once after
 		/// it, and the rejected box keeps the cursor.
 		/// </summary>
-		static void RejectionShowsItsMessageOnceAfterTheLeave(MainForm form, Control rejected, Control next)
+		static void RejectionShowsItsMessageOnceAfterTheLeave(MainForm form, Control rejected, Control next, Action then = null)
 		{
 			int shown = 0;
 			Timer timer = new Timer();
@@ -179,6 +179,7 @@ namespace App.Tests
 			};
 			timer.Start();
 			next.Focus();
+			if (then != null) then();
 			Assert.Equal(0, shown);
 			for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; ) Application.DoEvents();
 			Assert.Equal(1, shown);
@@ -208,6 +209,29 @@ namespace App.Tests
 			formula.Focus();
 			formula.Text = "abc";
 			RejectionShowsItsMessageOnceAfterTheLeave(form, formula, Part<TextBox>(group, "3"));   // the description box
+		}
+
+		[Fact]
+		public void AQuickClickOnSaveThatRaisesARejectionSavesNothingAndTheCorrectedItemSaves()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 0);
+			Part<TextBox>(group, "2").Text = "テスト";
+			Part<TextBox>(group, "3").Text = "説明";
+			Part<HighlightRichTextBox>(group, null).Text = "close() * 2";
+			TextBox name = Part<TextBox>(group, "1");
+			name.Focus();
+			name.Text = "q";
+			Button save = All(form).OfType<Button>().First(b => b.Text == "保存");
+			int files = Directory.GetFiles(Data, "*", SearchOption.AllDirectories).Length;
+			// the press's Leave and the release's click in one go, before the queued message
+			RejectionShowsItsMessageOnceAfterTheLeave(form, name, save, save.PerformClick);
+			Assert.Equal(files, Directory.GetFiles(Data, "*", SearchOption.AllDirectories).Length);
+			form.Show();
+			name.Text = "prc_Quick";
+			save.PerformClick();
+			Assert.True(File.Exists(Data + "/prc/prc_Quick.etd"));
+			form.Hide();
 		}
 
 		[Fact]

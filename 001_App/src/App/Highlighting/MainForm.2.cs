@@ -507,6 +507,10 @@ namespace App.Highlighting {
 		}
 		//----
 		private void OnEditValueChanged(Object sender, EventArgs e) {
+			// A click whose press raised a rejection in a Leave saves nothing: the rejection's
+			// message and refocus are still queued (ParameterPanelBase.Refocus).
+			if (ParameterPanelBase.Refocusing)
+				return;
 			// Edit events are dropped while one of these keyword lists has focus, so list
 			// navigation does not reach the editors.
 			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
@@ -524,6 +528,8 @@ namespace App.Highlighting {
 			}
 		}
 		private void OnEditCommitted(Object sender, EventArgs e) {
+			if (ParameterPanelBase.Refocusing)
+				return;
 			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
 				// 無効
 			} else if (mainTabControl.SelectedTab == tabPage1) {

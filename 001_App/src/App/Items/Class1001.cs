@@ -31,15 +31,14 @@ namespace App.Items
 		/// </summary>
 		internal static bool Refocusing;
 
-		internal static void Refocus (object sender, string message = null)
+		internal static void Refocus (object sender, string message)
 		{
 			Refocusing = true;
 			// The message is shown here, after the Leave: shown in a Leave raised by a mouse
 			// press, it takes the release under Mono, and the next press goes to the box
 			// pressed then.
 			((System.Windows.Forms.Control)sender).BeginInvoke (new System.Windows.Forms.MethodInvoker (delegate {
-				if (message != null)
-					System.Windows.Forms.MessageBox.Show (message);
+				System.Windows.Forms.MessageBox.Show (message);
 				System.Windows.Forms.Application.DoEvents ();
 				((System.Windows.Forms.Control)sender).Focus ();
 				Refocusing = false;
