@@ -80,21 +80,24 @@ namespace App.Tests
 			BoardPlayer.SaveAllData();
 		}
 
-		/// <summary>The live feed's log, moved to 10:00:30 in the morning session where the bars are open, in practice mode
-		/// after the board's first tick.</summary>
-		static QuoteSheet StartPracticeInTradingHours()
+		/// <summary>The live feed's log, moved to 10:00:30 (or start ms after 10:00) in the morning session where the bars
+		/// are open, in practice mode after the board's first tick. The records before the volume 1500 (the first trade,
+		/// of 500) are put at the start, that one a second later, and the rest keep their distance from it.</summary>
+		static QuoteSheet StartPracticeInTradingHours(int start = 30000)
 		{
 			RunLiveFeed();
 			byte[] log = File.ReadAllBytes(LogFile());
 			// after the session id and the codes, records of packed time (hour << 22 | minute << 16 | second << 10 | ms),
-			// board number, item, length, quote; each record keeps its distance from the first
-			int first = -1;
+			// board number, item, length, quote
+			int trade = -1;
 			for (int at = 8 + 4 * BitConverter.ToInt32(log, 4); at < log.Length; at += 10 + log[at + 9]) {
 				int packed = BitConverter.ToInt32(log, at);
 				int ms = ((packed >> 16 & 0x3f) * 60 + (packed >> 10 & 0x3f)) * 1000 + (packed & 0x3ff);
-				first = first < 0 ? ms : first;
-				ms = (ms - first + 3600000) % 3600000;
-				BitConverter.GetBytes(10 << 22 | (30000 + ms) / 1000 << 10 | ms % 1000).CopyTo(log, at);
+				if (trade < 0 && System.Text.Encoding.ASCII.GetString(log, at + 10, log[at + 9]).TrimEnd('\0') == "1500") {
+					trade = ms - 1000;
+				}
+				ms = start + (trade < 0 ? 0 : (ms - trade + 3600000) % 3600000);
+				BitConverter.GetBytes(10 << 22 | ms / 60000 << 16 | ms / 1000 % 60 << 10 | ms % 1000).CopyTo(log, at);
 			}
 			File.WriteAllBytes(LogFile(), log);
 			ImportTests.OpenBoard();
@@ -165,6 +168,43 @@ namespace App.Tests
 			// the log's records lie in 10:00:30-10:00:32: as in an unbroken replay, all in the 10:00 bar
 			Assert.Equal(App.Charts.ClockHelper.ToInt(DateTime.Today.AddHours(10)), BoardPlayer.Items[0].PreviousItem.Time);
 			Assert.Equal(500d, BoardPlayer.Items[0].PreviousItem.Volume);
+		}
+
+		/// <summary>The bar of that minute after 10:00: the current one, or the one before once the board has ticked on.</summary>
+		static App.Data.BarRecord BarOf(int minute)
+		{
+			App.Data.BarRecord bar = BoardPlayer.Items[0].PreviousItem;
+			return bar.Time > App.Charts.ClockHelper.ToInt(DateTime.Today.AddHours(10).AddMinutes(minute)) ? bar.PreviousBar : bar;
+		}
+
+		[Fact]
+		public void AfterASeekBackIntoTheLogsFirstMinuteTheNextMinutesRecordsGoIntoTheirOwnBar()
+		{
+			// records at 10:00:59.5 and, the volume 1500 (a trade of 500) among them, 10:01:00.5 and 10:01:01.5
+			StartPracticeInTradingHours(59500);
+			BoardPlayer.RestartAt(0d);
+			PumpToTheEnd();
+
+			Assert.Equal(App.Charts.ClockHelper.ToInt(DateTime.Today.AddHours(10).AddMinutes(1)), BarOf(1).Time);
+			Assert.Equal(500d, BarOf(1).Volume);
+		}
+
+		[Fact]
+		public void AtX4EachRecordGoesIntoTheBarOfItsMinute()
+		{
+			// records at 10:00:58.5, the trade of 500 at 10:00:59.5, and 10:01:00.5
+			StartPracticeInTradingHours(58500);
+			BoardPlayer.SetSpeed(4d);
+			// both clocks from the log's first record, at x4
+			BoardPlayer.SeekTo(0d);
+			PumpToTheEnd();
+
+			Assert.Equal(App.Charts.ClockHelper.ToInt(DateTime.Today.AddHours(10)), BarOf(0).Time);
+			Assert.Equal(500d, BarOf(0).Volume);
+			// practice started again runs the board's clock at x1, as its speed buttons and replay do
+			BoardPlayer.FlushAndStop();
+			Assert.True(BoardPlayer.StartFromSource(LogFile()));
+			Assert.Equal(1d, typeof(BoardPlayer).GetField("speed", Private).GetValue(null));
 		}
 
 		[Fact]

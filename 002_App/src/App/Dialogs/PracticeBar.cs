@@ -180,7 +180,10 @@ namespace App.Dialogs
 			int val = trackBar1.Value;
 			// While the thumb is dragged, only the preview time is shown; the seek is reported
 			// once on mouse-up, which clears drag and re-runs this handler.
-			if(!drag)
+			// Mono's TrackBar moves the thumb in its own MouseDown handler, before drag is raised,
+			// and then from a timer thread while the click is held: such a move is a preview too,
+			// and the seek waits for the release (a seek disables the bar, which then misses it).
+			if(!drag && Control.MouseButtons == MouseButtons.None && !InvokeRequired)
 			{
 				if(val < nowTrack)
 				{
@@ -231,6 +234,7 @@ namespace App.Dialogs
 			radioButton1.Checked = true;
 			enableSetButton = true;
 			nowTrack = 0;
+			trackBar1.Value = 0;
 			picPraying.Enabled = false;
 			groupBoxSpeed.Enabled = false;
 			trackBar1.Enabled = false;

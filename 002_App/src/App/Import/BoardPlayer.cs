@@ -819,6 +819,8 @@ namespace App.Import {
                     if (interval == 1) {
                         item.PreviousItem = item.ActiveSeries.GetOrCreateLevel(index + 1);
                         item.NextItem = item.PreviousItem;
+                        // as StartFromSource's first tick moves it: the seek's timer waits for the next minute
+                        item.ActiveSeries.Offset = index + 1;
                     } else {
                         item.NextItem = item.ActiveSeries.GetOrCreateLevel(index);
                     }
@@ -844,6 +846,8 @@ namespace App.Import {
             closing = false;
             isReplay = true;
             paused = false;
+            // the practice bar starts a new practice at x1, as the new session's replay does
+            speed = 1d;
             int count = WatchList.Items.Count;
             if (count == 0) {
                 System.Windows.Forms.MessageBox.Show("銘柄リストがありません");

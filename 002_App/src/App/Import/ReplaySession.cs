@@ -865,8 +865,9 @@ namespace App.Import
                              + 60 * (now.Time.Hour - now_time.Hour)));
 
                 // Long gaps are waited in one-second steps so pause, seek and cancel are checked
-                // at least once a second.
-                if (now_position > 1000)
+                // at least once a second. now_position counts replay milliseconds: the real wait
+                // is that divided by the rate.
+                if (now_position > 1000 * replay_rate)
                 {
                     Thread.Sleep(1000);
                     // 再度、現実時間を読み込みなおす
@@ -877,7 +878,7 @@ namespace App.Import
                 {
                     if (now_position > 0)
                     {
-                        Thread.Sleep(now_position);
+                        Thread.Sleep((int)(now_position / replay_rate));
                         now_time = time_calc();
                     }
                     else
