@@ -235,6 +235,24 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void SaveFromTheEditMenuRunsTheEditedBoxsLeaveFirst()
+		{
+			MainForm form = Open();
+			GroupBox group = Group(form, 0);
+			Part<TextBox>(group, "2").Text = "テスト";
+			Part<TextBox>(group, "3").Text = "説明";
+			Part<HighlightRichTextBox>(group, null).Text = "close() * 2";
+			TextBox name = Part<TextBox>(group, "1");
+			name.Focus();
+			name.Text = "menuok";
+			ToolStripMenuItem edit = (ToolStripMenuItem)form.MainMenuStrip.Items[1];
+			edit.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "保存(&S)").PerformClick();
+			Assert.True(File.Exists(Data + "/prc/prc_Menuok.etd"));
+			Assert.False(File.Exists(Data + "/prc/menuok.etd"));
+			form.Hide();
+		}
+
+		[Fact]
 		public void DeletingAnItemRemovesItsCompletionEntries()
 		{
 			MainForm form = Open();

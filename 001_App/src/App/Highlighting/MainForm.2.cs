@@ -506,6 +506,13 @@ namespace App.Highlighting {
 			}
 		}
 		//----
+		// A menu item takes no focus: its button takes it first, so the edited box's Leave runs
+		// (a focused keyword list keeps it, and the handler drops the command).
+		private void OnEditMenuClick(Button button) {
+			if (!(dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused))
+				button.Focus();
+			button.PerformClick();
+		}
 		private void OnEditValueChanged(Object sender, EventArgs e) {
 			// A click whose press raised a rejection in a Leave saves nothing: the rejection's
 			// message and refocus are still queued (ParameterPanelBase.Refocus).

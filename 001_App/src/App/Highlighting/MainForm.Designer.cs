@@ -168,8 +168,8 @@ namespace App.Highlighting
 			menuItem3 = new ToolStripMenuItem("閉じる(&X)", null, OnCloseClick);
 			menuItem1.DropDownItems.AddRange(new ToolStripItem[] { menuItem2, menuSeparator1, menuItem3 });
 			menuItem4 = new ToolStripMenuItem("編集(&E)");
-			menuItem5 = new ToolStripMenuItem("新規(&N)", null, OnEditCommitted);
-			menuItem6 = new ToolStripMenuItem("保存(&S)", null, OnEditValueChanged);
+			menuItem5 = new ToolStripMenuItem("新規(&N)", null, delegate { OnEditMenuClick(button2); });
+			menuItem6 = new ToolStripMenuItem("保存(&S)", null, delegate { OnEditMenuClick(button3); });
 			menuItem7 = new ToolStripMenuItem("削除(&D)", null, OnEditCancelled);
 			menuSeparator2 = new ToolStripSeparator();
 			menuItem8 = new ToolStripMenuItem("前のタブ (F2)", null, OnPreviousTabClick);
