@@ -211,17 +211,24 @@ namespace App.Tests
 			RejectionShowsItsMessageOnceAfterTheLeave(form, formula, Part<TextBox>(group, "3"));   // the description box
 		}
 
-		[Fact]
-		public void AQuickClickOnSaveThatRaisesARejectionSavesNothingAndTheCorrectedItemSaves()
+		// a new 四則演算 item with its other fields filled, the cursor in its name box holding name
+		static TextBox FilledArithmeticItem(MainForm form, string name)
 		{
-			MainForm form = Open();
 			GroupBox group = Group(form, 0);
 			Part<TextBox>(group, "2").Text = "テスト";
 			Part<TextBox>(group, "3").Text = "説明";
 			Part<HighlightRichTextBox>(group, null).Text = "close() * 2";
-			TextBox name = Part<TextBox>(group, "1");
-			name.Focus();
-			name.Text = "q";
+			TextBox box = Part<TextBox>(group, "1");
+			box.Focus();
+			box.Text = name;
+			return box;
+		}
+
+		[Fact]
+		public void AQuickClickOnSaveThatRaisesARejectionSavesNothingAndTheCorrectedItemSaves()
+		{
+			MainForm form = Open();
+			TextBox name = FilledArithmeticItem(form, "q");
 			Button save = All(form).OfType<Button>().First(b => b.Text == "保存");
 			int files = Directory.GetFiles(Data, "*", SearchOption.AllDirectories).Length;
 			// the press's Leave and the release's click in one go, before the queued message
@@ -238,13 +245,7 @@ namespace App.Tests
 		public void SaveFromTheEditMenuRunsTheEditedBoxsLeaveFirst()
 		{
 			MainForm form = Open();
-			GroupBox group = Group(form, 0);
-			Part<TextBox>(group, "2").Text = "テスト";
-			Part<TextBox>(group, "3").Text = "説明";
-			Part<HighlightRichTextBox>(group, null).Text = "close() * 2";
-			TextBox name = Part<TextBox>(group, "1");
-			name.Focus();
-			name.Text = "menuok";
+			TextBox name = FilledArithmeticItem(form, "menuok");
 			ToolStripMenuItem edit = (ToolStripMenuItem)form.MainMenuStrip.Items[1];
 			edit.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "保存(&S)").PerformClick();
 			Assert.True(File.Exists(Data + "/prc/prc_Menuok.etd"));

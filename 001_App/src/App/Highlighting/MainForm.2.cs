@@ -506,10 +506,15 @@ namespace App.Highlighting {
 			}
 		}
 		//----
+		// Edit events are dropped while one of these keyword lists has focus, so list
+		// navigation does not reach the editors.
+		private bool KeywordListFocused {
+			get { return dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused; }
+		}
 		// A menu item takes no focus: its button takes it first, so the edited box's Leave runs
 		// (a focused keyword list keeps it, and the handler drops the command).
 		private void OnEditMenuClick(Button button) {
-			if (!(dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused))
+			if (!KeywordListFocused)
 				button.Focus();
 			button.PerformClick();
 		}
@@ -518,9 +523,7 @@ namespace App.Highlighting {
 			// message and refocus are still queued (ParameterPanelBase.Refocus).
 			if (ParameterPanelBase.Refocusing)
 				return;
-			// Edit events are dropped while one of these keyword lists has focus, so list
-			// navigation does not reach the editors.
-			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
+			if (KeywordListFocused) {
 				// 無効
 			} else if (mainTabControl.SelectedTab == tabPage1) {
 				itemEditPanel1.OnValueChanged(sender, e);
@@ -537,7 +540,7 @@ namespace App.Highlighting {
 		private void OnEditCommitted(Object sender, EventArgs e) {
 			if (ParameterPanelBase.Refocusing)
 				return;
-			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
+			if (KeywordListFocused) {
 				// 無効
 			} else if (mainTabControl.SelectedTab == tabPage1) {
 				itemEditPanel1.OnCommitted(sender, e);
@@ -552,7 +555,7 @@ namespace App.Highlighting {
 			}
 		}
 		private void OnEditCancelled(Object sender, EventArgs e) {
-			if (dragListView2.Focused || dragListView3.Focused || dragListView1.Focused || dragListView4.Focused || dragListView5.Focused) {
+			if (KeywordListFocused) {
 				// 無効
 			} else if (mainTabControl.SelectedTab == tabPage1) {
 				itemEditPanel1.OnCancelled(sender, e);
