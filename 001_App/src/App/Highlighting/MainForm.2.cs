@@ -148,7 +148,7 @@ namespace App.Highlighting {
 			controlPatterns.Add(@";", 1);
 			CompletionHost.Completion.Register("if", "if (", "条件開始");
 			CompletionHost.Completion.Register("else", "else {", "不成立の場合");
-			CompletionHost.Completion.Register("elsif", "elsif {", "次の条件");
+			CompletionHost.Completion.Register("elsif", "elsif (", "次の条件");
 			CompletionHost.Completion.Register("return", "return ", "返り値");
 			StyleRegistry.SyntaxHighlighter.Add(controlPatterns, Color.DarkCyan);
 
