@@ -474,7 +474,7 @@ namespace App.Items
 		/// <summary>
 		/// Returns one nesting level per character; a "(" gets the level outside it. The list is
 		/// empty when the text is empty, when a ")" appears before any "(", or when the parentheses
-		/// do not balance. lastLevel receives the depth reached by the most recent "(".
+		/// do not balance. lastLevel receives the greatest depth reached by any "(".
 		/// </summary>
 		private static ArrayList MapNesting( string text, ref int lastLevel )
 		{
@@ -493,7 +493,7 @@ namespace App.Items
 					levels.Add( level );
 					open = position;
 					++level;
-					lastLevel = level;
+					lastLevel = Math.Max( lastLevel, level );
 				}
 				else if ( chars[position].Equals( ')' ) ) {
 					if ( open < 0 ) {
