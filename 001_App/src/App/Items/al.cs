@@ -341,10 +341,10 @@ namespace App.Items {
 		protected void ValidateNumericText(object c, EventArgs d)
 		{
 			string s = ((TextBox)c).Text;
-			uint n;
-			// uint.TryParse rejects negatives and signs, so only whole numbers of 0 or more pass;
-			// an empty box is turned into "0".
-			if (!uint.TryParse(s, out n)) {
+			int n;
+			// int.TryParse with the sign check lets only whole numbers from 0 up to the int
+			// maximum pass; an empty box is turned into "0".
+			if (!int.TryParse(s, out n) || n < 0) {
 				if (s.Length < 1) {
 					((TextBox)c).Text = "0";
 				} else {
