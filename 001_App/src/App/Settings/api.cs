@@ -32,8 +32,8 @@ namespace App.Settings {
 					String value = (String)node[key];
 					if (value != null) {
 					// Values are "code,label,details". Fewer than three parts are dropped, and
-					// anything after a third comma is lost, e.g. "a,b,c,d" keeps details "c".
-					String[] parts = value.Split(",".ToCharArray());
+					// details keep any further commas, e.g. "a,b,c,d" keeps details "c,d".
+					String[] parts = value.Split(",".ToCharArray(), 3);
 					if (parts.Length > 2) {
 						CatalogEntry entry = new CatalogEntry(parts[0], parts[1], parts[2]);
 						Entries.Add(key, entry);
@@ -47,8 +47,8 @@ namespace App.Settings {
 			child.Name = this.fallback;
 			foreach (String key in Entries.Keys) {
 				CatalogEntry entry = (CatalogEntry)Entries[key];
-				// ToString rejoins the fields with commas, so details that held commas come back
-				// truncated after a reload.
+				// ToString rejoins the fields with commas; details that hold commas are read back
+				// whole after a reload.
 				child[key] = entry.ToString();
 			}
 			parent.AddNode(child);
