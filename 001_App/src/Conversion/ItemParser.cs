@@ -32,19 +32,19 @@ namespace Conversion
         // Hashtable.Add throw.
         if (map[i].Name.ToLower() == AppContext.Host.NameTag)
         {
-          node.Add(map[i].Name, map[i].Value);
+          node.Add(map[i].Name.ToLower(), map[i].Value);
         }
         else if (map[i].Name.ToLower() == AppContext.Host.ClassTag)
         {
-          node.Add(map[i].Name, map[i].Value);
+          node.Add(map[i].Name.ToLower(), map[i].Value);
         }
         else if (map[i].Name.ToLower() == AppContext.Host.OnTag)
         {
-          node.Add(map[i].Name, map[i].Value);
+          node.Add(map[i].Name.ToLower(), map[i].Value);
         }
         else if (map[i].Name.ToLower() == AppContext.Host.IndicatorOscillatorClassTag)
         {
-          node.Add(map[i].Name, map[i].Value);
+          node.Add(map[i].Name.ToLower(), map[i].Value);
         }
       }
 
