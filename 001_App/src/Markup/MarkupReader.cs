@@ -120,7 +120,7 @@ namespace Markup
         SkipWhitespace();
 
         // 内包要素 
-        while (!(Peek() == '>'))
+        while (!AtEnd() && !(Peek() == '>'))
         {
           Word = "";
           ValueText = "";
@@ -159,10 +159,11 @@ namespace Markup
       string s;
       if (Peek() == '<' )
       {
-        // CDATA content is returned as is, without the markers; a missing "]]>" makes IndexOf
-        // return -1 and Substring throw.
+        // CDATA content is returned as is, without the markers; without "]]>" the rest of the
+        // text is returned.
         if ( Position + 9 < Text.Length && Text.Substring(Position, 9).Equals("<![CDATA[") ) {
           c_start = Text.IndexOf("]]>",Position);
+          if (c_start < 0) { s = Text.Substring(Position + 9); Position = Text.Length; return s; }
           s = Text.Substring(Position + 9, c_start - Position - 9);
           Position = c_start + 3;
           return s;
