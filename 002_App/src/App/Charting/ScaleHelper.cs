@@ -18,9 +18,9 @@ namespace App.Charting {
                 // zero.
                 return -CeilingNice(-value);
             } else {
-                // Example: 1234 gives exponent -2 and scale 0.01, so the result is ceil(12.34) /
-                // 0.01 = 1300.
-                double logValue = Math.Log(value * 0.01);
+                // Example: 1234 gives exponent -1 and scale 0.1, so the result is ceil(123.4) /
+                // 0.1 = 1240.
+                double logValue = Math.Log10(value * 0.01);
 
                 // 切り上げ処理
                 double exponent = -Math.Sign(logValue) * Math.Floor(Math.Abs(logValue));
