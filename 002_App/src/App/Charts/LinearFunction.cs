@@ -26,9 +26,9 @@ namespace App.Charts
 
         public static LinearFunction Perpendicular(double x1, double y1, double x2, double y2)
         {
-            double slope = -(y1 - y2) / (x1 - x2);
+            double slope = -(x1 - x2) / (y1 - y2);
 
-            return new LinearFunction(slope, y1 - slope * x2, x1, y1, x2, y2);
+            return new LinearFunction(slope, y1 - slope * x1, x1, y1, x2, y2);
         }
     }
 }
