@@ -111,7 +111,8 @@ namespace App.Charts
                         case 7: return day == 16;
 
                         case 9: return day == 17 ||
-                                       day == 23;
+                                       day == 23 ||
+                                       day == 24;
 
                         case 10: return day == 8;
 
