@@ -30,7 +30,10 @@ namespace App.Tests
 				for (int i = 0; i < colors.Length; i++) {
 					colors[i] = Color.FromArgb(10 * i, 20, 30);
 				}
+				// the free line pen drawn before the dialog's OK takes its new colour
+				Assert.NotNull(SettingsWriter.MainConfig.FLineSolidStyle);
 				SettingsWriter.MainConfig.ApplyValues("Arial", 10f, colors, 80, 3);
+				Assert.Equal(colors[6].ToArgb(), SettingsWriter.MainConfig.FLineSolidStyle.Color.ToArgb());
 				SettingsWriter.SaveConfigFiles();
 
 				SettingsWriter.LoadConfigFiles();

@@ -354,8 +354,10 @@ namespace App.Core {
 			volumeColor = new GdiColorSet(@as[4]);
 
 			trackingLine = new LineStyle(@as[5], LineStyle.LineMode.Line4);
-			// The cached F line styles are not cleared here, unlike the FLineColor setter.
+			// The cached F line styles are cleared here, as in the FLineColor setter.
 			fLineColor = @as[6];
+			fLineSolid = null;
+			fLineDash = null;
 			fontLine = new LineStyle(fontColor.Color, LineStyle.LineMode.Line3);
 			layoutDirty = true;
 
