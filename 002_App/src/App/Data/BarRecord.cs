@@ -435,8 +435,8 @@ namespace App.Data
             high = price;
             low = price;
             close = price;
-            // Volume is taken from ask, not a separate amount; bid is what the buckets receive as
-            // price.
+            // Volume is taken from ask, not a separate amount; the buckets receive the same price
+            // as this bar.
             volume = ask;
 
             if (side > 0)
@@ -476,11 +476,11 @@ namespace App.Data
 
             if (owner != null)
             {
-                owner.Bucket3.GetBar(barIndex).Merge(bid, ask, side, tick);
-                owner.Bucket5.GetBar(barIndex).Merge(bid, ask, side, tick);
-                owner.Bucket10.GetBar(barIndex).Merge(bid, ask, side, tick);
-                owner.Bucket30.GetBar(barIndex).Merge(bid, ask, side, tick);
-                owner.BucketDefault.GetBar(barIndex).Merge(bid, ask, side, tick);
+                owner.Bucket3.GetBar(barIndex).Merge(price, ask, side, tick);
+                owner.Bucket5.GetBar(barIndex).Merge(price, ask, side, tick);
+                owner.Bucket10.GetBar(barIndex).Merge(price, ask, side, tick);
+                owner.Bucket30.GetBar(barIndex).Merge(price, ask, side, tick);
+                owner.BucketDefault.GetBar(barIndex).Merge(price, ask, side, tick);
             }
         }
 
