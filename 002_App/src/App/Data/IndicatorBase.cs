@@ -150,11 +150,11 @@ namespace App.Data
 				int jikanwk = levels[framewk].Time;
 				if ( h < jikanwk )
 				{
-					g = framewk -1;
+					g = framewk;
 				}
 				else if ( h > jikanwk )
 				{
-					f = framewk + 1;
+					f = framewk;
 				}
 				else
 				{
@@ -234,11 +234,11 @@ namespace App.Data
 				int jikanwk = levels[framewk].Time;
 				if ( h < jikanwk )
 				{
-					g = framewk -1;
+					g = framewk;
 				}
 				else if ( h > jikanwk )
 				{
-					f = framewk + 1;
+					f = framewk;
 				}
 				else
 				{
@@ -292,11 +292,11 @@ namespace App.Data
 				int jikanwk = levels[framewk].Time;
 				if ( h < jikanwk )
 				{
-					g = framewk -1;
+					g = framewk;
 				}
 				else if ( h > jikanwk )
 				{
-					f = framewk + 1;
+					f = framewk;
 				}
 				else
 				{
