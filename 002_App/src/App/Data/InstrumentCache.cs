@@ -172,6 +172,7 @@ namespace App.Data
 		{
 			//	フィールドを初期化する
 			ResetCaches();
+			instruments.Clear();
 
 			int intMarket;	// 市場種別
 			InstrumentInfo boardkind;	// 市場情報
@@ -367,7 +368,7 @@ namespace App.Data
 		///
 		public bool HasRecentIndicator( Instrument b )
 		{
-			return indicators.Contains( b );
+			return indicators.Contains( b.Code );
 		}
 
 		///
