@@ -114,6 +114,11 @@ namespace App.Tests
 			// 5-minute bars built from them: the first holds minutes 0-4.
 			BarRecord five = bars.Bucket5.GetBar(2);
 			Assert.Equal(new double[] { 99, 109, 98, 107, 510 }, new double[] { five.Open, five.High, five.Low, five.Close, five.Volume });
+
+			// loaded two days on, the day between, which has no bars, keeps its own date
+			ScheduleBuilder later = new ScheduleBuilder();
+			later.Update(new InstrumentInfo("test", 9002, Group.Daily, AppContext.StockBook), NextDay.AddDays(1));
+			Assert.Equal(new DateTime(2008, 3, 11, 9, 0, 0), ClockHelper.FromInt(later.GetOrCreateLevel(later.NodeLimit / 3).Time));
 		}
 
 		[Fact]

@@ -159,7 +159,16 @@ namespace App.Data {
 						ixn = new DateTime(ttenday.Year, ttenday.Month, ttenday.Day, curt.SessionOpens[0].Hour, curt.SessionOpens[0].Minute, 0);
 					}
 					else {
-						DateTime xx = ClockHelper.FromInt(dh[j-1]);
+						DateTime xx;
+						if(dh[j-1] != 0) {
+							xx = ClockHelper.FromInt(dh[j-1]);
+						}
+						else {
+							xx = new DateTime(ttenday.Year, ttenday.Month, ttenday.Day, curt.SessionOpens[0].Hour, curt.SessionOpens[0].Minute, 0);
+							while(TradingCalendar.CountBusinessDays(ttenday, xx) < j) {
+								xx = xx.AddDays(-1);
+							}
+						}
 						ixn = new DateTime(xx.Year, xx.Month, xx.Day, curt.SessionOpens[0].Hour, curt.SessionOpens[0].Minute, 0);
 					}
 					for(i=0; i<minuteCount; i++) {
