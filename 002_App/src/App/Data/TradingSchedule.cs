@@ -224,7 +224,7 @@ namespace App.Data
                 {
                     if (is_cout)
                     {
-                        sleeptime = 60000 - current.Millisecond + 90;
+                        sleeptime = 60000 - (current.Second * 1000) - current.Millisecond + 90;
                         is_cout = false;
                     }
                     else
