@@ -15,7 +15,7 @@ namespace App.Dde {
         // default value
         private int itemDelay = 100;
         private int batchDelay = 500;
-        private System.Collections.ArrayList queue = new System.Collections.ArrayList();
+        private System.Collections.ArrayList queue = System.Collections.ArrayList.Synchronized(new System.Collections.ArrayList());
 
 		public delegate void DataReceivedHandler(object sender, string service, string topic, string item, uint fmt, Byte[] data);
         public event DdeConnection.DataReceivedHandler DataReceived;
