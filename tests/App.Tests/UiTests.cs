@@ -543,6 +543,16 @@ namespace App.Tests
 				Assert.False(SettingsWriter.MainConfig.WithPreStart);
 				Assert.True(SettingsWriter.SettingsSection.UseCustomSearchPath);
 				Assert.Equal("日立製作所", SettingsWriter.SettingsSection.StockEntries[6501].Name);
+
+				// the saved code typed again is refused, and OK keeps the one entry
+				WhenShown<ConfigEditorForm>(f => {
+					Field<TextBox>(f, "textBox8").Text = "6501";
+					Field<Button>(f, "buttonCSVAdd").PerformClick();
+					Field<Button>(f, "buttonOK").PerformClick();
+				});
+				Field<ToolStripMenuItem>("optionsMenuItem").PerformClick();
+				Assert.Equal("既に登録済みの銘柄です", messages[messages.Count - 1]);
+				Assert.Single(SettingsWriter.SettingsSection.StockEntries);
 			});
 		}
 

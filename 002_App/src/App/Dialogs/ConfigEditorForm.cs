@@ -1229,10 +1229,10 @@ namespace App.Dialogs {
 
 				ListViewItem lvi = new ListViewItem(values);
 
-				// The item Name is set to the market here, but to the typed code text in the add
-				// handler. ContainsKey looks items up by Name, so duplicate detection against
-				// loaded entries compares against market strings.
-				lvi.Name = SettingsWriter.SettingsSection.StockEntries[key].Market;
+				// The item Name is set to the code here, as the add handler sets it to the typed
+				// code text. ContainsKey looks items up by Name, so duplicate detection also
+				// covers loaded entries.
+				lvi.Name = key.ToString();
 
 				// SubItems[0] is the item's own text, so this puts the wildcard in the first
 				// column.
