@@ -124,7 +124,7 @@ namespace App.Evaluation {
         public Value[] Arguments {
 
             get {
-                return this.context.Arguments;
+                return this.arguments;
             }
         }
 
