@@ -140,7 +140,8 @@ namespace App.Tests
 			queue.SetStopping(false);
 			queue.Start(form.Handle);
 			Encoding sjis = Encoding.GetEncoding(932);
-			foreach (string[] quote in new[] { new[] { "現在値", "2500" }, new[] { "出来高", "1000" }, new[] { "出来高", "1500" } }) {
+			// the cumulative volume repeated unchanged keeps the board cell in share units
+			foreach (string[] quote in new[] { new[] { "単位株数", "100" }, new[] { "現在値", "2500" }, new[] { "出来高", "1000" }, new[] { "出来高", "1500" }, new[] { "出来高", "1500" } }) {
 				queue.Enqueue(new WriteRequest(sheet.Cells[quote[0]], sjis.GetBytes(quote[1] + "\0\0")));
 			}
 			Pump(() => queue.Count == 0 && panel.PreviousItem.Close == 2500);
@@ -156,6 +157,7 @@ namespace App.Tests
 			BoardPlayer.FlushAndStop();
 			// saved, so closing the board asks nothing (in trading hours it would ask to save the bars)
 			BoardPlayer.SaveAllData();
+			Assert.Equal("15", sheet.Cells["出来高"].CellRange.Text);
 		}
 
 		/// <summary>

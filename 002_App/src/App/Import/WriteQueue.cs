@@ -225,7 +225,7 @@ namespace App.Import {
                             int columns, length;
 
                             // Only a rising cumulative value counts as a new trade. Equal or lower
-                            // values leave the depth table and the text untouched.
+                            // values leave the depth table and the shown text untouched.
                             if (double.TryParse(text, out value) && value > binding.config.Volume) {
                                 // A trade at a price below AskPrice gets sign -1, otherwise +1.
                                 // The sign is stored with the price and the quantity in the new
@@ -255,6 +255,8 @@ namespace App.Import {
 
                                 binding.config.UpdateTrade(value, sign, request.timestamp);
                                 text = (value / binding.config.ShareUnit).ToString();
+                            } else {
+                                text = binding.text;
                             }
                         }
 
@@ -288,7 +290,8 @@ namespace App.Import {
                         // When TryWriteGroup succeeds it has already written this value and the
                         // following same-market values through BidRange. Setting binding.text
                         // equal to text then skips the single-cell write below.
-                        if (binding.groupRow > -1 && this.TryWriteGroup(binding, value)) {
+                        double numeric;
+                        if (binding.groupRow > -1 && double.TryParse(text, out numeric) && this.TryWriteGroup(binding, value)) {
                             binding.text = text;
                         }
 
@@ -345,8 +348,7 @@ namespace App.Import {
                         case Region.Text:
                             if (binding.groupRow > -1) {
                                 value = 0;
-                                double.TryParse(text, out value);
-                                if (this.TryWriteGroup(binding, value)) {
+                                if (double.TryParse(text, out value) && this.TryWriteGroup(binding, value)) {
                                     binding.text = text;
                                 }
                             }
@@ -457,9 +459,18 @@ namespace App.Import {
                 if (nextBinding.groupRow > -1 && nextBinding.config.MarketCode == marketCode) {
                     // The whole range is read as one array, changed in memory and written back
                     // once at the end.
-                    object[,] values = binding.config.BidRange.Value as object[,];
+                    object[,] values = null;
+                    try {
+                        values = binding.config.BidRange.Value as object[,];
+                        if (values != null) {
+                            values[binding.groupRow, binding.groupColumn] = value;
+                        }
+                    } catch {
+                        // 範囲を扱えなければ個別に書き込む
+                        values = null;
+                    }
+
                     if (values != null) {
-                        values[binding.groupRow, binding.groupColumn] = value;
                         double parsed;
                         string decodedText;
 
@@ -578,7 +589,11 @@ namespace App.Import {
 
                         // A single write back to BidRange covers the current value and every
                         // folded request.
-                        binding.config.BidRange.Value = values;
+                        try {
+                            binding.config.BidRange.Value = values;
+                        } catch {
+                            return false;
+                        }
 
                         return true;
                     }
@@ -624,10 +639,9 @@ namespace App.Import {
                     binding.BlinkStep = -1;
                 }
             } catch(Exception ex) {
-                // Reset to idle first so that a failed blink does not block later blinks, then the
-                // exception is rethrown on the timer thread.
+                // Reset to idle so that a failed blink does not block later blinks.
                 binding.BlinkStep = -1;
-                throw ex;
+                string trace = ex.StackTrace;
             }
         }
     }
