@@ -79,7 +79,8 @@ namespace App.Messaging
             }
 
             j = Store.IndexOf(Name, z.TopicName, z.ItemName);
-            Store.RemoveAt(j);
+            if (j != -1)
+                Store.RemoveAt(j);
         }
 
         /// <summary>
