@@ -24,7 +24,7 @@ namespace App.StockListEditor {
 
                             // The wheel delta is the signed high word of WParam, so a negative int
                             // means the wheel turned toward the user.
-                            bool backward = ((int)message.WParam) < 0;
+                            bool backward = unchecked((int)message.WParam.ToInt64()) < 0;
                             // Only Ctrl on its own selects vertical scrolling. Ctrl together with
                             // another modifier scrolls horizontally.
                             if (Control.ModifierKeys == Keys.Control) {
