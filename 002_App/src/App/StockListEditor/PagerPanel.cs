@@ -317,6 +317,9 @@ namespace App.StockListEditor
         private void Panel_MouseWheel(object sender, MouseEventArgs e)
         {
 
+            if (BoardPlayer.Items.Length == 0)
+                return;
+
             // Wheel up steps back one item, wheel down steps forward one.
             int d = e.Delta > 0 ? -1 : 1;
             Label l;
