@@ -248,7 +248,7 @@ namespace Markup {
             this.name = name;
             this.attributes = para;
             this.text = attr.Trim();
-            this.text.Replace("　", "<s>");
+            this.text = this.text.Replace("　", "<s>");
         }
 
         public String Name {
