@@ -198,7 +198,20 @@ namespace Telemetry
                 }
                 else
                 {
-                    DateTime day = b.cd.boa(dayKeys[dayNo - 1]);
+                    DateTime day;
+                    if (dayKeys[dayNo - 1] != 0)
+                    {
+                        day = b.cd.boa(dayKeys[dayNo - 1]);
+                    }
+                    else
+                    {
+                        // 停牌日没有数据：从 date 往前找交易日序号为 dayNo 的日期。
+                        day = date.Date;
+                        while (b.dd.bzo(date, day) < dayNo)
+                        {
+                            day = day.AddDays(-1);
+                        }
+                    }
                     time = new DateTime(day.Year, day.Month, day.Day, schedule.bmw[0].Hour, schedule.bmw[0].Minute, 0);
                 }
 
