@@ -132,6 +132,20 @@ namespace App.Tests
 			Assert.Equal(2500f, BitConverter.ToSingle(bars, bars.Length - 44 + 16));
 		}
 
+		/// <summary>
+		/// The live tick's wait (MarketSchedule, 9:00 open): the wake set 90 ms early before the
+		/// open is followed by one 90 ms after the minute turns, plus the 55 ms margin.
+		/// </summary>
+		[Fact]
+		public void AfterTheEarlyWakeBeforeTheOpenTheNextWakeComesJustAfterTheMinute()
+		{
+			App.Data.TradingSchedule sessions = new App.Data.MarketSchedule();
+			DateTime before = new DateTime(2026, 12, 11, 8, 58, 0);
+			int wait = sessions.AdvanceToTime(before);
+			Assert.Equal(119965, wait);
+			Assert.Equal(180, sessions.AdvanceToTime(before.AddMilliseconds(wait)));
+		}
+
 		[Fact]
 		public void PracticeReplaysTheLogTheLiveFeedWrote()
 		{

@@ -35,9 +35,9 @@ namespace App.Data {
                 } else if (minutes < this.SessionCloses[session].Hour * 60 + this.SessionCloses[session].Minute - 1) {
                     // セッション中だとすれば、次の分まで待つ
                     if (this.waitingForClose) {
-                        // The first tick after the open waits a full minute from the current
-                        // second, plus 90 ms.
-                        delay = 60000 - now.Millisecond + 90;
+                        // The first tick after the early wake before the open lands 90 ms
+                        // after the next minute boundary.
+                        delay = 60000 - now.Second * 1000 - now.Millisecond + 90;
                         this.waitingForClose = false;
                     } else {
                         delay = 60000 - now.Second * 1000 - now.Millisecond;
