@@ -14,7 +14,7 @@ namespace App.Tests
 {
 	/// <summary>
 	/// Live quotes from the DDE stand-in through MarketDataClient to the board, the market log that
-	/// Stop writes, and its replay (issues 9 and 10). MarketDataClient.AddGroup adds a stock only
+	/// Stop writes, and its replay. MarketDataClient.AddGroup adds a stock only
 	/// under the stock-count limit, which stays in force: the tests begin at the step after it.
 	/// </summary>
 	[Collection("Settings files")]
@@ -32,7 +32,7 @@ namespace App.Tests
 			return Path.Combine(AppSettings.AppPaths.LogDirectory, "marketlog_" + DateTime.Now.ToString("yyyyMMdd") + ".esb");
 		}
 
-		/// <summary>What AddGroup does for each stock after its limit check (MarketDataClient.cs:192-198).</summary>
+		/// <summary>What AddGroup does for each stock after its limit check (MarketDataClient.AddGroup).</summary>
 		static QuoteSheet RegisterStocks(MarketDataClient client)
 		{
 			DdeClient session = (DdeClient)typeof(MarketDataClient).GetField("session", Private).GetValue(client);

@@ -133,7 +133,7 @@ namespace App.Tests
 				// in trading hours the first bar opens at the next minute tick
 				typeof(BoardPlayer).GetMethod("OnLiveTick", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { null, EventArgs.Empty });
 			}
-			// What AddGroup does for a stock once the stock limit lets it in (MarketDataClient.cs:190).
+			// What AddGroup does for a stock once the stock limit lets it in.
 			QuoteSheet sheet = new QuoteSheet(0, WatchList.Items[0], panel);
 			sheet.Initialize(null);
 			WriteQueue queue = new WriteQueue();
