@@ -226,8 +226,8 @@ namespace App.Core {
 		}
 		public ChartStyle(TreeNode e, string v) : base(e, v) {
 			//フォントまわり
-			fontName = cpw(e, "FontName", "MS UI Gothic");
-			fontSize = cqb(e, "FontSize", 9);
+			fontName = ReadString(e, "FontName", "MS UI Gothic");
+			fontSize = ReadFloat(e, "FontSize", 9);
 			// A stored size below 1 is replaced with 9, the same value used when the key is
 			// absent.
 			if (fontSize < 1) {
@@ -236,50 +236,50 @@ namespace App.Core {
 			fontDirty = true;
 
 			//色
-			fontColor = new GdiColorSet(cpx(e, "Color_Font", Color.White));
-			backColor = new GdiColorSet(cpx(e, "Color_Back", Color.Black));
-			bearColor = new GdiColorSet(cpx(e, "Color_Bear", Color.ForestGreen));
-			bullColor = new GdiColorSet(cpx(e, "Color_Bull", Color.Firebrick));
-			volumeColor = new GdiColorSet(cpx(e, "Color_Volume", Color.DarkSlateBlue));
+			fontColor = new GdiColorSet(ReadColor(e, "Color_Font", Color.White));
+			backColor = new GdiColorSet(ReadColor(e, "Color_Back", Color.Black));
+			bearColor = new GdiColorSet(ReadColor(e, "Color_Bear", Color.ForestGreen));
+			bullColor = new GdiColorSet(ReadColor(e, "Color_Bull", Color.Firebrick));
+			volumeColor = new GdiColorSet(ReadColor(e, "Color_Volume", Color.DarkSlateBlue));
 			chartType = Switch.Full;
-			trackingLine = new LineStyle(cpx(e, "Color_Tracking", Color.LawnGreen), LineStyle.LineMode.Line4);
-			fLineColor = cpx(e, "Color_FLine", Color.Pink);
+			trackingLine = new LineStyle(ReadColor(e, "Color_Tracking", Color.LawnGreen), LineStyle.LineMode.Line4);
+			fLineColor = ReadColor(e, "Color_FLine", Color.Pink);
 			fontLine = new LineStyle(fontColor.Color, LineStyle.LineMode.Line3);
 			layoutDirty = true;
 			//
-			axisXLine = new LineStyle(cpx(e, "Color_AxisX", Color.FromArgb(0x20, 0x20, 0x20)), LineStyle.LineMode.Line4);
+			axisXLine = new LineStyle(ReadColor(e, "Color_AxisX", Color.FromArgb(0x20, 0x20, 0x20)), LineStyle.LineMode.Line4);
 			// The sub and tick lines share the main X axis colour and differ only in line mode.
 			axisXSubLine = new LineStyle(axisXLine.Color, LineStyle.LineMode.Line3);
 			axisXTickLine = new LineStyle(axisXLine.Color, LineStyle.LineMode.Line5);
 			//
-			axisYLine = new LineStyle(cpx(e, "Color_AxisY", Color.FromArgb(0x20, 0x20, 0x20)), LineStyle.LineMode.Line4);
-			axisY2Line = new LineStyle(cpx(e, "Color_AxisY2", Color.DarkGoldenrod), LineStyle.LineMode.Line3);
+			axisYLine = new LineStyle(ReadColor(e, "Color_AxisY", Color.FromArgb(0x20, 0x20, 0x20)), LineStyle.LineMode.Line4);
+			axisY2Line = new LineStyle(ReadColor(e, "Color_AxisY2", Color.DarkGoldenrod), LineStyle.LineMode.Line3);
 			// The grid line colour is derived from the Y axis colour here, but ApplyValues uses
 			// the axis colour unchanged.
 			axisYGridLine = new LineStyle(ClockHelper.bmm(axisYLine.Color), LineStyle.LineMode.Line3);
 			axisYSubLine = new LineStyle(axisYLine.Color, LineStyle.LineMode.Line3);
 
 			//出来高の色
-			volumeRateLine = new LineStyle(cpx(e, "Color_VolumeRate", Color.PaleVioletRed), LineStyle.LineMode.Line3);
-			countRateLine = new LineStyle(cpx(e, "Color_CountRate", Color.PaleGreen), LineStyle.LineMode.Line3);
-			vwapLine = new LineStyle(cpx(e, "Color_Vwap", Color.Khaki), LineStyle.LineMode.Line3);
+			volumeRateLine = new LineStyle(ReadColor(e, "Color_VolumeRate", Color.PaleVioletRed), LineStyle.LineMode.Line3);
+			countRateLine = new LineStyle(ReadColor(e, "Color_CountRate", Color.PaleGreen), LineStyle.LineMode.Line3);
+			vwapLine = new LineStyle(ReadColor(e, "Color_Vwap", Color.Khaki), LineStyle.LineMode.Line3);
 			//出来高表示スイッチ
-			withPreStart = cqa(e, "WithPreStart", true);
-			showVolume = cqa(e, "Visible_Volume", true);
-			showVolumeRate = cqa(e, "Visible_VolumeRate", true);
-			showCountRate = cqa(e, "Visible_CountRate", true);
-			showVwap = cqa(e, "Visible_Vwap", true);
+			withPreStart = ReadBool(e, "WithPreStart", true);
+			showVolume = ReadBool(e, "Visible_Volume", true);
+			showVolumeRate = ReadBool(e, "Visible_VolumeRate", true);
+			showCountRate = ReadBool(e, "Visible_CountRate", true);
+			showVwap = ReadBool(e, "Visible_Vwap", true);
 
 			//ローソク足
-			candleCount = cpz(e, "Candle_Count", 60);
-			candleSpan = cpz(e, "Candle_Span", 5);
+			candleCount = ReadInt(e, "Candle_Count", 60);
+			candleSpan = ReadInt(e, "Candle_Span", 5);
 
 
 			// Two oscillator slots, keyed Oscillator_0 and Oscillator_1; a missing key gives
 			// "None".
 			oscillators = new OscillatorSetting[2];
 			for (int i = 0; i < oscillators.Length; ++i) {
-				oscillators[i] = new OscillatorSetting(cpw(e, "Oscillator_" + i, "None"));
+				oscillators[i] = new OscillatorSetting(ReadString(e, "Oscillator_" + i, "None"));
 			}
 			//フリー罫線（読み直しは置き換え）
 			if (e != null) {
@@ -299,7 +299,7 @@ namespace App.Core {
 			//読み込みは初期化時に行う。
 
 			TreeNode v = new TreeNode();
-			v.Name = cpv;
+			v.Name = SectionName;
 
 			// With skipSave set, an empty node with only its name is written, so no values are
 			// stored.

@@ -39,7 +39,7 @@ namespace App.Core {
 
         public override void SaveConfig(TreeNode e) {
             TreeNode XML = new TreeNode();
-            XML.Name = cpv;
+            XML.Name = SectionName;
 
             foreach (string key in columnStates.Keys) {
                 //! Hashから順次格納

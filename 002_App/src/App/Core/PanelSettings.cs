@@ -21,20 +21,20 @@ namespace App.Core {
 		public PanelSettings(TreeNode e, string v) : base(e, v) {
 			// Divider position as a fraction; 0.3 puts the splitter about a third of the way in
 			// when the key is absent.
-			SplitRatio = cqb(e, "PanelDivRate", 0.3f);
+			SplitRatio = ReadFloat(e, "PanelDivRate", 0.3f);
 			PanelOrder = GetStartupValue(e, "PanelPos", SplitterHelper.SplitPanelOrder.InfoPanelSecond);
 			SplitOrientation = GetStartupValue(e, "PanelOrientation", Orientation.Vertical);
-			ShowInfoPanel = cqa(e, "RankingPanel_On", false);
-			ShowNavigatorAtStartup = cqa(e, "NaviOn", true);
-			LastBoardFile = cpw(e, "PathXl", "");
-			PathBrList = cpw(e, "PathBrList", "");
-			PracticeLogFile = cpw(e, "PathPractice", "");
-			DirCsv = cpw(e, "DirCsv", "");
-			WritePracticeLog = cqa(e, "OutputLog", true);
+			ShowInfoPanel = ReadBool(e, "RankingPanel_On", false);
+			ShowNavigatorAtStartup = ReadBool(e, "NaviOn", true);
+			LastBoardFile = ReadString(e, "PathXl", "");
+			PathBrList = ReadString(e, "PathBrList", "");
+			PracticeLogFile = ReadString(e, "PathPractice", "");
+			DirCsv = ReadString(e, "DirCsv", "");
+			WritePracticeLog = ReadBool(e, "OutputLog", true);
 		}
 		public override void SaveConfig(TreeNode e) {
 			TreeNode v = new TreeNode();
-			v.Name = cpv;
+			v.Name = SectionName;
 			v["RankingPanel_On"] = ShowInfoPanel.ToString();
 			v["PanelDivRate"] = SplitRatio.ToString();
 			v["PanelPos"] = ((int)PanelOrder).ToString();

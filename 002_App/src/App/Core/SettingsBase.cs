@@ -6,42 +6,42 @@ using TreeNode = Xml.DataNode;
 namespace App.Core {
 	/// <summary>
 	/// One section of the settings files: read from its node when constructed, written back as a
-	/// child node named cpv by SaveConfig. The typed readers give the default when the node or
+	/// child node named SectionName by SaveConfig. The typed readers give the default when the node or
 	/// the key is missing or the text does not parse.
 	/// </summary>
 	abstract class SettingsBase {
 		/// <summary>セクション名</summary>
-		protected string cpv;
+		protected string SectionName;
 
 		public SettingsBase(TreeNode e, string v) {
-			cpv = v;
+			SectionName = v;
 		}
 
 		public abstract void SaveConfig(TreeNode e);
 
-		protected string cpw(TreeNode e, string v, string @as) {
+		protected string ReadString(TreeNode e, string v, string @as) {
 			if (e == null) {
 				return @as;
 			}
 			return e.GetValue(v, @as);
 		}
 
-		protected float cqb(TreeNode e, string v, float @as) {
+		protected float ReadFloat(TreeNode e, string v, float @as) {
 			float f;
-			string s = cpw(e, v, null);
+			string s = ReadString(e, v, null);
 			if (s != null && float.TryParse(s, out f)) {
 				return f;
 			}
 			return @as;
 		}
 
-		protected bool cqa(TreeNode e, string v, bool @as) {
-			return ClockHelper.bnn(cpw(e, v, null), @as);
+		protected bool ReadBool(TreeNode e, string v, bool @as) {
+			return ClockHelper.bnn(ReadString(e, v, null), @as);
 		}
 
 		/// <summary>Reads a colour written by ClockHelper.bmp ("R,G,B").</summary>
-		protected Color cpx(TreeNode e, string v, Color @as) {
-			string s = cpw(e, v, null);
+		protected Color ReadColor(TreeNode e, string v, Color @as) {
+			string s = ReadString(e, v, null);
 			if (s == null) {
 				return @as;
 			}
@@ -54,8 +54,8 @@ namespace App.Core {
 			return @as;
 		}
 
-		protected int cpz(TreeNode e, string v, int @as) {
-			return ClockHelper.bnl(cpw(e, v, null), @as);
+		protected int ReadInt(TreeNode e, string v, int @as) {
+			return ClockHelper.bnl(ReadString(e, v, null), @as);
 		}
 	}
 }

@@ -34,22 +34,22 @@ namespace App.Core {
 		public Dictionary<int, StockEntry> StockEntries = new Dictionary<int, StockEntry>();
 
 		public SettingsSectionStore(TreeNode e, string v) : base(e, v) {
-			Tse1Wildcard = cpw(e, "Tse1", "*.csv");
-			Tse2Wildcard = cpw(e, "Tse2", "*.csv");
-			Ose1Wildcard = cpw(e, "Ose1", "*.csv");
-			Ose2Wildcard = cpw(e, "Ose2", "*.csv");
-			JasdaqWildcard = cpw(e, "Jasdaq", "*.csv");
-			HerculesWildcard = cpw(e, "Hercules", "*.csv");
-			MothersWildcard = cpw(e, "Mothers", "*.csv");
-			UseCustomSearchPath = cqa(e, "UseCustomSearchPath", false);
-			SearchAllMarkets = cqa(e, "SearchAllMarkets", false);
+			Tse1Wildcard = ReadString(e, "Tse1", "*.csv");
+			Tse2Wildcard = ReadString(e, "Tse2", "*.csv");
+			Ose1Wildcard = ReadString(e, "Ose1", "*.csv");
+			Ose2Wildcard = ReadString(e, "Ose2", "*.csv");
+			JasdaqWildcard = ReadString(e, "Jasdaq", "*.csv");
+			HerculesWildcard = ReadString(e, "Hercules", "*.csv");
+			MothersWildcard = ReadString(e, "Mothers", "*.csv");
+			UseCustomSearchPath = ReadBool(e, "UseCustomSearchPath", false);
+			SearchAllMarkets = ReadBool(e, "SearchAllMarkets", false);
 			if (e != null) {
 				// 銘柄ごとの設定は子ノード（Code, Name, Market, FileWildcard）
 				foreach (TreeNode n in e.Children) {
-					int code = cpz(n, "Code", -1);
+					int code = ReadInt(n, "Code", -1);
 					if (code >= 0 && !StockEntries.ContainsKey(code)) {
-						StockEntry entry = new StockEntry(code, cpw(n, "Name", ""), cpw(n, "Market", ""));
-						entry.FileWildcard = cpw(n, "FileWildcard", "");
+						StockEntry entry = new StockEntry(code, ReadString(n, "Name", ""), ReadString(n, "Market", ""));
+						entry.FileWildcard = ReadString(n, "FileWildcard", "");
 						StockEntries.Add(code, entry);
 					}
 				}
@@ -58,7 +58,7 @@ namespace App.Core {
 
 		public override void SaveConfig(TreeNode e) {
 			TreeNode v = new TreeNode();
-			v.Name = cpv;
+			v.Name = SectionName;
 			v["Tse1"] = Tse1Wildcard;
 			v["Tse2"] = Tse2Wildcard;
 			v["Ose1"] = Ose1Wildcard;

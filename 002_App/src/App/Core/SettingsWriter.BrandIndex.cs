@@ -27,9 +27,9 @@ namespace App.Core {
 		public BrandIndexStore(TreeNode e, string v) : base(e, v) {
 			if (e != null) {
 				foreach (TreeNode n in e.Children) {
-					int code = cpz(n, "Code", -1);
+					int code = ReadInt(n, "Code", -1);
 					if (code >= 0 && !eom.ContainsKey(code)) {
-						eom.Add(code, new MarketInfo(cpw(n, "Name", ""), code, cpw(n, "Market", ""), cpw(n, "Kind", "")));
+						eom.Add(code, new MarketInfo(ReadString(n, "Name", ""), code, ReadString(n, "Market", ""), ReadString(n, "Kind", "")));
 					}
 				}
 			}
@@ -37,7 +37,7 @@ namespace App.Core {
 
 		public override void SaveConfig(TreeNode e) {
 			TreeNode v = new TreeNode();
-			v.Name = cpv;
+			v.Name = SectionName;
 			foreach (MarketInfo info in eom.Values) {
 				TreeNode n = new TreeNode();
 				n.Name = "Stock";
