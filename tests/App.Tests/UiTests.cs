@@ -393,7 +393,7 @@ namespace App.Tests
 		public void ListEditorRefusesAnUnknownCodeAndAddsAnIndexedOne()
 		{
 			Ui(() => {
-				SettingsWriter.BrandIndex.eom[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
+				SettingsWriter.BrandIndex.Stocks[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
 				SettingsWriter.SaveConfigFiles();
 				form = new MainForm();
 				WhenShown<StockListEditorForm>(f => {
@@ -507,7 +507,7 @@ namespace App.Tests
 		public void OptionsCheckTheirBoxesOnLeaveAndOkKeepsCandlesPreOpenAndCsvChoices()
 		{
 			Ui(() => {
-				SettingsWriter.BrandIndex.eom[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
+				SettingsWriter.BrandIndex.Stocks[6501] = new App.Data.MarketInfo("日立製作所", 6501, "東証1部", "株式");
 				SettingsWriter.SaveConfigFiles();
 				form = new MainForm();
 				CloseMessageBoxes();

@@ -46,17 +46,17 @@ namespace Modes
         public static WatchItem CreateItem(string code, out string sMsg)
         {
             int order;
-            if (int.TryParse(code, out order) && SettingsWriter.BrandIndex.eom.ContainsKey(order))
+            if (int.TryParse(code, out order) && SettingsWriter.BrandIndex.Stocks.ContainsKey(order))
             {
-                MarketInfo info = SettingsWriter.BrandIndex.eom[order];
-                return WatchItemFactory.get_iss_data(code, info.ckg, info.cki, info.ckj, out sMsg);
+                MarketInfo info = SettingsWriter.BrandIndex.Stocks[order];
+                return WatchItemFactory.get_iss_data(code, info.name, info.market, info.kind, out sMsg);
             }
             StringBuilder candidates = new StringBuilder(string.Format(AppSettings.ErrorMessages.StockRegisterFailed, code));
-            List<int> codes = new List<int>(SettingsWriter.BrandIndex.eom.Keys);
+            List<int> codes = new List<int>(SettingsWriter.BrandIndex.Stocks.Keys);
             codes.Sort();
             foreach (int c in codes)
             {
-                candidates.Append(Environment.NewLine).Append(c.ToString("D4")).Append(" ").Append(SettingsWriter.BrandIndex.eom[c].ckg);
+                candidates.Append(Environment.NewLine).Append(c.ToString("D4")).Append(" ").Append(SettingsWriter.BrandIndex.Stocks[c].name);
             }
             sMsg = candidates.ToString();
             return null;

@@ -142,11 +142,11 @@ namespace Modes
 
             foreach (int prtCode in p)
             {
-                if (SettingsWriter.BrandIndex.eom.ContainsKey(prtCode))
+                if (SettingsWriter.BrandIndex.Stocks.ContainsKey(prtCode))
                 {
                     // 銘柄データを取得する。
-                    MarketInfo tClass = SettingsWriter.BrandIndex.eom[prtCode];
-                    WatchItem tData = WatchItemFactory.get_iss_data(prtCode.ToString(), tClass.ckg, tClass.cki, tClass.ckj, out sMsg);
+                    MarketInfo tClass = SettingsWriter.BrandIndex.Stocks[prtCode];
+                    WatchItem tData = WatchItemFactory.get_iss_data(prtCode.ToString(), tClass.name, tClass.market, tClass.kind, out sMsg);
                     if (sMsg.Length == 0){
                         AddItem(tData);
                     }                     

@@ -22,14 +22,14 @@ namespace App.Core {
 	/// (InstrumentCache.Refresh adds them; WatchList.LoadFromCodes rebuilds a list from them).
 	/// </summary>
 	class BrandIndexStore : SettingsBase {
-		public Dictionary<int, MarketInfo> eom = new Dictionary<int, MarketInfo>();
+		public Dictionary<int, MarketInfo> Stocks = new Dictionary<int, MarketInfo>();
 
 		public BrandIndexStore(TreeNode e, string v) : base(e, v) {
 			if (e != null) {
 				foreach (TreeNode n in e.Children) {
 					int code = ReadInt(n, "Code", -1);
-					if (code >= 0 && !eom.ContainsKey(code)) {
-						eom.Add(code, new MarketInfo(ReadString(n, "Name", ""), code, ReadString(n, "Market", ""), ReadString(n, "Kind", "")));
+					if (code >= 0 && !Stocks.ContainsKey(code)) {
+						Stocks.Add(code, new MarketInfo(ReadString(n, "Name", ""), code, ReadString(n, "Market", ""), ReadString(n, "Kind", "")));
 					}
 				}
 			}
@@ -38,13 +38,13 @@ namespace App.Core {
 		public override void SaveConfig(TreeNode e) {
 			TreeNode v = new TreeNode();
 			v.Name = SectionName;
-			foreach (MarketInfo info in eom.Values) {
+			foreach (MarketInfo info in Stocks.Values) {
 				TreeNode n = new TreeNode();
 				n.Name = "Stock";
 				n["Code"] = info.code.ToString();
-				n["Name"] = info.ckg;
-				n["Market"] = info.cki;
-				n["Kind"] = info.ckj;
+				n["Name"] = info.name;
+				n["Market"] = info.market;
+				n["Kind"] = info.kind;
 				v.AddNode(n);
 			}
 			e.AddNode(v);

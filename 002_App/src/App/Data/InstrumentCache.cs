@@ -185,16 +185,16 @@ namespace App.Data
 
 				// Existing market entries are updated in place so other holders of the same entry
 				// object see the new name, market and kind.
-				if (SettingsWriter.BrandIndex.eom.ContainsKey(intMarket))
+				if (SettingsWriter.BrandIndex.Stocks.ContainsKey(intMarket))
 				{
-					SettingsWriter.BrandIndex.eom[intMarket].ckg = merg.name;
-					SettingsWriter.BrandIndex.eom[intMarket].cki = merg.market;
-					SettingsWriter.BrandIndex.eom[intMarket].ckj = merg.kind;
+					SettingsWriter.BrandIndex.Stocks[intMarket].name = merg.name;
+					SettingsWriter.BrandIndex.Stocks[intMarket].market = merg.market;
+					SettingsWriter.BrandIndex.Stocks[intMarket].kind = merg.kind;
 				}
 				else
 				{
 					kjm = new MarketInfo(merg.name, intMarket, merg.market, merg.kind);
-					SettingsWriter.BrandIndex.eom.Add( intMarket, kjm );
+					SettingsWriter.BrandIndex.Stocks.Add( intMarket, kjm );
 				}
 
 				instruments[ intMarket ] = boardkind;

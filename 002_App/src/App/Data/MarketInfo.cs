@@ -5,17 +5,17 @@ namespace App.Data
 	/// </summary>
 	public class MarketInfo
 	{
-		public string ckg;	// 銘柄名
+		public string name;	// 銘柄名
 		public int code;
-		public string cki;	// 市場
-		public string ckj;	// 種別
+		public string market;	// 市場
+		public string kind;	// 種別
 
 		public MarketInfo( string name, int code, string market, string kind )
 		{
-			ckg = name;
+			this.name = name;
 			this.code = code;
-			cki = market;
-			ckj = kind;
+			this.market = market;
+			this.kind = kind;
 		}
 	}
 }
