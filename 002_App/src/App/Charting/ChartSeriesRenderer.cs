@@ -422,7 +422,7 @@ namespace App.Charting
                     NativeDrawing.SelectObject(hdc, ((GdiObject)(style.AxisXTickLine)).Handle);
                     NativeDrawing.MoveToEx(hdc, x, 0, out lastPoint);
                     NativeDrawing.LineTo(hdc, x, canvas.MaxY);
-                    ScaleHelper.dzj(hdc, x, 1, string.Format("{0}{1}", period, i));
+                    ScaleHelper.DrawTextAt(hdc, x, 1, string.Format("{0}{1}", period, i));
                     return;
                 }
 
@@ -537,7 +537,7 @@ namespace App.Charting
             double labelY;
             double value = priceTop;
             labelY = PriceAreaHeight() / 2;
-            ScaleHelper.dzj(hdc, 1, (int)(labelY), stepLabel);
+            ScaleHelper.DrawTextAt(hdc, 1, (int)(labelY), stepLabel);
             NativeDrawing.SelectObject(hdc, ((GdiObject)(style.AxisY2Line)).Handle);
             if (style.ShowVolume)
             {
@@ -545,7 +545,7 @@ namespace App.Charting
                 // volume on the scale, divided by the instrument multiplier.
                 value = (int)volumeMap.XFromValue(PriceAreaHeight());
                 labelY = VolumeAreaBottom();
-                ScaleHelper.dzj(hdc, 1, (int)(labelY) - canvas.LabelHeight - 2, string.Format("{0:0,###}", (value / instrument.Multiplier)));
+                ScaleHelper.DrawTextAt(hdc, 1, (int)(labelY) - canvas.LabelHeight - 2, string.Format("{0:0,###}", (value / instrument.Multiplier)));
             }
 
             int top;
@@ -567,7 +567,7 @@ namespace App.Charting
                         margin = Math.Max(2, ((int)((canvas.SeriesHeightList[slot]) * 0.05)));
                         NativeDrawing.SelectObject(hdc, ((GdiObject)(style.AxisYSubLine)).Handle);
                         labelTop = top + margin;
-                        ScaleHelper.dzj(hdc, 1, labelTop, (oscillatorMax[slot]).ToString());
+                        ScaleHelper.DrawTextAt(hdc, 1, labelTop, (oscillatorMax[slot]).ToString());
                     }
 
                 }
@@ -812,7 +812,7 @@ namespace App.Charting
                     // series never joins from a missing point.
                     if (halfWidth < 1 || previous == null || previous.Extra < 1.0)
                     {
-                        NativeDrawing.SetPixel(hdc, x, top, style.VwapLine.ens);
+                        NativeDrawing.SetPixel(hdc, x, top, style.VwapLine.ColorRef);
                     }
 
                     else
@@ -929,7 +929,7 @@ namespace App.Charting
                 else
                 {
                     // This brush is created each call, used for the dots and deleted after them.
-                    brush = (NativeDrawing.CreateSolidBrush((indicator.MarkerKind.eps).ens));
+                    brush = (NativeDrawing.CreateSolidBrush((indicator.MarkerKind.eps).ColorRef));
                 }
 
                 while (index <= end)
@@ -1010,13 +1010,13 @@ namespace App.Charting
             // ChartType 0 shows no tracking cursor.
             if (SettingsWriter.MainConfig.ChartType != 0 && cursor.High != (-1))
             {
-                NativeDrawing.SetTextColor(hdc, style.TrackingLine.ens);
+                NativeDrawing.SetTextColor(hdc, style.TrackingLine.ColorRef);
                 int x = canvas.BarToPixelCentered(cursor.High - scrollPosition);
                 NativeDrawing.SelectObject(hdc, ((GdiObject)(style.TrackingLine)).Handle);
                 NativeDrawing.MoveToEx(hdc, x, 0, out lastPoint);
                 NativeDrawing.LineTo(hdc, x, canvas.Height);
                 int y = hoverCursor.High;
-                ScaleHelper.dzj(hdc, 1, y - canvas.LabelHeight - 1, dataSet.GetOrCreateLevel(cursor.High).DateText);
+                ScaleHelper.DrawTextAt(hdc, 1, y - canvas.LabelHeight - 1, dataSet.GetOrCreateLevel(cursor.High).DateText);
                 // Saves the drawn positions in Low so the previous crosshair can be found later.
                 cursor.Low = cursor.High;
                 if (y >= 0 && y < PriceAreaHeight())
@@ -1029,7 +1029,7 @@ namespace App.Charting
                     double value = (priceMap.XFromValue(y));
                     double tick = ClockHelper.GetTickSize(value);
                     value = Math.Floor((value / tick + 0.5)) * tick;
-                    ScaleHelper.dzj(hdc, 1, y + 2, value.ToString("F0"));
+                    ScaleHelper.DrawTextAt(hdc, 1, y + 2, value.ToString("F0"));
                     hoverCursor.Low = y;
                 }
 

@@ -5,7 +5,7 @@ using App.Charts;
 namespace App.Charting
 {
     /// <summary>
-    /// A one-pixel pen of one colour: Line3 solid, Line4 dashed, Line5 dotted. ens is the
+    /// A one-pixel pen of one colour: Line3 solid, Line4 dashed, Line5 dotted. ColorRef is the
     /// colour as a COLORREF.
     /// </summary>
     class LineStyle : GdiObject
@@ -13,7 +13,7 @@ namespace App.Charting
         public enum LineMode { Line3, Line4, Line5 }
 
         LineMode mode;
-        public uint ens;
+        public uint ColorRef;
 
         public LineStyle(Color color, LineMode mode)
         {
@@ -24,9 +24,9 @@ namespace App.Charting
 
         protected override void CreateGdiObjects()
         {
-            this.ens = NativeDrawing.ToColorRef(this.color);
+            this.ColorRef = NativeDrawing.ToColorRef(this.color);
             int style = this.mode == LineMode.Line4 ? NativeDrawing.PS_DASH : this.mode == LineMode.Line5 ? NativeDrawing.PS_DOT : NativeDrawing.PS_SOLID;
-            this.handle = NativeDrawing.CreatePen(style, 1, this.ens);
+            this.handle = NativeDrawing.CreatePen(style, 1, this.ColorRef);
         }
     }
 }

@@ -74,7 +74,7 @@ namespace App.Charting {
         }
 
         /// <summary>大きさを指定せずに描画</summary>
-        public static void dzj(IntPtr hdc, int x, int y, string text) {
+        public static void DrawTextAt(IntPtr hdc, int x, int y, string text) {
             DrawTextAt(hdc, text, x, y, short.MaxValue, short.MaxValue);
         }
 
