@@ -98,8 +98,8 @@ namespace App.Tests
 			// chart covers rows 1-16, columns 4-11 of a block. The third stock is the second row's first.
 			Assert.Equal(3, BoardPlayer.Items.Length);
 			CellOverlay third = BoardPlayer.Items[2];
-			Assert.Equal(20, third.BoundLeft);
-			Assert.Equal(5, third.BoundTop);
+			Assert.Equal(20, third.TopRow);
+			Assert.Equal(5, third.LeftColumn);
 			Excel.Range corner = (Excel.Range)BoardPlayer.CellRange[20, 5];
 			Excel.Range far = (Excel.Range)BoardPlayer.CellRange[20 + 16, 5 + 8];
 			float dpi;

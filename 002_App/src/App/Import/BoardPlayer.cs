@@ -983,15 +983,15 @@ namespace App.Import {
                 if (start >= items.Length) {
                     return;
                 }
-                if (items[start].BoundLeft > splitRow) {
-                    if (items[start].BoundLeft < firstRow) {
+                if (items[start].TopRow > splitRow) {
+                    if (items[start].TopRow < firstRow) {
                         for (int col = 0; col < gridCols; col++) {
                             if (start + col >= items.Length) {
                                 break;
                             }
                             items[start + col].SlideVertically(false, 0d);
                         }
-                    } else if (items[start].BoundLeft <= lastRow) {
+                    } else if (items[start].TopRow <= lastRow) {
                         for (int col = 0; col < gridCols; col++) {
                             if (start + col >= items.Length) {
                                 break;
@@ -1112,15 +1112,15 @@ namespace App.Import {
                 if (col >= items.Length) {
                     return;
                 }
-                if (items[col].BoundTop > splitColumn) {
-                    if (items[col].BoundTop < firstColumn) {
+                if (items[col].LeftColumn > splitColumn) {
+                    if (items[col].LeftColumn < firstColumn) {
                         for (int row = 0; row < gridRows; row++) {
                             if (col + row * gridCols >= items.Length) {
                                 break;
                             }
                             items[col + row * gridCols].SlideHorizontally(false, 0d);
                         }
-                    } else if (items[col].BoundTop <= lastColumn) {
+                    } else if (items[col].LeftColumn <= lastColumn) {
                         for (int row = 0; row < gridRows; row++) {
                             if (col + row * gridCols >= items.Length) {
                                 break;

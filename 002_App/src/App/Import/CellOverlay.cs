@@ -19,10 +19,10 @@ namespace App.Import
         private const double LogPixelsX = 88d;
         private const double PointsPerInch = 72d;
 
-        public int BoundLeft;
-        public int BoundTop;
-        public int BoundRight;
-        public int BoundBottom;
+        public int TopRow;
+        public int LeftColumn;
+        public int BottomRow;
+        public int RightColumn;
 
         private Point mStartPoint;
         private Point mEndPoint;
@@ -73,10 +73,10 @@ namespace App.Import
             int bottom = topVal + BoardPlayer.VolumeStore.PWideRow + 1;
             int right = leftVal + BoardPlayer.VolumeStore.PIndentCol + 1;
 
-            BoundLeft = top;
-            BoundTop = left;
-            BoundRight = bottom;
-            BoundBottom = right;
+            TopRow = top;
+            LeftColumn = left;
+            BottomRow = bottom;
+            RightColumn = right;
 
             // 左上座標
             double topY = (double)((Excel.Range)BoardPlayer.CellRange[top, left]).Top;
