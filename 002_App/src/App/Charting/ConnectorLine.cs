@@ -102,7 +102,7 @@ namespace App.Charting
             return new Rectangle(left, top, width, height);
         }
 
-        public bool IsNear(Point point)
+        public bool IsAwayFromStart(Point point)
         {
             return Math.Abs(this.startPoint.X - point.X) > 10 || Math.Abs(this.startPoint.Y - point.Y) > 10;
         }

@@ -579,7 +579,7 @@ namespace App.Charts
 
             // The in-progress line is drawn through a raw device context, which must be released
             // before Graphics is used again.
-            if (pendingLine != null && pendingLine.IsNear(this.PointToClient(Control.MousePosition)))
+            if (pendingLine != null && pendingLine.IsAwayFromStart(this.PointToClient(Control.MousePosition)))
             {
                 IntPtr dc = e.Graphics.GetHdc();
                 pendingLine.Draw(ClientBounds, dc);
@@ -884,7 +884,7 @@ namespace App.Charts
                     {
                         this.Invalidate();
                     }
-                    else if (pendingLine.IsNear(pendingLine.EndPoint))
+                    else if (pendingLine.IsAwayFromStart(pendingLine.EndPoint))
                     {
                         Painter.AddAnnotation(pendingLine);
                     }
