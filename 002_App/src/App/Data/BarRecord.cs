@@ -428,22 +428,21 @@ namespace App.Data
         /// <summary>
         /// ティック足の書き換え処理担当
         /// </summary>
-        public void Append(double price, double bid, double ask, double side, Int64 tick)
+        public void Append(double price, double reference, double amount, double side, Int64 tick)
         {
 
             open = price;
             high = price;
             low = price;
             close = price;
-            // Volume is taken from ask, not a separate amount; the buckets receive the same price
-            // as this bar.
-            volume = ask;
+            // The amount is the bar's volume; the buckets receive the same price as this bar.
+            volume = amount;
 
             if (side > 0)
             {
-                band1 = series.AddShortSample(tick, ask);
+                band1 = series.AddShortSample(tick, amount);
 
-                if (ask > 0)
+                if (amount > 0)
                 {
                     band3 = series.AddLongSample(tick, 1);
                 }
@@ -458,9 +457,9 @@ namespace App.Data
             }
             else
             {
-                band2 = series.AddMediumSample(tick, ask);
+                band2 = series.AddMediumSample(tick, amount);
 
-                if (ask > 0)
+                if (amount > 0)
                 {
                     band4 = series.AddVeryLongSample(tick, 1);
                 }
@@ -476,11 +475,11 @@ namespace App.Data
 
             if (owner != null)
             {
-                owner.Bucket3.GetBar(barIndex).Merge(price, ask, side, tick);
-                owner.Bucket5.GetBar(barIndex).Merge(price, ask, side, tick);
-                owner.Bucket10.GetBar(barIndex).Merge(price, ask, side, tick);
-                owner.Bucket30.GetBar(barIndex).Merge(price, ask, side, tick);
-                owner.BucketDefault.GetBar(barIndex).Merge(price, ask, side, tick);
+                owner.Bucket3.GetBar(barIndex).Merge(price, amount, side, tick);
+                owner.Bucket5.GetBar(barIndex).Merge(price, amount, side, tick);
+                owner.Bucket10.GetBar(barIndex).Merge(price, amount, side, tick);
+                owner.Bucket30.GetBar(barIndex).Merge(price, amount, side, tick);
+                owner.BucketDefault.GetBar(barIndex).Merge(price, amount, side, tick);
             }
         }
 
