@@ -29,7 +29,7 @@ namespace App.Tests
 			File.Delete(AppSettings.AppPaths.DayFilePath(code));
 			// Save writes the bars from the offset of the board's last session on: as before any session
 			typeof(App.Import.BoardPlayer).GetField("currentOffset", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, -1);
-			Refresher.dvh();
+			Refresher.Resize();
 			InstrumentInfo instrument = new InstrumentInfo("test", code, Group.Daily, AppContext.StockBook);
 			ScheduleBuilder day = new ScheduleBuilder();
 			day.Update(instrument, Day);

@@ -46,7 +46,7 @@ namespace App.Charts
 		{
 			BoardContext.RegisterFunctions();
 			LoadFunctions(AppSettings.AppPaths.FunctionsDirectory);
-			Refresher.dvh();
+			Refresher.Resize();
 		}
 
 		static partial void LoadFunctions(string folder);

@@ -328,11 +328,11 @@ namespace App.Data
 			rollingSum1 += f;
 			while( shortSamples.Count > 0 )
 			{
-				if ( ((RollingSample)shortSamples.Peek()).dvi + window > e )
+				if ( ((RollingSample)shortSamples.Peek()).Time + window > e )
 				{
 					break;
 				}
-				rollingSum1 -= ((RollingSample)shortSamples.Dequeue()).dvj;
+				rollingSum1 -= ((RollingSample)shortSamples.Dequeue()).Value;
 			}
 			shortSamples.Enqueue( new RollingSample( e, f ) );
 			return rollingSum1;
@@ -346,11 +346,11 @@ namespace App.Data
 			rollingSum2 += f;
 			while( mediumSamples.Count > 0 )
 			{
-				if ( ((RollingSample)mediumSamples.Peek()).dvi + window > e )
+				if ( ((RollingSample)mediumSamples.Peek()).Time + window > e )
 				{
 					break;
 				}
-				rollingSum2 -= ((RollingSample)mediumSamples.Dequeue()).dvj;
+				rollingSum2 -= ((RollingSample)mediumSamples.Dequeue()).Value;
 			}
 			mediumSamples.Enqueue( new RollingSample( e, f ) );
 			return rollingSum2;
@@ -364,11 +364,11 @@ namespace App.Data
 			rollingSum3 += f;
 			while( longSamples.Count > 0 )
 			{
-				if ( ((RollingSample)longSamples.Peek()).dvi + window > e )
+				if ( ((RollingSample)longSamples.Peek()).Time + window > e )
 				{
 					break;
 				}
-				rollingSum3 -= ((RollingSample)longSamples.Dequeue()).dvj;
+				rollingSum3 -= ((RollingSample)longSamples.Dequeue()).Value;
 			}
 			longSamples.Enqueue( new RollingSample( e, f ) );
 			return rollingSum3;
@@ -382,11 +382,11 @@ namespace App.Data
 			rollingSum4 += f;
 			while( veryLongSamples.Count > 0 )
 			{
-				if ( ((RollingSample)veryLongSamples.Peek()).dvi + window > e )
+				if ( ((RollingSample)veryLongSamples.Peek()).Time + window > e )
 				{
 					break;
 				}
-				rollingSum4 -= ((RollingSample)veryLongSamples.Dequeue()).dvj;
+				rollingSum4 -= ((RollingSample)veryLongSamples.Dequeue()).Value;
 			}
 			veryLongSamples.Enqueue( new RollingSample( e, f ) );
 			return rollingSum4;

@@ -217,7 +217,7 @@ namespace App.Data
 			instrumentBuffer.Clear();
 
 			
-			Refresher.dvh();
+			Refresher.Resize();
 
 			loadTime = System.DateTime.Now;
 		}

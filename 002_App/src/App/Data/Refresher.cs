@@ -4,7 +4,7 @@ namespace App.Data
 
 	/// <summary>
 	/// 足ごとの値キャッシュと、系列ごとの索引表の初期値。計算式の番号と関数のキャッシュ位置は
-	/// 同じ番号付け (AppContext.NextId) なので、足を作る前に dvh で大きさを合わせる。
+	/// 同じ番号付け (AppContext.NextId) なので、足を作る前に Resize で大きさを合わせる。
 	/// </summary>
 	internal static class Refresher
 	{
@@ -19,7 +19,7 @@ namespace App.Data
 		/// <summary>
 		/// Values start as NaN (not computed yet) and indexes as Int32.MaxValue (no range yet).
 		/// </summary>
-		public static void dvh()
+		public static void Resize()
 		{
 			int count = App.Charts.AppContext.IdCount;
 			DefaultValues = new double[count];

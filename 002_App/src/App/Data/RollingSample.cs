@@ -1,17 +1,17 @@
 namespace App.Data
 {
 	/// <summary>
-	/// 移動合計の一件分。dvi は時刻 (ticks)、dvj は加えた値。
+	/// 移動合計の一件分。Time は時刻 (ticks)、Value は加えた値。
 	/// </summary>
 	internal class RollingSample
 	{
-		public long dvi;
-		public double dvj;
+		public long Time;
+		public double Value;
 
 		public RollingSample( long time, double value )
 		{
-			dvi = time;
-			dvj = value;
+			Time = time;
+			Value = value;
 		}
 	}
 }
