@@ -335,8 +335,8 @@ namespace App.Tests
 			form.Hide();
 			App.Charts.AppContext.Initialize();
 			// prc_Average's lines are Line/Red and Dotted/Blue in the sample EsData
-			Assert.Equal(System.Drawing.Color.Red.ToArgb(), App.Charts.AppContext.IndicatorSet.FindColumnByName("prc_Average_1").MarkerKind.epr.ToArgb());
-			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), App.Charts.AppContext.IndicatorSet.FindColumnByName("prc_Average_2").MarkerKind.epr.ToArgb());
+			Assert.Equal(System.Drawing.Color.Red.ToArgb(), App.Charts.AppContext.IndicatorSet.FindColumnByName("prc_Average_1").MarkerKind.Color.ToArgb());
+			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), App.Charts.AppContext.IndicatorSet.FindColumnByName("prc_Average_2").MarkerKind.Color.ToArgb());
 		}
 
 		[Fact]

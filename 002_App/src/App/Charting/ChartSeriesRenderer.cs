@@ -917,19 +917,19 @@ namespace App.Charting
                 previousY = ToIndicatorY(indicator.AxisSide, slot, previousValue);
             }
 
-            if (indicator.MarkerKind.epq == Priority.Dots)
+            if (indicator.MarkerKind.Shape == Priority.Dots)
             {
                 IntPtr brush = IntPtr.Zero;
                 int size = barLayout.BodyWidth;
                 if (size < 1)
                 {
-                    NativeDrawing.SelectObject(hdc, ((GdiObject)(indicator.MarkerKind.eps)).Handle);
+                    NativeDrawing.SelectObject(hdc, ((GdiObject)(indicator.MarkerKind.Line)).Handle);
                 }
 
                 else
                 {
                     // This brush is created each call, used for the dots and deleted after them.
-                    brush = (NativeDrawing.CreateSolidBrush((indicator.MarkerKind.eps).ColorRef));
+                    brush = (NativeDrawing.CreateSolidBrush((indicator.MarkerKind.Line).ColorRef));
                 }
 
                 while (index <= end)
@@ -973,7 +973,7 @@ namespace App.Charting
 
             else
             {
-                NativeDrawing.SelectObject(hdc, ((GdiObject)(indicator.MarkerKind.eps)).Handle);
+                NativeDrawing.SelectObject(hdc, ((GdiObject)(indicator.MarkerKind.Line)).Handle);
                 while (index <= end)
                 {
                     x = canvas.BarToPixelCentered(index - start);

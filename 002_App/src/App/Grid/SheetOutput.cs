@@ -106,7 +106,7 @@ namespace App.Grid {
 				val = "F2";
 				textColor = Color.White;
 				if(v.MarkerKind != null) {
-					textColor = v.MarkerKind.epr;
+					textColor = v.MarkerKind.Color;
 				}
 
 				if (v.FormulaText.Length > 0) {
