@@ -3,13 +3,13 @@ namespace s {
 	static class AppBootstrap {
 		/// <summary>
 		/// The second part of the DDE service name, after Constants.LetterCodes (MarketDataClient).
-		/// Set by cfd from appSettings "DdeServiceSuffix"; empty when that is not set.
+		/// Set by LoadAppSettings from appSettings "DdeServiceSuffix"; empty when that is not set.
 		/// </summary>
-		public static string cea = "";
+		public static string ServiceSuffix = "";
 
 		/// <summary>Reads the start-up values from the program's .config.</summary>
-		public static void cfd() {
-			cea = System.Configuration.ConfigurationSettings.AppSettings["DdeServiceSuffix"] ?? "";
+		public static void LoadAppSettings() {
+			ServiceSuffix = System.Configuration.ConfigurationSettings.AppSettings["DdeServiceSuffix"] ?? "";
 		}
 	}
 }

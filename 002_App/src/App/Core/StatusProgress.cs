@@ -19,7 +19,7 @@ namespace App.Core {
         /// Must run before SetMaximum, Step or SetBusy, which use the handlers and bar set here.
         /// </summary>
         public static void Initialize(ToolStripProgressBar e, ToolStripStatusLabel v) {
-			s.AppBootstrap.cfd();
+			s.AppBootstrap.LoadAppSettings();
 			progressBar = e;
 			// Doubles the bar width each time this runs.
 			progressBar.Width *= 2;

@@ -251,12 +251,12 @@ namespace App.Dde
 					{
 						return new IntPtr(0);
 					}
-					string Topic = DdeStringHelper.dva(instanceId, hsz1);
+					string Topic = DdeStringHelper.QueryString(instanceId, hsz1);
 					if (Topic.Length == 0)
 					{
 						return new IntPtr(0);
 					}
-					string Item = DdeStringHelper.dva(instanceId, hsz2);
+					string Item = DdeStringHelper.QueryString(instanceId, hsz2);
 					if (Item.Length == 0)
 					{
 						return new IntPtr(0);

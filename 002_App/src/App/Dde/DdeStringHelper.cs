@@ -12,7 +12,7 @@ namespace App.Dde
 		/// <param name="instanceId">DDEインスタンス</param>
 		/// <param name="hsz">文字列ハンドル</param>
 		/// <returns>文字列。取得できないときは空文字列</returns>
-		public static string dva(uint instanceId, IntPtr hsz)
+		public static string QueryString(uint instanceId, IntPtr hsz)
 		{
 			// 長さを調べてから、終端文字の分を足したバッファに受け取る
 			uint length = DdeNative.DdeQueryString(instanceId, hsz, null, 0u, DdeNative.CP_WINANSI);

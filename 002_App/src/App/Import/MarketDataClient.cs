@@ -38,7 +38,7 @@ namespace App.Import
 			StringBuilder iniPath = new StringBuilder();
 			// The DDE service name is the concatenation of two configured values; it is static, so
 			// the last constructed client sets it for every instance.
-			serviceName = iniPath.Append( Constants.LetterCodes ).Append( s.AppBootstrap.cea ).ToString();
+			serviceName = iniPath.Append( Constants.LetterCodes ).Append( s.AppBootstrap.ServiceSuffix ).ToString();
 
 			dispatcher = new WriteQueue();
 			
