@@ -26,7 +26,7 @@ namespace Conversion
     public MarkupFileReader()
 		{
 			// タグ名の設定が未読込みなら読み込む（エディタ以外から使われる場合）
-			if (AppContext.Host == null) AppContext.akb();
+			if (AppContext.Host == null) AppContext.LoadEditorConfig();
 		}
 
 		public ArrayList ParseFile( string xmlname )

@@ -5,6 +5,6 @@ namespace App.Highlighting
 	/// </summary>
 	public static class DefaultSettings
 	{
-		public static c.ColorPickerDialog awz = new c.ColorPickerDialog();
+		public static c.ColorPickerDialog ColorPicker = new c.ColorPickerDialog();
 	}
 }

@@ -32,7 +32,7 @@ namespace App.Highlighting {
 			InitializeComponent();
 			this.SuspendLayout();
 
-			AppContext.akb();
+			AppContext.LoadEditorConfig();
 
 			// The shared completion box must be attached to this form before ShowAt runs, because
 			// ShowAt reads its Parent width for positioning.

@@ -469,7 +469,7 @@ namespace App.Items
 		{
 			// The panel Tag gives this row's level, which is the key used in the panel's RowMap.
 			RowLevel = System.Convert.ToInt32(panel.Tag);
-			this.ColorDialog = App.Highlighting.DefaultSettings.awz;
+			this.ColorDialog = App.Highlighting.DefaultSettings.ColorPicker;
 			this.RowPanel = panel;
 			string tag;
 			foreach(System.Windows.Forms.Control control in panel.Controls)

@@ -17,7 +17,7 @@ namespace App.Settings {
 		/// of the config file.
 		/// A missing file gives the built-in defaults and is written out once with them.
 		/// </summary>
-		public static void akb() {
+		public static void LoadEditorConfig() {
 			DataNode root = null;
 			lastPath = ConfigPath;
 			if (File.Exists(lastPath)) {

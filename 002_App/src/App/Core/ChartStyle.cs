@@ -292,7 +292,7 @@ namespace App.Core {
 				return @as;
 			}
 
-			return ParamParser.cqy(e.GetValue(v, ""), @as);
+			return ParamParser.ParsePriority(e.GetValue(v, ""), @as);
 		}
 		public override void SaveConfig(TreeNode e) {
 			//ここでは保存のみを行い

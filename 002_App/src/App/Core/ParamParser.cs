@@ -9,7 +9,7 @@ namespace App.Core {
 		/// A Priority from its number or its name; empty text, or a value that Priority does not
 		/// have, gives the default.
 		/// </summary>
-		public static Priority cqy(string e, Priority @as) {
+		public static Priority ParsePriority(string e, Priority @as) {
 			if (e == null || e.Trim().Length == 0) {
 				return @as;
 			}
