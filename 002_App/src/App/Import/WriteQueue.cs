@@ -280,7 +280,8 @@ namespace App.Import {
                         break;
                     case Region.ScaledPrice:
                         value = 0;
-                        if (double.TryParse(text, out value) && value > 0) {
+                        bool numeric = double.TryParse(text, out value);
+                        if (numeric && value > 0) {
                             // Divided into share units before display. Unparsed or non-positive
                             // text is written unchanged.
                             value /= binding.config.ShareUnit;
@@ -290,8 +291,7 @@ namespace App.Import {
                         // When TryWriteGroup succeeds it has already written this value and the
                         // following same-market values through BidRange. Setting binding.text
                         // equal to text then skips the single-cell write below.
-                        double numeric;
-                        if (binding.groupRow > -1 && double.TryParse(text, out numeric) && this.TryWriteGroup(binding, value)) {
+                        if (binding.groupRow > -1 && numeric && this.TryWriteGroup(binding, value)) {
                             binding.text = text;
                         }
 
