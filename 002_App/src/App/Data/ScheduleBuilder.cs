@@ -164,7 +164,7 @@ namespace App.Data {
 							xx = ClockHelper.FromInt(dh[j-1]);
 						}
 						else {
-							xx = new DateTime(ttenday.Year, ttenday.Month, ttenday.Day, curt.SessionOpens[0].Hour, curt.SessionOpens[0].Minute, 0);
+							xx = ttenday;
 							while(TradingCalendar.CountBusinessDays(ttenday, xx) < j) {
 								xx = xx.AddDays(-1);
 							}
