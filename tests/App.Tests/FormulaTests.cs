@@ -82,6 +82,38 @@ namespace App.Tests
 			Assert.Equal(101 + 105 + 107 + 1, bars.GetOrCreateLevel(4).GetIndicatorValue(reference), 9);
 		}
 
+		// Bars from the start as the board computes them, each one after the bar before it.
+		[Fact]
+		public void TrendAndStatisticFunctionsGiveTheValuesComputedByHand()
+		{
+			CachedFormula minusDm = Column("f_mdm", "ld_Mdm()");
+			CachedFormula sar = Column("f_sar", "ld_Sars(0, 1, 0.02, 0.2, 0.02)");
+			CachedFormula sarFixed = Column("f_sarnaf", "ld_SarsNaf(0, 1, 0.02, 0.2, 0.02)");
+			CachedFormula kendall = Column("f_kendall", "ld_CcKendall(3, pclose, lr_If(pclose > 101, 1, 0))");
+			CachedFormula round = Column("f_round", "ld_Round(0, -pclose / 4)");
+			ScheduleBuilder bars = Bars(9007);
+			double[] values = new double[5];
+			for (int i = 1; i < values.Length; i++) {
+				values[i] = bars.GetOrCreateLevel(i).GetIndicatorValue(sar);
+			}
+
+			// low 105 -> 102: a fall of 3 is minus movement; the high fell too, so plus is 0
+			Assert.Equal(3, bars.GetOrCreateLevel(5).GetIndicatorValue(minusDm));
+			Assert.Equal(0, bars.GetOrCreateLevel(4).GetIndicatorValue(minusDm));
+			// from 1 below the first low (97) towards the highest high, the factor 0.02 growing by 0.02 a bar
+			Assert.Equal(97.28, values[1], 9);
+			Assert.Equal(98.428544, values[3], 9);
+			Assert.Equal(99.4856896, values[4], 9);
+			// the same with the factor kept at 0.02
+			bars.GetOrCreateLevel(1).GetIndicatorValue(sarFixed);
+			bars.GetOrCreateLevel(2).GetIndicatorValue(sarFixed);
+			Assert.Equal(97.471656, bars.GetOrCreateLevel(3).GetIndicatorValue(sarFixed), 9);
+			// closes 102, 101, 105 against 1, 0, 1: two concordant pairs, one pair tied in the second series
+			Assert.Equal(2 / Math.Sqrt(3 * 2), bars.GetOrCreateLevel(3).GetIndicatorValue(kendall), 9);
+			Assert.Equal(-25, bars.GetOrCreateLevel(2).GetIndicatorValue(round));
+			Assert.Equal(-26, bars.GetOrCreateLevel(1).GetIndicatorValue(round));
+		}
+
 		[Fact]
 		public void TicksAreCountedInTheBandThePriceMovesInto()
 		{

@@ -321,13 +321,13 @@ namespace App.Evaluation {
         }
         /// <summary>
         /// Rounds to a power of ten. For example, digits -1 and value 3.14159 give unit 0.1, then
-        /// 31.4159 + 0.5 = 31.9159, which truncates to 31, giving 3.1.
+        /// 31.4159 rounds to 31, giving 3.1. A half rounds away from zero: digits 0 and -2.5 give -3.
         /// </summary>
         private static Value Round(EvalContext context, FormulaNode[] args) {
             double digits = ((Value)args[0].Accept(context)).Number;
             double value = ((Value)args[1].Accept(context)).Number;
             double unit = System.Math.Pow(10d, digits);
-            value = (int)(value / unit + 0.5) * unit;
+            value = System.Math.Round(value / unit, System.MidpointRounding.AwayFromZero) * unit;
             return new Value(value);
         }
         private static Value Abs(EvalContext context, FormulaNode[] args) {
@@ -857,8 +857,9 @@ namespace App.Evaluation {
         }
         /// <summary>
         /// Every ordered pair is visited twice, so the pair counts are doubled. The 0.5 in the
-        /// final ratio compensates. Tie counts per element are reduced to tied pairs with t(t−1)/2
-        /// and subtracted from n(n−1)/2 for each series.
+        /// final ratio compensates. Each tied pair is counted once from each of its two elements, so
+        /// half the summed tie counts is the number of tied pairs, subtracted from n(n−1)/2 for
+        /// each series.
         /// </summary>
         private static Value KendallCorrelation(EvalContext context, FormulaNode[] args) {
             int column = context.Column;
@@ -907,8 +908,8 @@ namespace App.Evaluation {
                         }
                     }
                 }
-                tiesX += 0.5 * tieCountX * (tieCountX - 1d);
-                tiesY += 0.5 * tieCountY * (tieCountY - 1d);
+                tiesX += 0.5 * tieCountX;
+                tiesY += 0.5 * tieCountY;
             }
             tiesX = System.Math.Sqrt(periodValue * (periodValue - 1d) / 2d - tiesX);
             tiesY = System.Math.Sqrt(periodValue * (periodValue - 1d) / 2d - tiesY);
@@ -1373,6 +1374,7 @@ namespace App.Evaluation {
                 af = bar.GetValue(slot + 1);
                 extreme = bar.GetValue(slot + 2);
                 trend = bar.GetValue(slot + 3);
+                bar = table.GetOrCreateLevel(column);
                 afStep = ((Value)args[4].Accept(context)).Number;
                 maxAf = ((Value)args[3].Accept(context)).Number;
                 // The factor grows by [4] on every bar, capped at [3]. In an uptrend, when the new
@@ -1487,6 +1489,7 @@ namespace App.Evaluation {
                 af = bar.GetValue(slot + 1);
                 extreme = bar.GetValue(slot + 2);
                 trend = bar.GetValue(slot + 3);
+                bar = table.GetOrCreateLevel(column);
                 _ = ((Value)args[4].Accept(context)).Number;
                 maxAf = ((Value)args[3].Accept(context)).Number;
                 if (af > maxAf) {
@@ -1612,7 +1615,7 @@ namespace App.Evaluation {
         /// </summary>
         private static void DirectionalMovement(ref double plusDm, ref double minusDm, double high, double low, double previousHigh, double previousLow) {
             plusDm = high - previousHigh;
-            minusDm = low - previousLow;
+            minusDm = previousLow - low;
             plusDm = plusDm > 0d ? plusDm : 0d;
             minusDm = minusDm > 0d ? minusDm : 0d;
             if (plusDm > minusDm) {
