@@ -8,8 +8,8 @@ namespace App.StockListEditor {
     internal class HotspotMessageFilter : IMessageFilter {
         /// <summary>マウスメッセージの事前処理</summary>
         public bool PreFilterMessage(ref Message message) {
-            // マウス関連のメッセージ
-            if (message.Msg >= 512 && message.Msg <= 525) {
+            // マウス関連のメッセージ (not before the main window has handed over its browser: its start's message box)
+            if (message.Msg >= 512 && message.Msg <= 525 && SplitterHelper.WebBrowser != null) {
                 if (BoardPlayer.LayoutMode == Status.Normal) {
                     // 522 is WM_MOUSEWHEEL.
                     if (message.Msg == 522) {

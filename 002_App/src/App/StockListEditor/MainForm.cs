@@ -892,6 +892,7 @@ namespace App.StockListEditor
 			if( proc.Length > 1 ) {
 				MessageBox.Show( "多重起動はできません" );
 				Close();
+				Environment.Exit( 0 );	// the constructor would go on with the closed form
 			}
 
 			SettingsWriter.LoadConfigFiles();
