@@ -130,6 +130,44 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void BothOscillatorPanesScaleToTheirWindowAndEachShowsItsLabel()
+		{
+			// the editor's action button writes the sample EsData's oscillators to Functions
+			string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
+			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target, true);
+			}
+			using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm())
+			{
+				editor.Show();
+				Application.DoEvents();
+				editor.WriteFunctionFiles();
+			}
+			App.Charts.AppContext.Initialize();
+			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
+			SettingsWriter.MainConfig.Oscillators[0] = new OscillatorSetting("True,ocl_Trend");
+			SettingsWriter.MainConfig.Oscillators[1] = new OscillatorSetting("True,ocl_Range");
+			// 1-minute candles, so many that the day's last bar needs no scroll
+			SettingsWriter.MainConfig.CandleSpan = 1;
+			SettingsWriter.MainConfig.CandleCount = 405;
+			WriteDayFile(9105);
+			TestCanvas canvas = new TestCanvas();
+			canvas.Size = new Size(600, 400);
+			canvas.LoadBrand(new DayFileInstrument(9105));
+
+			// momentum (close less the 10-minute low) is 0 but for the bull bar's 100
+			double[] top = (double[])typeof(ChartSeriesRenderer).GetField("oscillatorMax", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(canvas.Renderer);
+			Assert.Equal(100, top[0]);
+			Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height);
+			canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
+			int secondPane = canvas.MaxY - canvas.SeriesHeightList[1];
+			Assert.NotEmpty(Enumerable(canvas.LabelHeight, y => Enumerable(20, x => bitmap.GetPixel(x + 1, secondPane + 2 + y).ToArgb() == SettingsWriter.MainConfig.FontColor.ToArgb()).Length > 0));
+		}
+
+		[Fact]
 		public void RightDragAddsAFreeLineThatOutlivesARedraw()
 		{
 			int bullIndex;

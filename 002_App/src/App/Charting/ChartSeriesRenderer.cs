@@ -50,8 +50,8 @@ namespace App.Charting
         /// One max/min pair per oscillator slot; a max still at MinValue makes
         /// UpdateOscillatorRange rescan the visible window.
         /// </summary>
-        double[] oscillatorMax = new double[2];
-        double[] oscillatorMin = new double[2];
+        double[] oscillatorMax = { double.MinValue, double.MinValue };
+        double[] oscillatorMin = { double.MaxValue, double.MaxValue };
         /// <summary>
         /// Shared scratch holding top, middle and bottom values for the slot being laid out; only
         /// index 0 and 2 feed the map, so it is rewritten for each slot.
@@ -570,6 +570,8 @@ namespace App.Charting
                         ScaleHelper.DrawTextAt(hdc, 1, labelTop, (oscillatorMax[slot]).ToString());
                     }
 
+                    // Each pane's label sits below the panes above it, as UpdateScales places them.
+                    top += canvas.SeriesHeightList[slot];
                 }
 
             }
