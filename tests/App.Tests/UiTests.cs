@@ -186,7 +186,10 @@ namespace App.Tests
 		public void IntervalItemsSetEveryPanelsPeriodAndTheButtonCyclesThem()
 		{
 			Ui(() => {
+				// the saved 30-minute candles are the panels' period when the board opens
+				SettingsWriter.MainConfig.CandleSpan = 30;
 				OpenSampleBoard();
+				Assert.All(BoardPlayer.Items, item => Assert.Equal(30, Field<int>(item.CurrentLayout, "minutes")));
 				Field<ToolStripMenuItem>("interval3MenuItem").PerformClick();
 				Assert.All(BoardPlayer.Items, item => Assert.Equal(3, Field<int>(item.CurrentLayout, "minutes")));
 				Call("CycleInterval", form, EventArgs.Empty);

@@ -265,8 +265,7 @@ namespace App.Charts
             }
           
             // Rebuilding with the same count and span recomputes bar width for the new control
-            // width. Minutes is already capped at 10 by BarLayout, so a longer span comes back as
-            // 10.
+            // width.
             Layout = new BarLayout(Layout.BarCount, Layout.Minutes, this);
 
             leftMargin = (int)(this.Width * 0.05);
@@ -442,8 +441,7 @@ namespace App.Charts
             VisibleBars = Layout.BarCount;
             Interval kslc = Interval.B5;
 
-            // Layout.Minutes is capped at 10, so the 30 and default branches are only reached for
-            // spans that map to them before capping; any other value selects B360.
+            // Any span other than 1, 3, 5, 10 or 30 selects B360.
             if (Layout.Minutes == 1)
                 kslc = Interval.B1;
             else if (Layout.Minutes == 3)
@@ -1041,12 +1039,9 @@ namespace App.Charts
 
                 this.bodyWidth = (int)(this.barWidth / 2.5);
 
+                // The span is kept as given: LoadBrand picks the 30-minute and half-day periods
+                // from it, and the wheel step (10 / span, at least 1) takes any span.
                 this.minutes = span;
-                // Minutes is capped at 10 because the mouse wheel step divides by it.
-                if (minutes > 10)
-                {
-                    this.minutes = 10;
-                }
 
                 // Constructing a layout also installs it into the renderer, so any new BarLayout
                 // becomes the one drawn.
