@@ -60,7 +60,7 @@ namespace App.Tests
 		}
 
 		/// <summary>Three stocks in the list, then File > open board with the sample board.</summary>
-		internal static void OpenBoard()
+		internal static void OpenBoard(string board = null)
 		{
 			if (form == null) {
 				SettingsWriter.LoadConfigFiles();
@@ -80,7 +80,7 @@ namespace App.Tests
 				File.Delete(AppSettings.AppPaths.DayFilePath(int.Parse(code)));
 			}
 			SheetOutput.FillRows();
-			form.OnOpenExcelClick(new NavigatorForm(), new MessageEventArgs(SampleBoard()));
+			form.OnOpenExcelClick(new NavigatorForm(), new MessageEventArgs(board ?? SampleBoard()));
 			Pump(() => BoardPlayer.Items != null);
 		}
 
@@ -117,6 +117,17 @@ namespace App.Tests
 			foreach (Control control in SplitterHelper.FirstPanel.Controls) {
 				Assert.IsNotType<CellOverlay>(control);
 			}
+
+			// a cell map row (Config C9:F38) whose item name is left empty is skipped, the rest are read
+			string gap = Path.Combine(Path.GetTempPath(), "board_with_an_empty_item.xls");
+			File.Copy(SampleBoard(), gap, true);
+			Excel._Workbook book = (Excel._Workbook)new Excel.ApplicationClass().Workbooks.Open(gap);
+			Excel._Worksheet config = (Excel._Worksheet)book.Worksheets["Config"];
+			((Excel.Range)config.Cells[9, 5]).Value = null;
+			book.Save();
+			OpenBoard(gap);
+			Assert.Equal(3, BoardPlayer.Items.Length);
+			Assert.Equal(9, BoardPlayer.Schedule.Count);
 		}
 
 		/// <summary>

@@ -397,9 +397,10 @@ namespace App.Import {
                     if (values[row, 1] != null) {
                         text = values[row, 1].ToString().Trim();
                         if (int.TryParse(text, out first)) {
-                            text = values[row, 2].ToString().Trim();
+                            // an empty cell reads as "": no second (0) or no label (the row is skipped)
+                            text = System.Convert.ToString(values[row, 2]).Trim();
                             int.TryParse(text, out second);
-                            label = values[row, 3].ToString().Trim();
+                            label = System.Convert.ToString(values[row, 3]).Trim();
                             flag = false;
                             if (first >= 0 && second >= 0 && label.Length > 0) {
                                 point = new TaggedPoint(first, second, label, flag);
