@@ -106,6 +106,11 @@ namespace App.Dialogs
 			// the second and x2 speed the first tick comes after (1000-300)/2 = 350 ms and then
 			// every 500 ms.
 			int ms = (int)((1000 - d.Millisecond) / speedFactor2);
+			// A new practice's ticks replace the clock of the one before, as StartClock does.
+			if(秒通知 != null)
+			{
+				秒通知.Dispose();
+			}
 			秒通知 = new System.Threading.Timer(秒ハンドル, null, ms, (int)(1000 / speedFactor2));
 		}
 		public void StartClock(DateTime v)
