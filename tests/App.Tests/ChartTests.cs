@@ -22,7 +22,7 @@ namespace App.Tests
 		static readonly DateTime BarDay = new DateTime(2026, 12, 8, 9, 0, 0);
 
 		/// <summary>An instrument whose bars are its day file, loaded as of Today.</summary>
-		class DayFileInstrument : Instrument
+		internal class DayFileInstrument : Instrument
 		{
 			public DayFileInstrument(int code) : base("test", code, Group.Daily, null) { }
 
@@ -34,7 +34,7 @@ namespace App.Tests
 			}
 		}
 
-		class TestCanvas : ChartCanvas
+		internal class TestCanvas : ChartCanvas
 		{
 			public void Press(MouseButtons button, int x, int y) { OnMouseDown(new MouseEventArgs(button, 1, x, y, 0)); }
 			public void Drag(MouseButtons button, int x, int y) { OnMouseMove(new MouseEventArgs(button, 0, x, y, 0)); }
@@ -46,7 +46,7 @@ namespace App.Tests
 		/// layout of ScheduleBuilder.Save: flat at 1000 with volume 10, except a bull bar at 14:57 and
 		/// a bear bar at 14:58. Returns the day's minute index of the bull bar.
 		/// </summary>
-		static int WriteDayFile(int code)
+		internal static int WriteDayFile(int code)
 		{
 			TradingSchedule sessions = App.Charts.AppContext.BoardReader;
 			int bull = -1;
@@ -94,7 +94,7 @@ namespace App.Tests
 			return Enumerable(bitmap.Height, y => bitmap.GetPixel(x, y).ToArgb() == color.ToArgb());
 		}
 
-		static int[] Enumerable(int count, Func<int, bool> keep)
+		internal static int[] Enumerable(int count, Func<int, bool> keep)
 		{
 			System.Collections.Generic.List<int> rows = new System.Collections.Generic.List<int>();
 			for (int i = 0; i < count; i++)
@@ -127,44 +127,6 @@ namespace App.Tests
 			int[] volume = RowsOf(bitmap, bullX + 2, style.VolumeColorSetting.Color);
 			Assert.True(volume.Length > 20, "volume bar");
 			Assert.True(volume[0] > bull[bull.Length - 1] && volume[volume.Length - 1] <= canvas.MaxY);
-		}
-
-		[Fact]
-		public void BothOscillatorPanesScaleToTheirWindowAndEachShowsItsLabel()
-		{
-			// the editor's action button writes the sample EsData's oscillators to Functions
-			string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
-			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-			{
-				string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
-				Directory.CreateDirectory(Path.GetDirectoryName(target));
-				File.Copy(file, target, true);
-			}
-			using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm())
-			{
-				editor.Show();
-				Application.DoEvents();
-				editor.WriteFunctionFiles();
-			}
-			App.Charts.AppContext.Initialize();
-			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
-			SettingsWriter.MainConfig.Oscillators[0] = new OscillatorSetting("True,ocl_Trend");
-			SettingsWriter.MainConfig.Oscillators[1] = new OscillatorSetting("True,ocl_Range");
-			// 1-minute candles, so many that the day's last bar needs no scroll
-			SettingsWriter.MainConfig.CandleSpan = 1;
-			SettingsWriter.MainConfig.CandleCount = 405;
-			WriteDayFile(9105);
-			TestCanvas canvas = new TestCanvas();
-			canvas.Size = new Size(600, 400);
-			canvas.LoadBrand(new DayFileInstrument(9105));
-
-			// momentum (close less the 10-minute low) is 0 but for the bull bar's 100
-			double[] top = (double[])typeof(ChartSeriesRenderer).GetField("oscillatorMax", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(canvas.Renderer);
-			Assert.Equal(100, top[0]);
-			Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height);
-			canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
-			int secondPane = canvas.MaxY - canvas.SeriesHeightList[1];
-			Assert.NotEmpty(Enumerable(canvas.LabelHeight, y => Enumerable(20, x => bitmap.GetPixel(x + 1, secondPane + 2 + y).ToArgb() == SettingsWriter.MainConfig.FontColor.ToArgb()).Length > 0));
 		}
 
 		[Fact]
@@ -229,6 +191,55 @@ namespace App.Tests
 			{
 				Thread.CurrentThread.CurrentCulture = culture;
 			}
+		}
+	}
+
+	/// <summary>
+	/// Shares the editor's collection: it loads the sample EsData's oscillators (AppContext.Initialize),
+	/// which the boards that the settings-file tests keep open are not sized for.
+	/// </summary>
+	[Collection("Editor")]
+	public class OscillatorPaneTests
+	{
+		[Fact]
+		public void BothOscillatorPanesScaleToTheirWindowAndEachShowsItsLabel()
+		{
+			// the editor's action button writes the sample EsData's oscillators to Functions
+			string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
+			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target, true);
+			}
+			using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm())
+			{
+				editor.Show();
+				Application.DoEvents();
+				editor.WriteFunctionFiles();
+			}
+			App.Charts.AppContext.Initialize();
+			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
+			SettingsWriter.MainConfig.Oscillators[0] = new OscillatorSetting("True,ocl_Trend");
+			SettingsWriter.MainConfig.Oscillators[1] = new OscillatorSetting("True,ocl_Range");
+			// 1-minute candles, so many that the day's last bar needs no scroll
+			SettingsWriter.MainConfig.CandleSpan = 1;
+			SettingsWriter.MainConfig.CandleCount = 405;
+			ChartTests.WriteDayFile(9105);
+			ChartTests.TestCanvas canvas = new ChartTests.TestCanvas();
+			canvas.Size = new Size(600, 400);
+			canvas.LoadBrand(new ChartTests.DayFileInstrument(9105));
+
+			// momentum (close less the 10-minute low) is 0 but for the bull bar's 100
+			double top = ((double[])typeof(ChartSeriesRenderer).GetField("oscillatorMax", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(canvas.Renderer))[0];
+			Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height);
+			canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
+			int secondPane = canvas.MaxY - canvas.SeriesHeightList[1];
+			Color font = SettingsWriter.MainConfig.FontColor;
+			// the later board tests start from the default style
+			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
+			Assert.Equal(100, top);
+			Assert.NotEmpty(ChartTests.Enumerable(canvas.LabelHeight, y => ChartTests.Enumerable(20, x => bitmap.GetPixel(x + 1, secondPane + 2 + y).ToArgb() == font.ToArgb()).Length > 0));
 		}
 	}
 }

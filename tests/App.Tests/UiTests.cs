@@ -206,8 +206,8 @@ namespace App.Tests
 				OpenSampleBoard();
 				Key(Keys.F6);
 				Assert.True(Field<ToolStripMenuItem>("halfDayMenuItem").Checked);
-				// A layout's minutes stop at 10 (the wheel step), so the half day reads 10.
-				Assert.All(BoardPlayer.Items, item => Assert.Equal(10, Field<int>(item.CurrentLayout, "minutes")));
+				// the half day's layout spans the longest session
+				Assert.All(BoardPlayer.Items, item => Assert.Equal(Constants.CurrentIndex, Field<int>(item.CurrentLayout, "minutes")));
 				Key(Keys.F1);
 				Assert.False(Field<ToolStripMenuItem>("halfDayMenuItem").Checked);
 				Assert.All(BoardPlayer.Items, item => Assert.Equal(1, Field<int>(item.CurrentLayout, "minutes")));
