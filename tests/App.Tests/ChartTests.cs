@@ -204,20 +204,7 @@ namespace App.Tests
 		[Fact]
 		public void BothOscillatorPanesScaleToTheirWindowAndEachShowsItsLabel()
 		{
-			// the editor's action button writes the sample EsData's oscillators to Functions
-			string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
-			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-			{
-				string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
-				Directory.CreateDirectory(Path.GetDirectoryName(target));
-				File.Copy(file, target, true);
-			}
-			using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm())
-			{
-				editor.Show();
-				Application.DoEvents();
-				editor.WriteFunctionFiles();
-			}
+			UiTests.WriteSampleFunctions();
 			App.Charts.AppContext.Initialize();
 			SettingsWriter.MainConfig = new ChartStyle(null, "MainConfig");
 			SettingsWriter.MainConfig.Oscillators[0] = new OscillatorSetting("True,ocl_Trend");

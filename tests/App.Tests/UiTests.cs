@@ -254,18 +254,7 @@ namespace App.Tests
 		public void OscillatorItemsListTheUsersOscillatorsAndTheChosenOneShows()
 		{
 			Ui(() => {
-				// the editor's action button writes the sample EsData's definitions to Functions
-				string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
-				foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories)) {
-					string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
-					Directory.CreateDirectory(Path.GetDirectoryName(target));
-					File.Copy(file, target, true);
-				}
-				using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm()) {
-					editor.Show();
-					Application.DoEvents();
-					editor.WriteFunctionFiles();
-				}
+				WriteSampleFunctions();
 				OpenSampleBoard();
 				ToolStripMenuItem osc2 = Field<ToolStripMenuItem>("oscillator2MenuItem");
 				ToolStripMenuItem trend = (ToolStripMenuItem)osc2.DropDownItems["ocl_Trend"];
@@ -365,6 +354,22 @@ namespace App.Tests
 				Assert.Equal(2500f, BitConverter.ToSingle(bars, bars.Length - 44 + 16));
 				Assert.False(Field<ToolStripMenuItem>("saveDataMenuItem").Enabled);
 			});
+		}
+
+		/// <summary>The editor's action button writes the sample EsData's definitions to Functions.</summary>
+		internal static void WriteSampleFunctions()
+		{
+			string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EsDataSample");
+			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories)) {
+				string target = Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "EsData", file.Substring(sample.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target, true);
+			}
+			using (App.Highlighting.MainForm editor = new App.Highlighting.MainForm()) {
+				editor.Show();
+				Application.DoEvents();
+				editor.WriteFunctionFiles();
+			}
 		}
 
 		void OpenSampleBoard()
